@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BuildingData: UnitData {
+	public int islandSize;
+	public int size;
+}

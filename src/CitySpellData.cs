@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CitySpellData: CityUnitData {
+
+	public SpellData spell;
+	public Vector2 appear;
+}

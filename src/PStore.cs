@@ -1,0 +1,8 @@
+using ProtoBuf;
+
+[ProtoContract]
+public class PStore : PBuilding {
+	
+	[ProtoMember(1)]
+	public ResourceType type;
+}

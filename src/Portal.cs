@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Behaves as a plain building.
+/// </summary>
+public class Portal : CityBuilding {
+}

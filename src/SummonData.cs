@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SummonData : MonoBehaviour {
+
+	void Start () {
+	}
+	
+	void Update () {
+		
+	}
+}
