@@ -36,6 +36,34 @@ public class BattleUManager : UnitManager {
         }
     }
 
+    /// <summary>
+    /// Room taken by the player's barrack units on the field, by their hire room.
+    /// </summary>
+    public int barrackPopulation {
+        get {
+            int room = 0;
+            foreach (Unit unit in units) {
+                if (unit && unit.pData is PUnitStack)
+                    room += (unit.data as MeleeData).hireRoom;
+            }
+            return room;
+        }
+    }
+
+    /// <summary>
+    /// Room that the player's built barracks hold; boats land no more barrack units than that.
+    /// </summary>
+    public int maxBarrackPopulation {
+        get {
+            int room = 0;
+            foreach (PBarrack barrack in PItem.GetAll<PBarrack>()) {
+                if (barrack.level > 0)
+                    room += Production.GetBarrackCapacity(barrack);
+            }
+            return room;
+        }
+    }
+
     public void Init() {
         // Adds a zero entry for each resource the player holds; a second call would fail on
         // duplicate keys.
@@ -71,8 +99,8 @@ public class BattleUManager : UnitManager {
                     d.level = Mathf.Min(enemyLevel, d.data.maxLevel);
             }
 
-            if (overrides != null && overrides.takeOver.ContainsKey(unit.data.getID()))
-                unit.data = overrides.takeOver[unit.data.getID()] as UnitData;
+            if (overrides != null && overrides.takeOver.ContainsKey((ID)unit.data.getID()))
+                unit.data = overrides.takeOver[(ID)unit.data.getID()] as UnitData;
         }
     }
 
@@ -245,7 +273,7 @@ public class BattleUManager : UnitManager {
 
         foreach (PArt art in hero.bag.art) {
             if (art != null) {
-                switch (art.id) {
+                switch ((ID)art.id) {
                     case (ID.ArtBotinka): {
                             unit.mod[0] += ((ArtData) Data.GetByID(art.id)).value[art.level];
                             break;

@@ -12,7 +12,7 @@ public class Boat : MonoBehaviour
 
     public float size = 4;
     public bool withSphere = true;
-    public PUnit barrack;
+    public PBuilding barrack;
 
     public GameObject portalPrefab;
     
@@ -101,9 +101,9 @@ public class Boat : MonoBehaviour
       
     protected virtual IEnumerator SpawnUnits()
     {
-        if (barrack.units != null)
+        if (barrack is PBarrack)
         {
-            foreach (var stack in barrack.units)
+            foreach (var stack in (barrack as PBarrack).units)
             {
                 CityUnitData uData = Data.GetByID(stack.id) as CityUnitData;
 
@@ -118,12 +118,12 @@ public class Boat : MonoBehaviour
                                         
                     attck.pData = stack;
                     attck.resourceType = uData.resourceType;
-                    attck.defendPoint = barrack.point;
+                    attck.defendPoint = transform.position + bounds.center;
                     attck.searchRadius = 9;
-                    attck.team = UnitTeam.Defenders;
+                    attck.team = UnitTeam.Attackers;
 
                     unit.transform.parent = transform;
-                    unit.transform.localPosition = barrack.point + new Vector3(UnityEngine.Random.Range(-bounds.extents.x, bounds.extents.x) * 0.65f, 0, UnityEngine.Random.Range(-bounds.extents.z, bounds.extents.z) * 0.65f);
+                    unit.transform.localPosition = bounds.center + new Vector3(UnityEngine.Random.Range(-bounds.extents.x, bounds.extents.x) * 0.65f, 0, UnityEngine.Random.Range(-bounds.extents.z, bounds.extents.z) * 0.65f);
                     
                     // Spawned units are collected so GoBattle can enable them together.
                     dds.Add(unit as DamageDealer);
@@ -133,22 +133,23 @@ public class Boat : MonoBehaviour
             }
         }
 
-        if (barrack.hero != null)
+        PHero hero = barrack is PHeroCamp ? (barrack as PHeroCamp).hero : null;
+        if (hero != null)
         {
-            CityUnitData uData = Data.GetByID(barrack.hero.id) as CityUnitData;
+            CityUnitData uData = Data.GetByID(hero.id) as CityUnitData;
 
-            Unit unit = uManager.spawn(uData.data.ID, barrack.hero.level);
+            Unit unit = uManager.spawn(uData.data.ID, hero.level);
             Attacker attck = unit as Attacker;
 
             uManager.AttachArt(attck);
 
-            attck.pData = barrack.hero;
-            attck.defendPoint = barrack.point;
+            attck.pData = hero;
+            attck.defendPoint = transform.position + bounds.center;
             attck.searchRadius = 9;
-            attck.team = UnitTeam.Defenders;
+            attck.team = UnitTeam.Attackers;
 
             unit.transform.parent = transform;
-            unit.transform.localPosition = barrack.point + new Vector3(-0.25f, 0, -0.25f);
+            unit.transform.localPosition = bounds.center + new Vector3(-0.25f, 0, -0.25f);
 
             dds.Add(unit as DamageDealer);
         }

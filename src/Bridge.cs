@@ -79,7 +79,7 @@ public class Bridge : MonoBehaviour
 		Attacker worker = workerObject.AddComponent<Attacker>();
 		// The worker is Furniture and disabled so the battle logic ignores it.
 		worker.team = UnitTeam.Furniture;
-		worker.data = Data.GetByID(109) as UnitData;
+		((Unit)worker).data = Data.GetByID(109) as UnitData;
 		worker.Serialize();
 		worker.enabled = false;
 		worker.transform.position = enterPoint.position;

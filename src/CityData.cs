@@ -37,6 +37,10 @@ public class WallData : BuildingData {
 public class StorageData : CityBuildingData {
 	public int[] capacity;
 	public ResourceType resorceType;
+
+	public override ResourceType resourceType {
+		get { return resorceType; }
+	}
 }
 
 [Serializable]
@@ -71,7 +75,7 @@ public class CityBuildingData : CityUnitData {
 		{
 			// Returns 0 when copyRequire is null or empty; castle levels past the list end reuse
 			// the last entry.
-			var level = copyRequire == null ? -1 : Mathf.Min(PPlayer.castleLevel, copyRequire.Count - 1);
+			var level = copyRequire == null ? -1 : Mathf.Min(Production.castleLevel, copyRequire.Count - 1);
 			return (level < 0) || copyRequire == null ? 0 : copyRequire[level];
 		}
 	}
@@ -150,6 +154,13 @@ public class CityUnitData: Data, IUnitData {
 	public virtual int getMaxLevel()
 	{
 		return data.getMaxLevel();
+	}
+
+	/// <summary>
+	/// The resource that this unit stands for: a store's or mine's kind, none for the others.
+	/// </summary>
+	public virtual ResourceType resourceType {
+		get { return ResourceType.NoType; }
 	}
 
 	int IUnitData.getID ()

@@ -59,19 +59,19 @@ public class CityUManager : UnitManager {
                 unit = entObject.AddComponent<Store>();
             else if (entData is MageTowerData)
                 unit = entObject.AddComponent<MageTower>();
-            else if (entData.getID() == ID.BuildingPortal)
+            else if (entData.getID() == (int)ID.BuildingPortal)
                 unit = entObject.AddComponent<Portal>();
-            else if (entData.getID() == ID.BuildingHeroCamp)
+            else if (entData.getID() == (int)ID.BuildingHeroCamp)
                 unit = entObject.AddComponent<HeroCamp>();
-            else if (entData.getID() == ID.BuildingLab)
+            else if (entData.getID() == (int)ID.BuildingLab)
                 unit = entObject.AddComponent<Lab>();
-            else if (entData.getID() == ID.CityWall)
+            else if (entData.getID() == (int)ID.CityWall)
                 unit = entObject.AddComponent<CityWall>();
             else if (entData as CityBuildingData) {
                 unit = entObject.AddComponent<CityBuilding>();
             }
-            else if ((entData as CityMeleeData) || entData.getID() == ID.PeasantCollector || entData.getID() == ID.PeasantRepairer
-                     || entData.getID() == ID.PeasantBuilder) {
+            else if ((entData as CityMeleeData) || entData.getID() == (int)ID.PeasantCollector || entData.getID() == (int)ID.PeasantRepairer
+                     || entData.getID() == (int)ID.PeasantBuilder) {
                 unit = entObject.AddComponent<CityMover>();
             }
         }

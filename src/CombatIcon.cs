@@ -20,7 +20,7 @@ public class CombatIcon : GUIItem
 	private int originalHeight;
 	private float originalY;
 
-    private static CombatIcon selectedCombatIcon;
+    public static CombatIcon selectedCombatIcon;
     public bool done;
 
 	private void Awake ()
@@ -112,6 +112,19 @@ public class CombatIcon : GUIItem
 		button.enabled = true;
         done = false;
     }
+
+	/// <summary>
+	/// A spell slot without a spell, empty or locked at the tower's level: no icon or label, and it
+	/// cannot be pressed.
+	/// </summary>
+	public void SetCombatButton (bool noSpell, bool locked)
+	{
+		highlight.SetActive (false);
+		manaSprite.enabled = false;
+		label.enabled = false;
+		iconSprite.sprite2D = null;
+		Done();
+	}
 
     public void SetLabelColor(Color color)
     {

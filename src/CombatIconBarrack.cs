@@ -58,8 +58,8 @@ public class CombatIconBarrack : GUIItem
         if (done)
             return;
 
-        if (CombatIconSpell.selectedCombatIcon)
-            CombatIconSpell.selectedCombatIcon.Deselect();
+        if (CombatIcon.selectedCombatIcon)
+            CombatIcon.selectedCombatIcon.Deselect();
 
         if (selectedCombatIcon)
             selectedCombatIcon.Deselect();

@@ -89,8 +89,8 @@ public class CombatIconHero : GUIItem
         if (done)
             return;
 
-        if (CombatIconSpell.selectedCombatIcon)
-            CombatIconSpell.selectedCombatIcon.Deselect();
+        if (CombatIcon.selectedCombatIcon)
+            CombatIcon.selectedCombatIcon.Deselect();
         if (CombatIconBarrack.selectedCombatIcon)
             CombatIconBarrack.selectedCombatIcon.Deselect ();
         if (selectedCombatIcon)
@@ -116,7 +116,7 @@ public class CombatIconHero : GUIItem
 		if (hero == null || !healthbar.gameObject.activeInHierarchy)
 			return;
 
-		Unit unit = Static.instance.uManager.units.Find(u => u.pData == hero);
+		DamageDealer unit = Static.instance.uManager.units.Find(u => u.pData == hero) as DamageDealer;
 
 		if (unit == null)
 		{

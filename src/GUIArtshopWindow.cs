@@ -60,9 +60,9 @@ public class GUIArtshopWindow : Window
 		// Fixed at 1 here and used only to format the title.
 		int cityLevel = 1;
 		
-		PaperMenu.instance.titleLabel.localize.key = "gui_artshop_title";
-		PaperMenu.instance.titleLabel.Localize();
-		PaperMenu.instance.titleLabel.text = string.Format(PaperMenu.instance.titleLabel.text, cityLevel);
+		ScrollMenu.instance.titleLabel.localize.key = "gui_artshop_title";
+		ScrollMenu.instance.titleLabel.Localize();
+		ScrollMenu.instance.titleLabel.text = string.Format(ScrollMenu.instance.titleLabel.text, cityLevel);
 		
 		Bag bag = PPlayer.bag;
 		
@@ -116,7 +116,7 @@ public class GUIArtshopWindow : Window
 	public override void Show()
 	{
 		base.Show();
-		PaperMenu.instance.Show(false, true, false, true, null, null, Hide, null);
+		ScrollMenu.instance.Show(false, true, false, true, null, null, Hide, null);
 		RefreshLabels();
 	}
 	

@@ -106,8 +106,8 @@ public class GUIHeroWindow : Window
 		// 3 of 5, curlvl-1 is 2 (current) and nextlvl is 3 (next).
 		int nextlvl = isMax ? curlvl-1 : curlvl;
 
-		PaperMenu.instance.titleLabel.localize.key = ((ID)((CityUnitData)hero.data).ID).ToString();
-		PaperMenu.instance.titleLabel.Localize();
+		ScrollMenu.instance.titleLabel.localize.key = ((ID)((CityUnitData)hero.data).ID).ToString();
+		ScrollMenu.instance.titleLabel.Localize();
 		levelLabel.localize.key = "gui_hero_level";
 		levelLabel.Localize();
 		levelLabel.text = string.Format(levelLabel.text, curlvl);
@@ -185,7 +185,7 @@ public class GUIHeroWindow : Window
 	public override void Show()
 	{
 		base.Show();
-		PaperMenu.instance.Show(PItem.GetAll<PHeroCamp>().Count > 1, true,false, true, ShowPrevHero, ShowNextHero, this.Hide, null);
+		ScrollMenu.instance.Show(PItem.GetAll<PHeroCamp>().Count > 1, true,false, true, ShowPrevHero, ShowNextHero, this.Hide, null);
 
 		RefreshLabels();
 

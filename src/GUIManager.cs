@@ -3873,12 +3873,12 @@ public class GUIManager : MonoBehaviour
                     // twice already gives 20.
                     var spawnCount = csd.spell.manaReq + (Static.instance.uManager as BattleUManager).spellSpawnCount[i] * csd.spell.delta;
                     var castType = csd.ID == 24 ? SpawnType.Fighters : SpawnType.Hero;								// Darkfog processing
-                    (spellIcons[i1] as CombatIconSpell).SetCombatButton(Production.mageTower.availableSpells[i], csd.activIcon, castType, spawnCount);
-                    (spellIcons[i1] as CombatIconSpell).SetLabelColor(am >= spawnCount ? Color.white : Color.red);
+                    (spellIcons[i1] as CombatIcon).SetCombatButton(Production.mageTower.availableSpells[i], csd.activIcon, castType, spawnCount);
+                    (spellIcons[i1] as CombatIcon).SetLabelColor(am >= spawnCount ? Color.white : Color.red);
                 }
                 else
                 {
-                    (spellIcons[i1] as CombatIconSpell).SetCombatButton(isNoAvailableSpell, isLockedSpell);
+                    (spellIcons[i1] as CombatIcon).SetCombatButton(isNoAvailableSpell, isLockedSpell);
                 }
 
                 i1++;
@@ -3956,12 +3956,12 @@ public class GUIManager : MonoBehaviour
                 var csd = Item.GetAll<CitySpellData>().Find(s => s.ID == Production.mageTower.availableSpells[i]);
                 var spawnCount = csd.spell.manaReq + (Static.instance.uManager as BattleUManager).spellSpawnCount[i] * csd.spell.delta;
                 var castType = csd.ID == 24 ? SpawnType.Fighters : SpawnType.Hero;							 
-                (spellIcons[i1] as CombatIconSpell).SetCombatButton(Production.mageTower.availableSpells[i], csd.activIcon, castType, spawnCount);
-                (spellIcons[i1] as CombatIconSpell).SetLabelColor(amount >= spawnCount ? Color.white : Color.red);
+                (spellIcons[i1] as CombatIcon).SetCombatButton(Production.mageTower.availableSpells[i], csd.activIcon, castType, spawnCount);
+                (spellIcons[i1] as CombatIcon).SetLabelColor(amount >= spawnCount ? Color.white : Color.red);
             }
             else
             {
-                (spellIcons[i1] as CombatIconSpell).SetCombatButton(isNoAvailableSpell, isLockedSpell);
+                (spellIcons[i1] as CombatIcon).SetCombatButton(isNoAvailableSpell, isLockedSpell);
             }
 
             i1++;
@@ -5125,6 +5125,7 @@ public class GUIManager : MonoBehaviour
         Unit,
         BarrackFinish,
         GemButton,
-        ConstructionConfirm
+        ConstructionConfirm,
+        None
     }
 }

@@ -37,8 +37,7 @@ public class Magic : MonoBehaviour
             {
                 if (Vector3.Distance(trans.position, unit.transform.position) <= bangRange)
                 {
-                    // Damage goes through Invoke by method name with a 0.3 second delay, so the 40
-                    // passed here never reaches TakeDamage.
+                    // Damage goes through Invoke by method name with a 0.3 second delay.
                     unit.GetComponent<DamageDealer>().Invoke("TakeDamage", 40, 0.3f);
                 }
             }

@@ -219,7 +219,7 @@ public class Production : MonoBehaviour {
 		InitialSetup();
 	}
 	
-	public void Pay(EnumDictionary price, EventHandler payAcceptedFunc, EventHandler payDeclinedFunc)
+	public void Pay(EnumDictionary price, EventHandler payAcceptedFunc, EventHandler payDeclinedFunc = null)
 	{
 		Pay(ResourceDictionaryToArray(price), payAcceptedFunc, payDeclinedFunc);
 	}

@@ -82,13 +82,13 @@ public class PvPSManager : BattleSManager {
         pack.name = "gui_bigtask_conquer_pvp";
         SingleCondition sub = new SingleCondition();
         sub.name = "gui_smalltask_heroes_pvp";
-        sub.targets = enemies.FindAll(x => x.data.ID == (ID.HeroWarrior) || x.data.ID == (ID.HeroArcher));
+        sub.targets = enemies.FindAll(x => x.data.ID == (int)(ID.HeroWarrior) || x.data.ID == (int)(ID.HeroArcher));
         sub.countNeeded = sub.targets.Count;
         sub.type = ConditionType.KillCount;
         pack.conditions.Add(sub);
         sub = new SingleCondition();
         sub.name = "gui_smalltask_castle_pvp";
-        sub.targets.Add(enemies.Find(x => x.data.ID == ID.BuildingCastle));
+        sub.targets.Add(enemies.Find(x => x.data.ID == (int)ID.BuildingCastle));
         sub.countNeeded = sub.targets.Count;
         sub.type = ConditionType.KillCount;
         pack.conditions.Add(sub);

@@ -50,6 +50,9 @@ public class Static : MonoBehaviour
 
 		LayersManager.Init();
 
+		InitGameDB();
+		InitPlayerDB();
+
 		Pathfinding.enabled = true;
 		
 		SpawnGUI();
@@ -58,10 +61,12 @@ public class Static : MonoBehaviour
 	
 	private void InitGameDB()
 	{
+		DataLoader.LoadGameData();
 	}
 	
 	private void InitPlayerDB()
 	{
+		DataLoader.LoadProfile(Player.defaultProfile);
 	}	
 
 	void Start()

@@ -57,7 +57,7 @@ public class TextGUI : MonoBehaviour {
     public void ShowMessage(
         [Optional, DefaultParameterValue("gui_warning_defaulterror")] string key, 
         [Optional, DefaultParameterValue(Colors.Red)] Colors color, 
-        object[] data = null)
+        params object[] data)
     {		
 		// Round-robin reuse: with 3 labels, cursor goes 0,1,2,0, so a fourth message takes over
 		// the oldest label.
@@ -66,7 +66,7 @@ public class TextGUI : MonoBehaviour {
 		
 		labels[cursor].localize.key = key;
 		labels[cursor].Localize();
-        if (data != null)
+        if (data.Length > 0)
             labels[cursor].text = string.Format(labels[cursor].text, data);
 
 		labels[cursor].color = colors[(int)color];

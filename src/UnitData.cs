@@ -3,6 +3,8 @@ using UnityEngine;
 public interface IUnitData
 {
 	int getID();
+	int getMaxLevel();
+	GameObject[] visual { get; }
 }
 
 public class UnitData: Data, IUnitData

@@ -1,7 +1,8 @@
 // Stand-in for Unity's engine (UnityEngine): what a coroutine can yield, and WWW, a web request that a
-// coroutine waits for.
+// coroutine waits for, with WWWForm, the fields of a POST.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
 
@@ -38,7 +39,18 @@ namespace UnityEngine
 	{
 	}
 
-	/// <summary>A GET request; done when the answer or the error has come.</summary>
+	/// <summary>The fields of a POST, sent url-encoded as a web form sends them.</summary>
+	public sealed class WWWForm
+	{
+		internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
+
+		public void AddField(string fieldName, string value)
+		{
+			fields.Add(new KeyValuePair<string, string>(fieldName, value));
+		}
+	}
+
+	/// <summary>A GET request, or a POST with a form; done when the answer or the error has come.</summary>
 	public sealed class WWW
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
@@ -46,12 +58,17 @@ namespace UnityEngine
 
 		public WWW(string url)
 		{
-			request = Fetch(url);
+			request = Fetch(() => client.GetAsync(url));
 		}
 
-		static async Task<string> Fetch(string url)
+		public WWW(string url, WWWForm form)
 		{
-			HttpResponseMessage response = await client.GetAsync(url).ConfigureAwait(false);
+			request = Fetch(() => client.PostAsync(url, new FormUrlEncodedContent(form.fields)));
+		}
+
+		static async Task<string> Fetch(Func<Task<HttpResponseMessage>> send)
+		{
+			HttpResponseMessage response = await send().ConfigureAwait(false);
 			response.EnsureSuccessStatusCode();
 			return await response.Content.ReadAsStringAsync().ConfigureAwait(false);
 		}

@@ -25,6 +25,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		static readonly List<string> sceneOrder = new List<string>();
 		internal static readonly Dictionary<string, Object> prefabs = new Dictionary<string, Object>();
+		internal static readonly Dictionary<string, Sprite> sprites = new Dictionary<string, Sprite>();
 		internal static string pendingLevel;
 		internal static bool quitRequested;
 
@@ -123,6 +124,7 @@ namespace UnityEngine
 			scenes.Clear();
 			sceneOrder.Clear();
 			prefabs.Clear();
+			sprites.Clear();
 			errors.Clear();
 			layerNames = NewLayerNames();
 			suspended = buildingAssets = 0;
@@ -222,7 +224,6 @@ namespace UnityEngine
 					go.DestroyNow();
 			}
 			Application.loadedLevelName = name;
-			int first = objects.Count;
 			suspended++;
 			try
 			{
@@ -232,8 +233,11 @@ namespace UnityEngine
 			{
 				suspended--;
 			}
-			foreach(GameObject go in objects.Skip(first).ToArray())
-				Refresh(go);
+			foreach(GameObject go in objects.ToArray())
+			{
+				if(go.transform.parent == null)
+					Refresh(go);
+			}
 			if(!sendLoaded)
 				return;
 			int level = sceneOrder.IndexOf(name);

@@ -220,7 +220,7 @@ namespace UnityEngine
 
 	/// <summary>
 	/// Loads a data file from the Resources folder beside the program as a TextAsset, or a prefab that
-	/// the host registered; other names are missing art and give a blank object of that name.
+	/// the host registered; other names are missing art and give a blank object or sprite of that name.
 	/// </summary>
 	public static class Resources
 	{
@@ -238,6 +238,20 @@ namespace UnityEngine
 				return new TextAsset { name = Path.GetFileName(path), bytes = bytes, text = System.Text.Encoding.UTF8.GetString(bytes) };
 			}
 			return Engine.RegisterPrefab(path, go => { });
+		}
+
+		/// <summary>A sprite by name is a blank one, the same for each load of that name.</summary>
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			if(systemTypeInstance != typeof(Sprite))
+				return Load(path);
+			if(!Engine.sprites.TryGetValue(path, out Sprite sprite))
+			{
+				sprite = Sprite.Create(new Rect(0f, 0f, 100f, 100f), new Vector2(0.5f, 0.5f), 100f);
+				sprite.name = path;
+				Engine.sprites[path] = sprite;
+			}
+			return sprite;
 		}
 	}
 }

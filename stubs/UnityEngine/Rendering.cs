@@ -81,6 +81,9 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
+		public bool enableEmission = true;
+		public float time;
+
 		/// <summary>No particles are drawn, so none are alive.</summary>
 		public bool IsAlive(bool withChildren) { return false; }
 		public void Clear(bool withChildren) { }

@@ -1,0 +1,5 @@
+public enum ConditionType
+{
+	KillCount,
+	KillEnemy
+}

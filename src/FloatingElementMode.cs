@@ -1,0 +1,5 @@
+public enum FloatingElementMode
+{
+	WorldSpace,
+	ScreenSpace
+}

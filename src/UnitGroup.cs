@@ -1,0 +1,5 @@
+public enum UnitGroup
+{
+	Soldier,
+	Loot
+}

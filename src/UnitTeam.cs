@@ -1,0 +1,7 @@
+public enum UnitTeam
+{
+	Attackers,
+	Defenders,
+	/// <summary>Neutral objects that neither side attacks.</summary>
+	Furniture
+}

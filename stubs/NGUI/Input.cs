@@ -1,0 +1,21 @@
+// Stand-in for the NGUI library: UICamera's hovered object, which the host sets, and UICursor.
+using UnityEngine;
+
+/// <summary>NGUI's event camera: it sends OnClick and the drag messages to the object under the touch.</summary>
+public static class UICamera
+{
+	/// <summary>The UI object under the mouse or touch; the host sets it, null when there is none.</summary>
+	public static GameObject hoveredObject;
+}
+
+/// <summary>The sprite that follows the cursor, as while an item is dragged.</summary>
+public static class UICursor
+{
+	static Sprite sprite;
+
+	/// <summary>Shows the sprite at the cursor; null shows none.</summary>
+	public static void Set(Sprite value)
+	{
+		sprite = value;
+	}
+}
