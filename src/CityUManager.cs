@@ -45,6 +45,10 @@ public class CityUManager : UnitManager {
                 }
             }
         }
+
+        // The grid and the camera's bounds follow the town, as the other scenes' managers set
+        // them for their maps.
+        Static.instance.InitNav();
     }
 
     public override Unit AttachUnitScript(GameObject entObject, IUnitData entData) {
@@ -70,7 +74,7 @@ public class CityUManager : UnitManager {
             else if (entData as CityBuildingData) {
                 unit = entObject.AddComponent<CityBuilding>();
             }
-            else if ((entData as CityMeleeData) || entData.getID() == (int)ID.PeasantCollector || entData.getID() == (int)ID.PeasantRepairer
+            else if ((entData as CityMeleeData) || entData is HeroData || entData.getID() == (int)ID.PeasantCollector || entData.getID() == (int)ID.PeasantRepairer
                      || entData.getID() == (int)ID.PeasantBuilder) {
                 unit = entObject.AddComponent<CityMover>();
             }

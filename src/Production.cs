@@ -976,7 +976,9 @@ public class Production : MonoBehaviour {
 	public static void UpdateBarrackProgress(PBarrack barrack)
 	{
 		
-		BarrackQueueScan(barrack);
+		// An empty queue has nothing to scan, and its scan would come back here.
+		if(barrack.queue.Count > 0)
+			BarrackQueueScan(barrack);
 		
 		if(barrack.queue.Count > 0)
 		{

@@ -29,6 +29,9 @@ namespace UnityEngine
 		internal static string pendingLevel;
 		internal static bool quitRequested;
 
+		/// <summary>Application.Quit has been called.</summary>
+		public static bool quitting { get { return quitRequested; } }
+
 		/// <summary>The project's layer names by index, as its settings give them.</summary>
 		public static string[] layerNames = NewLayerNames();
 
@@ -107,11 +110,10 @@ namespace UnityEngine
 		/// <summary>Forgets every object, scene, prefab and state, as a new start of the player.</summary>
 		public static void Reset()
 		{
-			foreach(GameObject go in objects)
+			foreach(GameObject go in objects.ToArray())
 			{
-				go.destroyed = true;
-				foreach(Component c in go.components)
-					c.destroyed = true;
+				if(go.transform.parent == null)
+					go.DestroyNow();
 			}
 			foreach(Object o in prefabs.Values)
 				o.destroyed = true;
@@ -146,14 +148,7 @@ namespace UnityEngine
 			Time.time += Time.deltaTime;
 			Input.BeginFrame();
 
-			foreach(MonoBehaviour b in active.ToArray())
-			{
-				if(!b.started && b.enabledCalled)
-				{
-					b.started = true;
-					Call(b, "Start");
-				}
-			}
+			RunStarts();
 			ResumeCoroutines(c => c.wait is WaitForFixedUpdate);
 			foreach(MonoBehaviour b in active.ToArray())
 			{
@@ -172,11 +167,13 @@ namespace UnityEngine
 			ResumeCoroutines(c => c.frame < Time.frameCount && IsDue(c.wait));
 			foreach(IAnimated a in playing.ToArray())
 				a.Advance(Time.deltaTime);
+			RunStarts();
 			foreach(MonoBehaviour b in active.ToArray())
 			{
 				if(b.started && b.enabledCalled)
 					Call(b, "LateUpdate");
 			}
+			RunStarts();
 			ResumeCoroutines(c => c.wait is WaitForEndOfFrame);
 
 			foreach(var pair in destroyQueue.ToArray())
@@ -193,6 +190,22 @@ namespace UnityEngine
 				string level = pendingLevel;
 				pendingLevel = null;
 				LoadNow(level, true);
+			}
+		}
+
+		/// <summary>
+		/// Start runs before a behaviour's first Update, and for one made during the frame, before
+		/// the frame's later phases, as Unity does.
+		/// </summary>
+		static void RunStarts()
+		{
+			foreach(MonoBehaviour b in active.ToArray())
+			{
+				if(!b.started && b.enabledCalled)
+				{
+					b.started = true;
+					Call(b, "Start");
+				}
 			}
 		}
 

@@ -6,8 +6,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each test starts the engine stand-in afresh, builds its scene through the host side, and fails
-/// on any error that the game logged.
+/// Each test starts the engine stand-in afresh, with the player's files in a folder of its own,
+/// builds its scenes through the start's own code, and fails on any error that the game logged.
 /// </summary>
 public abstract class Scene : IDisposable
 {
@@ -27,8 +27,30 @@ public abstract class Scene : IDisposable
 		Engine.Start("Test");
 	}
 
-	public virtual void Dispose()
+	/// <summary>Starts the game as the start does, and lets its first frames run.</summary>
+	protected void StartGame()
+	{
+		Host.Register();
+		Engine.Start(Host.firstScene);
+		Engine.Run(1f);
+	}
+
+	/// <summary>Quits and starts the game again, as a second run with the same player's files.</summary>
+	protected void Restart()
+	{
+		Engine.Reset();
+		Engine.output = log;
+		StartGame();
+	}
+
+	protected void NoErrors()
 	{
 		Assert.True(Engine.errors.Count == 0, log.ToString());
+	}
+
+	public virtual void Dispose()
+	{
+		NoErrors();
+		Engine.Reset();
 	}
 }

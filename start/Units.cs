@@ -1,0 +1,166 @@
+// The start's prefabs of the things that the game data and code name: units, buildings, islands,
+// bullets, effects and the pools. Art is blank; colliders, layers and animation clips are what the
+// game's code reads.
+using System;
+using System.Collections.Generic;
+using System.Text.Json;
+using UnityEngine;
+
+public static partial class Host
+{
+	/// <summary>
+	/// The prefabs that the items of the game data name, each made as its kind of item needs.
+	/// </summary>
+	static void RegisterUnitPrefabs()
+	{
+		var asset = (TextAsset)Resources.Load(DataLoader.gameDataFile);
+		using(JsonDocument doc = JsonDocument.Parse(asset.text))
+		{
+			foreach(JsonElement item in doc.RootElement.EnumerateArray())
+			{
+				string kind = item.GetProperty("class").GetString();
+				JsonElement names;
+				if(!item.TryGetProperty("prefab", out names))
+					continue;
+				var prefabs = new List<string>();
+				if(names.ValueKind == JsonValueKind.Array)
+				{
+					foreach(JsonElement n in names.EnumerateArray())
+						prefabs.Add(n.GetString());
+				}
+				else
+				{
+					prefabs.Add(names.GetString());
+				}
+				foreach(string name in prefabs)
+				{
+					if(kind == "IslandData")
+						Island(name, item.GetProperty("size").GetInt32());
+					else if(kind.EndsWith("BuildingData") || kind == "WallData" || kind == "TowerData")
+						Building(name, item.GetProperty("size").GetInt32());
+					else if(kind == "MeleeData" || kind == "RangerData")
+						UnitPrefab(name);
+					else if(kind == "PrefabData")
+						Engine.RegisterPrefab(name, go => Effect(go, name));
+				}
+			}
+		}
+		Engine.RegisterPrefab("Arrow", go => { go.AddComponent<SpriteRenderer>(); go.AddComponent<Arrow>(); });
+		Engine.RegisterPrefab("Magic Bolt", go => { go.AddComponent<SpriteRenderer>(); go.AddComponent<Bullet>(); });
+		Engine.RegisterPrefab("Fireball Bullet", go => go.AddComponent<FireBall>());
+		Engine.RegisterPrefab("Heal Bullet", go => go.AddComponent<Heal>());
+		Engine.RegisterPrefab("Quake Bullet", go => go.AddComponent<Quake>());
+	}
+
+	/// <summary>
+	/// A tile of size cells with its pivot at a corner, on the ground layer.
+	/// </summary>
+	static void Island(string name, int size)
+	{
+		Engine.RegisterPrefab(name, go =>
+		{
+			go.layer = LayerMask.NameToLayer("ground");
+			var box = go.AddComponent<BoxCollider>();
+			box.size = new Vector3(size, 0.2f, size);
+			box.center = new Vector3(size * 0.5f, -0.1f, size * 0.5f);
+			go.AddComponent<SpriteRenderer>();
+		});
+	}
+
+	/// <summary>
+	/// A building of size cells, tapped through its collider on the Clickable layer, with a flag and
+	/// a store's goods as the code looks them up.
+	/// </summary>
+	static void Building(string name, int size)
+	{
+		Engine.RegisterPrefab(name, go =>
+		{
+			go.layer = LayerMask.NameToLayer("Clickable");
+			var box = go.AddComponent<BoxCollider>();
+			box.size = new Vector3(size, size, size);
+			box.center = new Vector3(size * 0.5f, size * 0.5f, size * 0.5f);
+			go.AddComponent<SpriteRenderer>();
+			go.AddComponent<UnitComponent>().sprites = new[] { Blank(name + " empty"), Blank(name + " some"), Blank(name + " half"), Blank(name + " full") };
+			Child(go.transform, "Flag").AddComponent<SpriteRenderer>();
+			Child(go.transform, "good").AddComponent<SpriteRenderer>();
+			Animation anim = go.AddComponent<Animation>();
+			anim.clips = new[] { new AnimationClip { name = "Selection", length = 0.5f } };
+		});
+	}
+
+	/// <summary>
+	/// A unit: its animator plays walk, stay and hit towards each side, a hit sending doAttack
+	/// halfway through it.
+	/// </summary>
+	static void UnitPrefab(string name)
+	{
+		Engine.RegisterPrefab(name, go =>
+		{
+			go.layer = LayerMask.NameToLayer("Clickable");
+			go.AddComponent<SpriteRenderer>();
+			var box = go.AddComponent<BoxCollider>();
+			box.size = new Vector3(0.5f, 1f, 0.5f);
+			box.center = new Vector3(0f, 0.5f, 0f);
+			go.AddComponent<UnitComponent>();
+			go.AddComponent<Animator>().runtimeAnimatorController = UnitController();
+		});
+	}
+
+	static Sprite Blank(string name)
+	{
+		return (Sprite)Resources.Load(name, typeof(Sprite));
+	}
+
+	static RuntimeAnimatorController UnitController()
+	{
+		var states = new List<AnimationClip>();
+		foreach(string side in new[] { "_up", "_side", "_down" })
+		{
+			states.Add(new AnimationClip { name = "walk" + side, length = 1f, loop = true });
+			states.Add(new AnimationClip { name = "stay" + side, length = 1f, loop = true });
+			states.Add(new AnimationClip { name = "hit" + side, length = 1f, loop = true,
+				events = new[] { new AnimationEvent { time = 0.5f, functionName = "doAttack" } } });
+		}
+		return new RuntimeAnimatorController { animationClips = states.ToArray() };
+	}
+
+	/// <summary>
+	/// The scaffold and the effects that PrefabData items name.
+	/// </summary>
+	static void Effect(GameObject go, string name)
+	{
+		if(name != "Scaffold")
+		{
+			go.AddComponent<ParticleSystem>();
+			return;
+		}
+		Scaffold scaffold = go.AddComponent<Scaffold>();
+		scaffold.mainSprite = Child(go.transform, "Main");
+		scaffold.mainSprite.AddComponent<SpriteRenderer>();
+		scaffold.segment = Child(go.transform, "Segment");
+		scaffold.segment.AddComponent<SpriteRenderer>();
+		scaffold.segment.SetActive(false);
+	}
+
+	static void RegisterPools()
+	{
+		Engine.RegisterPrefab("Pools", root =>
+		{
+			Pool(root, Hash.combatPool, typeof(Ghost), Hash.ghostPrefab, Hash.gravePrefab, Hash.bigBuidlingExplosionPrefab,
+				Hash.smallBuidlingExplosionPrefab, Hash.bridgeExplosionPrefab, "Ruins 1", "Ruins 2", "Ruins 3", "Ruins 4");
+			Pool(root, Hash.particlesPool, typeof(IslandHighlight), Hash.islandHighlightPrefab, Hash.graveDustPrefab, Hash.smokePrefab, "_debug_renderer_cube");
+			Pool(root, Hash.projectilesPool, null);
+		});
+	}
+
+	/// <summary>
+	/// A pool of the named prefabs; the first holds the given script, the others are effects.
+	/// </summary>
+	static void Pool(GameObject root, string name, Type first, params string[] prefabs)
+	{
+		var pool = Child(root.transform, name).AddComponent<SpawnPool>();
+		pool.poolName = name;
+		for(int i = 0; i < prefabs.Length; i++)
+			pool.prefabs.Add(Prefab(prefabs[i], i == 0 ? first : typeof(ParticleSystem)).transform);
+	}
+}

@@ -1,0 +1,81 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class StartTests : Scene
+{
+	[Fact]
+	public void StartOpensTheCityOfTheProfileAndQuitsOnConfirmation()
+	{
+		StartGame();
+		Assert.Equal("NewCity", Application.loadedLevelName);
+		Assert.Equal(PItem.GetAll<PBuilding>().Count, CityBuilding.buildingList.Count);
+		Assert.All(PItem.GetAll<PBuilding>(), b => Assert.NotNull(b.unit));
+
+		Input.PressKey(KeyCode.Escape);
+		Engine.Step();
+		Assert.False(Engine.quitting);
+		Host.Press("PopupGUI.Confirm");
+		Assert.True(Engine.quitting);
+	}
+
+	[Fact]
+	public void SceneChangeSavesTheProfileThatTheNextRunLoads()
+	{
+		StartGame();
+		Production.SetResource(ResourceType.Gem, 77);
+		SceneManager city = Static.instance.sManager;
+		Static.instance.LoadScene(new SceneParam { sceneName = "NewCity" });
+		Engine.Run(4f);
+		Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "profile.dat")));
+		Assert.NotSame(city, Static.instance.sManager);
+		Assert.True(Static.instance.sManager);
+		Assert.Equal("Explore Music", AudioController.playingMusic);
+
+		Restart();
+		Assert.Equal(77, PPlayer.resources[ResourceType.Gem]);
+	}
+
+	[Fact]
+	public void PanAndZoomStayInTheTownsBoundsAndATapSelectsABuilding()
+	{
+		StartGame();
+		Camera camera = Camera.main;
+		Vector3 before = camera.transform.position;
+		Input.SetMouse(new Vector3(100f, 100f, 0f), true);
+		Engine.Step();
+		Input.SetMouse(new Vector3(1200f, 700f, 0f), true);
+		Engine.Run(0.5f);
+		Input.SetMouse(new Vector3(1200f, 700f, 0f), false);
+		Assert.NotEqual(before, camera.transform.position);
+		Engine.Run(10f);
+		Vector3 ground = camera.transform.position + camera.transform.forward * 50f;
+		Assert.InRange(ground.x, Static.sceneBounds.min.x, Static.sceneBounds.max.x);
+		Assert.InRange(ground.z, Static.sceneBounds.min.z, Static.sceneBounds.max.z);
+
+		Input.SetAxis("Mouse ScrollWheel", 1f);
+		Engine.Step();
+		Input.SetAxis("Mouse ScrollWheel", 0f);
+		Engine.Run(2f);
+		Assert.InRange(camera.orthographicSize, GameCamera.minSize, 5f);
+
+		CityBuilding castle = (CityBuilding)Production.castle.unit;
+		Host.Tap(Camera.main.WorldToScreenPoint(castle.centerPosition));
+		Assert.Same(castle, GUIManager.instance.currentBuilding);
+	}
+
+	[Fact]
+	public void SoundSettingsAreKeptForTheNextRun()
+	{
+		StartGame();
+		Assert.Equal(1f, AudioController.GetCategoryVolume("Music"));
+		Host.Press("PopupGUI.ToggleMusic");
+		Assert.Equal(0f, AudioController.GetCategoryVolume("Music"));
+		Assert.Null(AudioController.playingMusic);
+
+		Restart();
+		Assert.Equal(0f, AudioController.GetCategoryVolume("Music"));
+		Assert.Equal(1f, AudioController.GetCategoryVolume("SFX"));
+	}
+}
