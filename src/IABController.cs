@@ -37,11 +37,6 @@ public class IABController : MonoBehaviour
 		{
 			GoogleIAB.purchaseProduct(sku);
 		}
-
-		public override string ToString()
-		{
-			return sku + " (" + rubyCount + " + " + getBonus() + " gems, " + price + ")";
-		}
 	}
 
 	public static IABController instance;

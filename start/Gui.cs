@@ -27,19 +27,6 @@ public static partial class Host
 			{ "FloatingGUI.pointer", typeof(FloatingPointer) }, { "manaParticlePrefab", typeof(ParticleSystem) },
 			{ "resourceParticlesPrefabs", typeof(ParticleSystem) },
 		};
-		clips["ScrollMenu.scrollPanel"] = new[] { "ScrollOpen" };
-		clips["ScrollMenu.fadePanel"] = new[] { "FadeOut" };
-		clips["BuildingCategory.viewPanel"] = new[] { "ViewPanelFade" };
-		clips["GUIBarrackWindow.trainingUnitsPanel"] = new[] { "Open" };
-		clips["CloudsTransition.animClose"] = new[] { "2anim_cloud" };
-		clips["CloudsTransition.animOpen"] = new[] { "1" };
-		clips["BuildingCard"] = new[] { "BuildingCardFlip" };
-		clips["BuildingCategory"] = new[] { "Press" };
-		clips["AvailableSpellIcon"] = new[] { "SpellIconAppear", "SpellIconDisappear" };
-		clips["UnitIcon"] = new[] { "Pump" };
-		clips["TrainingUnitIcon"] = new[] { "Pump" };
-		clips["AnimationTweener"] = new[] { "Tween" };
-		clips["Ghost"] = new[] { "Fly" };
 		foreach(var pair in lists)
 			listItems[pair.Key] = pair.Value;
 		foreach(var pair in prefabs)

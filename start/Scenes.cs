@@ -52,7 +52,11 @@ public static partial class Host
 		SoundManager sound = Child(go.transform, "Sound").AddComponent<SoundManager>();
 		sound.exploreClipName = "Explore Music";
 		sound.battleClipName = "Battle Music";
-		Child(go.transform, "Bank").AddComponent<IABController>();
+		IABController bank = Child(go.transform, "Bank").AddComponent<IABController>();
+		int[] gems = { 100, 250, 600, 1500, 4000 };
+		string[] prices = { "$0.99", "$1.99", "$4.99", "$9.99", "$19.99" };
+		for(int i = 0; i < gems.Length; i++)
+			bank.purchases[i] = new IABController.Purchase { sku = "gems_" + gems[i], price = prices[i], rubyCount = gems[i], bonusPercent = i * 5 };
 		return st;
 	}
 

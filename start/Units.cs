@@ -76,9 +76,10 @@ public static partial class Host
 		Engine.RegisterPrefab(name, go =>
 		{
 			go.layer = LayerMask.NameToLayer("Clickable");
+			// A flat box over the footprint, so that a tap takes the building whose ground it is on.
 			var box = go.AddComponent<BoxCollider>();
-			box.size = new Vector3(size, size, size);
-			box.center = new Vector3(size * 0.5f, size * 0.5f, size * 0.5f);
+			box.size = new Vector3(size, 0.5f, size);
+			box.center = new Vector3(size * 0.5f, 0.25f, size * 0.5f);
 			go.AddComponent<SpriteRenderer>();
 			go.AddComponent<UnitComponent>().sprites = new[] { Blank(name + " empty"), Blank(name + " some"), Blank(name + " half"), Blank(name + " full") };
 			Child(go.transform, "Flag").AddComponent<SpriteRenderer>();

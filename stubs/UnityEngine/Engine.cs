@@ -215,7 +215,10 @@ namespace UnityEngine
 				return Time.time >= ((WaitForSeconds)wait).resumeAt;
 			if(wait is WWW)
 				return ((WWW)wait).isDone;
-			return !(wait is WaitForFixedUpdate || wait is WaitForEndOfFrame || wait is Coroutine);
+			// A coroutine that had ended before it was yielded lets the frame after go on.
+			if(wait is Coroutine)
+				return ((Coroutine)wait).done;
+			return !(wait is WaitForFixedUpdate || wait is WaitForEndOfFrame);
 		}
 
 		#endregion
