@@ -46,6 +46,17 @@ public static partial class Host
 				made.Add(Child(root.transform, part.Name).AddComponent(part));
 			foreach(Component c in made)
 				Wire(c);
+			// The shop's category tabs.
+			Transform shop = Child(root.transform, "Shop").transform;
+			foreach(Category category in Enum.GetValues(typeof(Category)))
+			{
+				GameObject tab = Child(shop, "Category " + category);
+				Clips(tab, "BuildingCategory");
+				var c = tab.AddComponent<BuildingCategory>();
+				c.category = category;
+				Wire(c);
+				tab.AddComponent<UIButton>().onClick.Add(new EventDelegate(c, "Press"));
+			}
 			foreach(AnimationTweener t in root.GetComponentsInChildren<AnimationTweener>(true))
 				Set(t, "clipName", "Tween");
 			// A button for each handler that the GUI's buttons call, named <Class>.<Method>.

@@ -46,7 +46,10 @@ public static partial class Host
 		}
 		st.Pathfinding = Child(go.transform, "Pathfinding").AddComponent<AstarPath>();
 		Pathfinding.GridGraph grid = st.Pathfinding.astarData.gridGraph;
-		grid.width = grid.depth = 64;
+		// Half-cell nodes: the town's integrity check counts (islandSize + 1) * 2 nodes along an
+		// island's border.
+		grid.nodeSize = 0.5f;
+		grid.width = grid.depth = 128;
 		grid.collision.heightMask = 1 << LayerMask.NameToLayer("ground") | 1 << LayerMask.NameToLayer("edge");
 		Child(go.transform, "Production").AddComponent<Production>();
 		SoundManager sound = Child(go.transform, "Sound").AddComponent<SoundManager>();

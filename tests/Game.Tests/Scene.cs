@@ -43,6 +43,18 @@ public abstract class Scene : IDisposable
 		StartGame();
 	}
 
+	/// <summary>A field of the game's, public or not, as the inspector shows it.</summary>
+	protected static T Field<T>(object owner, string name)
+	{
+		for(System.Type t = owner.GetType(); t != null; t = t.BaseType)
+		{
+			var f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
+			if(f != null)
+				return (T)f.GetValue(owner);
+		}
+		throw new System.ArgumentException(name);
+	}
+
 	protected void NoErrors()
 	{
 		Assert.True(Engine.errors.Count == 0, log.ToString());

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Threading;
 using Prime31;
 using UnityEngine;
@@ -38,11 +37,6 @@ public class ServerTests : Scene
 			Thread.Sleep(5);
 		}
 		Assert.True(done());
-	}
-
-	static T Field<T>(object owner, string name)
-	{
-		return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
 	}
 
 	void SaveAs(string udid, string name, int rating)
