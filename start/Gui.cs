@@ -40,6 +40,8 @@ public static partial class Host
 		clips["TrainingUnitIcon"] = new[] { "Pump" };
 		clips["AnimationTweener"] = new[] { "Tween" };
 		clips["Ghost"] = new[] { "Fly" };
+		// A battle's loot bars, and the targets of their particles: Wood, Stone, Iron and Gold.
+		counts["GUIManager.combatResourceBars"] = counts["GUIManager.combatResourceParticleAttractors"] = 4;
 		foreach(var pair in lists)
 			listItems[pair.Key] = pair.Value;
 		foreach(var pair in prefabs)

@@ -6,7 +6,12 @@ public static partial class Host
 {
 	static void RegisterScenes()
 	{
+		RegisterMapPrefabs();
 		Engine.RegisterScene("NewCity", BuildCity);
+		Engine.RegisterScene("ExploreNextGen", BuildExplore);
+		Engine.RegisterScene("BattleNextGen", BuildBattle);
+		Engine.RegisterScene("DefenseScene", BuildDefense);
+		Engine.RegisterScene("PvPScene", BuildPvP);
 	}
 
 	/// <summary>
@@ -57,12 +62,13 @@ public static partial class Host
 	}
 
 	/// <summary>
-	/// The ground around the islands, where buildings are dragged and the grid lies.
+	/// The ground around the islands, where buildings are dragged and the grid lies; or water, off
+	/// the grid.
 	/// </summary>
-	static void Sea(int size)
+	static void Sea(int size, string layer = "edge")
 	{
 		GameObject sea = new GameObject("Sea");
-		sea.layer = LayerMask.NameToLayer("edge");
+		sea.layer = LayerMask.NameToLayer(layer);
 		var box = sea.AddComponent<BoxCollider>();
 		box.size = new Vector3(size, 0.2f, size);
 		box.center = new Vector3(0f, -0.3f, 0f);

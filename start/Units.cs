@@ -1,8 +1,9 @@
 // The start's prefabs of the things that the game data and code name: units, buildings, islands,
-// bullets, effects and the pools. Art is blank; colliders, layers and animation clips are what the
-// game's code reads.
+// explore chests and decor, bullets, effects and the pools. Art is blank; colliders, layers and
+// animation clips are what the game's code reads.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json;
 using UnityEngine;
 
@@ -16,6 +17,9 @@ public static partial class Host
 		var asset = (TextAsset)Resources.Load(DataLoader.gameDataFile);
 		using(JsonDocument doc = JsonDocument.Parse(asset.text))
 		{
+			// The buildings that explore loot names are chests.
+			var chests = doc.RootElement.EnumerateArray().Where(i => i.GetProperty("class").GetString() == "GenLootData")
+				.Select(i => i.GetProperty("building").GetInt32()).ToList();
 			foreach(JsonElement item in doc.RootElement.EnumerateArray())
 			{
 				string kind = item.GetProperty("class").GetString();
@@ -36,6 +40,10 @@ public static partial class Host
 				{
 					if(kind == "IslandData")
 						Island(name, item.GetProperty("size").GetInt32());
+					else if(chests.Contains(item.GetProperty("ID").GetInt32()))
+						Engine.RegisterPrefab(name, Chest);
+					else if(kind == "GenDecorData")
+						Engine.RegisterPrefab(name, go => go.AddComponent<SpriteRenderer>());
 					else if(kind.EndsWith("BuildingData") || kind == "WallData" || kind == "TowerData")
 						Building(name, item.GetProperty("size").GetInt32());
 					else if(kind == "MeleeData" || kind == "RangerData")

@@ -1,0 +1,210 @@
+// The start's explore and battle scenes: what the scene files ExploreNextGen, BattleNextGen,
+// DefenseScene and PvPScene would hold, and the prefabs that the explore map places.
+using System;
+using UnityEngine;
+
+public static partial class Host
+{
+	/// <summary>
+	/// The explore map's own prefabs: the enemy camp, the altar and the bridge; its chests are the
+	/// ones that the game data names.
+	/// </summary>
+	static void RegisterMapPrefabs()
+	{
+		Engine.RegisterPrefab("Enemy Camp", go =>
+		{
+			// Its box holds the defender's look, which stands in the active state.
+			Tappable(go, 1.5f, 2f);
+			MapEnemy enemy = go.AddComponent<MapEnemy>();
+			enemy.levelName = "BattleNextGen";
+			Wire(enemy);
+			enemy.defeatedState.SetActive(false);
+		});
+		Engine.RegisterPrefab("Altar", go =>
+		{
+			States(go, "off", "on", "locked", "enable");
+			Altar altar = go.AddComponent<Altar>();
+			altar.coloredObjects = new[] { Child(go.transform, "Stone").AddComponent<SpriteRenderer>(), Child(go.transform, "Flame").AddComponent<SpriteRenderer>() };
+			Wire(altar);
+			TapTrigger(go, Vector3.zero, 1f);
+		});
+		Engine.RegisterPrefab("Bridge", go =>
+		{
+			// Pivot at the corner of the cell-wide gap; two blocks of 2 cross its middle along x.
+			Bridge bridge = go.AddComponent<Bridge>();
+			bridge.buildFor = ResourceType.Wood;
+			bridge.resourceCount = 50;
+			bridge.blocksToBuild = new BridgeBlock[2];
+			for(int i = 0; i < 2; i++)
+			{
+				GameObject block = Child(go.transform, "Block " + i);
+				block.transform.localPosition = new Vector3(i * 2f, 0f, 1f);
+				block.layer = LayerMask.NameToLayer("ground");
+				var box = block.AddComponent<BoxCollider>();
+				box.size = new Vector3(2f, 0.2f, 2f);
+				box.center = new Vector3(1f, -0.1f, 1f);
+				bridge.blocksToBuild[i] = block.AddComponent<BridgeBlock>();
+			}
+			Wire(bridge);
+			bridge.enterPoint.localPosition = new Vector3(-0.5f, 0f, 2f);
+			TapTrigger(go, new Vector3(2f, 0f, 2f), 4f);
+		});
+	}
+
+	/// <summary>
+	/// A chest that the champion opens: its collect clip sends doLoot.
+	/// </summary>
+	static void Chest(GameObject go)
+	{
+		Tappable(go, 1f, 1f);
+		States(go, "collect").runtimeAnimatorController.animationClips[0].events = new[] { new AnimationEvent { time = 0.3f, functionName = "doLoot" } };
+		Wire(go.AddComponent<LootChest>());
+	}
+
+	/// <summary>
+	/// A box on the Clickable layer standing on the object's pivot, where the camera's taps find it.
+	/// </summary>
+	static void Tappable(GameObject go, float width, float height)
+	{
+		go.layer = LayerMask.NameToLayer("Clickable");
+		var box = go.AddComponent<BoxCollider>();
+		box.size = new Vector3(width, height, width);
+		box.center = new Vector3(0f, height * 0.5f, 0f);
+	}
+
+	/// <summary>
+	/// A Trig child that passes its taps on to the owner and shows its bubble when the hero is near.
+	/// </summary>
+	static void TapTrigger(GameObject owner, Vector3 at, float size)
+	{
+		GameObject go = Child(owner.transform, "Trig");
+		go.transform.localPosition = at;
+		Tappable(go, size, 1f);
+		Trig trig = go.AddComponent<Trig>();
+		trig.listener = owner;
+		trig.bubble = Child(go.transform, "Bubble");
+	}
+
+	/// <summary>
+	/// An Animator whose states are clips of those names.
+	/// </summary>
+	static Animator States(GameObject go, params string[] names)
+	{
+		Animator animator = go.AddComponent<Animator>();
+		animator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = Array.ConvertAll(names, n => new AnimationClip { name = n, length = 0.33f }) };
+		return animator;
+	}
+
+	/// <summary>
+	/// An instance of a registered prefab at that point, as a scene file holds one.
+	/// </summary>
+	static GameObject Put(string prefab, Vector3 at)
+	{
+		var go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(prefab));
+		go.name = prefab;
+		go.transform.position = at;
+		return go;
+	}
+
+	/// <summary>
+	/// An island generated from the game data, in the water: the map with its prefabs and the
+	/// border clouds under the manager, and the champion and enchantress at the start of its way.
+	/// </summary>
+	static void BuildExplore()
+	{
+		BuildStatic();
+		Sea(200, "Water");
+		ExploreSManager scene = new GameObject("Scene").AddComponent<ExploreSManager>();
+		scene.NextSceneName = "NewCity";
+		scene.mainHeroMarker = Child(scene.transform, "Main Hero Marker").transform;
+		MapManager map = scene.map = Child(scene.transform, "Map").AddComponent<MapManager>();
+		map.enemyPrefab = ((GameObject)Resources.Load("Enemy Camp")).GetComponent<MapEnemy>();
+		map.altarPrefab = ((GameObject)Resources.Load("Altar")).GetComponent<Altar>();
+		map.bridgePrefab = ((GameObject)Resources.Load("Bridge")).GetComponent<Bridge>();
+		map.keyChestPrefab = ((GameObject)Resources.Load("Chest")).GetComponent<LootChest>();
+		BorderClouds clouds = Child(scene.transform, "Border Clouds").AddComponent<BorderClouds>();
+		foreach(string side in new[] { "top", "bottom", "left", "right" })
+		{
+			GameObject bank = Child(clouds.transform, side);
+			bank.AddComponent<SpriteRenderer>();
+			Set(clouds, side, bank);
+		}
+		(scene.champion = Put("Explore Hero 1", Vector3.zero).AddComponent<Hero>()).name = "Champion";
+		(scene.enchantress = Put("Explore Hero 1", Vector3.right).AddComponent<Hero>()).name = "Enchantress";
+		new GameObject("Units").AddComponent<ExploreUManager>();
+	}
+
+	/// <summary>
+	/// What every battle scene holds: its managers, the water that boats land on, the highlight of
+	/// that water, and the spawner on a camera that sees the field as the game's camera does when
+	/// the scene opens.
+	/// </summary>
+	static U Battle<S, U>() where S : BattleSManager where U : BattleUManager
+	{
+		BuildStatic();
+		Sea(64, "Water");
+		S scene = new GameObject("Scene").AddComponent<S>();
+		U units = new GameObject("Units").AddComponent<U>();
+		GameObject area = new GameObject("Highlight Area");
+		area.AddComponent<MeshFilter>();
+		area.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Particles/Additive"));
+		area.AddComponent<MeshCollider>();
+		area.AddComponent<HighlightArea>();
+		GameObject view = new GameObject("Spawn Camera");
+		view.transform.rotation = Quaternion.Euler(30f, 45f, 0f);
+		view.transform.position = view.transform.forward * -50f;
+		Camera camera = view.AddComponent<Camera>();
+		camera.orthographicSize = Mathf.Lerp(GameCamera.minSize, GameCamera.maxSize, 0.5f);
+		camera.cullingMask = ~(1 << LayerMask.NameToLayer("UI"));
+		scene.spawner = view.AddComponent<Spawner>();
+		return units;
+	}
+
+	/// <summary>
+	/// The enemy's camp on four tiles: a castle and a gold store at its back, goblins, an orc and a
+	/// shaman before them, each restoring its data from its serialized ID.
+	/// </summary>
+	static void BuildBattle()
+	{
+		Battle<BattleSManager, BattleUManager>();
+		for(int i = 0; i < 4; i++)
+			Put("Island Default 4", new Vector3(i % 2 * 4 - 4, 0f, i / 2 * 4 - 4));
+		Enemy<BattleBuilding>("Castle 1", 56, new Vector3(-2f, 0f, 2f));
+		LootableBuilding store = Enemy<LootableBuilding>("Gold Store 1", 150, new Vector3(-2f, 0f, -2f));
+		store.resourceType = ResourceType.Gold;
+		store.amount = 100;
+		Enemy<Attacker>("GoblinMelee 1", 1, new Vector3(1.5f, 0f, 1.5f));
+		Enemy<Attacker>("GoblinMelee 1", 1, new Vector3(1.5f, 0f, -1.5f));
+		Enemy<Archer>("GoblinRanged 1", 2, new Vector3(-0.5f, 0f, 0.5f));
+		Enemy<Attacker>("Orc 1", 3, new Vector3(2.5f, 0f, 0.5f));
+		Enemy<Archer>("Shaman 1", 97, new Vector3(-0.5f, 0f, -1.5f));
+	}
+
+	/// <summary>
+	/// A defender placed in the scene with its script and the data ID that it restores.
+	/// </summary>
+	static T Enemy<T>(string prefab, int id, Vector3 at) where T : DamageDealer
+	{
+		T unit = Put(prefab, at).AddComponent<T>();
+		unit.team = UnitTeam.Defenders;
+		Set(unit, "sID", id);
+		return unit;
+	}
+
+	/// <summary>
+	/// Tower defense: the player's town, which the unit manager spawns, in the water that the
+	/// waves' boats cross.
+	/// </summary>
+	static void BuildDefense()
+	{
+		Battle<BattleSManager, DefenseUManager>().gameObject.AddComponent<WaveGenerator>();
+	}
+
+	/// <summary>
+	/// A raid: the opponent's base comes from the game's server.
+	/// </summary>
+	static void BuildPvP()
+	{
+		Battle<PvPSManager, PvPUManager>();
+	}
+}
