@@ -16,6 +16,12 @@ public class PvPUManager : BattleUManager
 		StartCoroutine(DataTransfer.Attack(Static.instance.enemy));
 	}
 	
+	// A raid left before the opponent's profile came stops waiting for it.
+	private void OnDestroy()
+	{
+		DataTransfer.OnReciveProfile -= OnProfileRecived;
+	}
+
 	private void OnProfileRecived(string profile)
 	{
 		// Unsubscribes first so a repeated profile event does not spawn the enemy base twice.

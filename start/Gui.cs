@@ -27,6 +27,8 @@ public static partial class Host
 			{ "FloatingGUI.pointer", typeof(FloatingPointer) }, { "manaParticlePrefab", typeof(ParticleSystem) },
 			{ "resourceParticlesPrefabs", typeof(ParticleSystem) },
 		};
+// A battle's loot bars, and the targets of their particles: Wood, Stone, Iron and Gold.
+		counts["GUIManager.combatResourceBars"] = counts["GUIManager.combatResourceParticleAttractors"] = 4;
 		foreach(var pair in lists)
 			listItems[pair.Key] = pair.Value;
 		foreach(var pair in prefabs)
