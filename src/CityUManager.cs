@@ -46,9 +46,10 @@ public class CityUManager : UnitManager {
             }
         }
 
-        // The grid and the camera's bounds follow the town, as the other scenes' managers set
-        // them for their maps.
+        // The grid and the camera's bounds follow the town, and the city's menu opens, as the
+        // other scenes' managers do for their maps and menus.
         Static.instance.InitNav();
+        GUIManager.instance.ShowCityMenu();
     }
 
     public override Unit AttachUnitScript(GameObject entObject, IUnitData entData) {

@@ -1497,7 +1497,7 @@ public class GUIManager : MonoBehaviour
     // refresh selection menu features based on currtent building dmand, mine, etc.
     private void RefreshBuildingMenu(PBuilding b)
     {
-        if (currentBuilding.data == null || currentBuilding.pData == null)
+        if (!currentBuilding || currentBuilding.data == null || currentBuilding.pData == null)
         {
             return;
         }

@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Base of the building windows shown in the scroll menu. Its toggle is on while the window is
-/// shown; the windows' toggles form one group, so showing a window turns off the one shown before.
+/// shown, and showing it refreshes its labels; the windows' toggles form one group, so showing a
+/// window turns off the one shown before.
 /// </summary>
 public abstract class Window : MonoBehaviour
 {
@@ -33,6 +34,7 @@ public abstract class Window : MonoBehaviour
 
 		shownWindow = this;
 		SetShown(true);
+		RefreshLabels();
 	}
 
 	public virtual void Hide()
