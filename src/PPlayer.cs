@@ -40,12 +40,10 @@ public class PPlayer : PData {
 	public Dictionary<TutorialLines, bool> _tutorialComplete = new Dictionary<TutorialLines, bool>();
 
 	/// <summary>
-	/// Opponent slots may be empty, and a slot's index is its meaning, so they are saved by index.
+	/// Opponent slots may be empty; a slot's index is its meaning.
 	/// </summary>
-	public PvpInfo[] _pvpEnemies;
-
 	[ProtoMember(10)]
-	Dictionary<int, PvpInfo> pvpSlots = new Dictionary<int, PvpInfo>();
+	public PvpInfo[] _pvpEnemies;
 
 	/// <summary>
 	/// Ticks of the time when this player started, from the default profile.
@@ -81,32 +79,5 @@ public class PPlayer : PData {
 	public static DateTime GetFirstVisitDate()
 	{
 		return new DateTime(current.firstVisit);
-	}
-
-	public override void OnSave()
-	{
-		base.OnSave();
-		pvpSlots.Clear();
-		for(int i = 0; _pvpEnemies != null && i < _pvpEnemies.Length; i++)
-		{
-			if(_pvpEnemies[i] != null)
-				pvpSlots[i] = _pvpEnemies[i];
-		}
-	}
-
-	/// <summary>
-	/// Slots come back at their index; Player.checkEnemyList sizes the array.
-	/// </summary>
-	public override void OnLoad()
-	{
-		base.OnLoad();
-		if(pvpSlots.Count == 0)
-			return;
-		int length = 0;
-		foreach(int slot in pvpSlots.Keys)
-			length = Math.Max(length, slot + 1);
-		_pvpEnemies = new PvpInfo[length];
-		foreach(KeyValuePair<int, PvpInfo> pair in pvpSlots)
-			_pvpEnemies[pair.Key] = pair.Value;
 	}
 }

@@ -21,9 +21,15 @@ public class Serializer
 		public List<PItem> items = new List<PItem>();
 	}
 
+	/// <summary>
+	/// Vectors are saved by their coordinates, and the slots of a bag and of the PvP opponents keep
+	/// their places, empty ones too.
+	/// </summary>
 	static Serializer()
 	{
 		RuntimeTypeModel.Default.Add(typeof(Vector3), false).Add("x", "y", "z");
+		RuntimeTypeModel.Default[typeof(Bag)][1].SupportNull = true;
+		RuntimeTypeModel.Default[typeof(PPlayer)][10].SupportNull = true;
 	}
 
 	/// <summary>

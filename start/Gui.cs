@@ -59,6 +59,9 @@ public static partial class Host
 				Wire(c);
 				tab.AddComponent<UIButton>().onClick.Add(new EventDelegate(c, "Press"));
 			}
+			// The modes of the HUD are one group of toggles: turning one on turns the others off.
+			foreach(string mode in new[] { "cityMenuToggle", "exploreMenuToggle", "combatMenuToggle", "combatFinalToggle", "mapMenuToggle" })
+				Field<UIToggle>(made[0], mode).group = 1;
 			foreach(AnimationTweener t in root.GetComponentsInChildren<AnimationTweener>(true))
 				Set(t, "clipName", "Tween");
 			// A button for each handler that the GUI's buttons call, named <Class>.<Method>.

@@ -99,17 +99,13 @@ public static partial class Host
 
 	/// <summary>
 	/// A unit: its animator plays walk, stay and hit towards each side, a hit sending doAttack
-	/// halfway through it.
+	/// halfway through it. Units are not tapped, so they hold no collider.
 	/// </summary>
 	static void UnitPrefab(string name)
 	{
 		Engine.RegisterPrefab(name, go =>
 		{
-			go.layer = LayerMask.NameToLayer("Clickable");
 			go.AddComponent<SpriteRenderer>();
-			var box = go.AddComponent<BoxCollider>();
-			box.size = new Vector3(0.5f, 1f, 0.5f);
-			box.center = new Vector3(0f, 0.5f, 0f);
 			go.AddComponent<UnitComponent>();
 			go.AddComponent<Animator>().runtimeAnimatorController = UnitController();
 		});

@@ -22,12 +22,32 @@ public class UIButton : MonoBehaviour
 	}
 }
 
-/// <summary>A checkbox or tab: on or off.</summary>
+/// <summary>A checkbox or tab: on or off. Turning on a toggle of a group turns off the others of it.</summary>
 public class UIToggle : MonoBehaviour
 {
-	[SerializeField] bool mValue;
+	static readonly List<UIToggle> toggles = new List<UIToggle>();
 
-	public bool value { get { return mValue; } set { mValue = value; } }
+	[SerializeField] bool mValue;
+	public int group;
+
+	public bool value
+	{
+		get { return mValue; }
+		set
+		{
+			mValue = value;
+			if(!value || group == 0)
+				return;
+			foreach(UIToggle other in toggles.ToArray())
+			{
+				if(other != this && other && other.group == group)
+					other.mValue = false;
+			}
+		}
+	}
+
+	void Awake() { toggles.Add(this); }
+	void OnDestroy() { toggles.Remove(this); }
 }
 
 /// <summary>A bar filled to its value, from 0 to 1; the foreground widget is the filled part.</summary>

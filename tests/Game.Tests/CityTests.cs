@@ -143,4 +143,114 @@ public class CityTests : Scene
 		Restart();
 		Assert.Equal(2, PItem.GetAll<PMine>()[0].level);
 	}
+
+	/// <summary>Drags the selected building's island so that its corner lands on the cell.</summary>
+	static void Drag(CityBuilding building, Vector3 cell)
+	{
+		// The camera first eases to the building that the tap selected.
+		Engine.Run(0.5f);
+		Camera camera = Camera.main;
+		Transform island = building.transform.parent;
+		Vector3 press = camera.WorldToScreenPoint(island.collider.bounds.center);
+		RaycastHit grab;
+		Physics.Raycast(camera.ScreenPointToRay(press), out grab, 500, LayersManager.groundMask);
+		// The cell is where the grabbed point moves by the island's move; half a cell in keeps it
+		// off the cell's edge, as the camera floors the point to whole cells.
+		Vector3 target = grab.point + cell - island.position + new Vector3(cell.x < 0 ? -0.5f : 0.5f, -0.2f, cell.z < 0 ? -0.5f : 0.5f);
+		Input.SetMouse(press, true);
+		Engine.Step();
+		Input.SetMouse(camera.WorldToScreenPoint(target), true);
+		Engine.Run(0.3f);
+		Input.SetMouse(camera.WorldToScreenPoint(target), false);
+		Engine.Run(0.3f);
+	}
+
+	[Fact]
+	public void ABuildingMovedIsKeptWhereTheTownStaysWholeAndItsPlaceIsSaved()
+	{
+		StartGame();
+		CityBuilding store = Building(119), mine = Building(114);
+		Tap(store);
+		Drag(store, new Vector3(-2f, 0f, -2f));
+		Assert.Equal(new Vector3(-2f, 0f, -2f), store.transform.parent.position);
+
+		Tap(mine);
+		Drag(mine, new Vector3(-12f, 0f, -12f));
+		Assert.Equal(new Vector3(-2f, 0f, 0f), mine.transform.parent.position);
+
+		DataLoader.SaveProfile();
+		Restart();
+		Assert.Equal(new Vector3(-2f, 0f, -2f), PItem.GetAll<PStore>()[0].pos);
+	}
+
+	[Fact]
+	public void EachBuildingsInteractOpensItsOwnWindowOrAction()
+	{
+		StartGame();
+		Tap(Building(51));
+		Host.Press("GUIManager.BuildingInteract");
+		Assert.True(GUIManager.inInfo);
+		Assert.False(GUIManager.inMap);
+		Engine.Run(0.5f);
+		Tap(Building(55));
+		Host.Press("GUIManager.BuildingInteract");
+		Assert.True(GUIManager.inMap);
+		Engine.Run(0.5f);
+		Tap(Building(44));
+		Host.Press("GUIManager.BuildingInteract");
+		Assert.True(GUIHeroWindow.instance.toggle.value);
+		Engine.Run(0.5f);
+		Tap(Building(43));
+		Host.Press("GUIManager.BuildingInteract");
+		Assert.True(GUIManager.inBarrack);
+
+		// The barrack's notification of free room leads to the same window.
+		Host.Press("ScrollMenu.CloseButton");
+		FloatingGUI.instance.UseViaNotification(Building(43));
+		Assert.True(GUIManager.inBarrack);
+	}
+
+	[Fact]
+	public void MinesProduceUpToTheirCapacityAndCollectingFillsTheFreeStorage()
+	{
+		StartGame();
+		var mine = (PMine)Building(114).pData;
+		int capacity = mine.currentCapacity;
+		for(int i = 0; i < capacity + 5; i++)
+		{
+			mine.finishTimestamp = Production.currentTimestamp - 1;
+			Production.MineQueueScan(mine);
+		}
+		Assert.Equal(capacity, mine.resourceAmount);
+
+		int space = Production.GetResourceSpace(ResourceType.Gold);
+		Production.SetResource(ResourceType.Gold, Production.resourceLimits[ResourceType.Gold] - 30);
+		Tap(Building(114));
+		Host.Press("GUIManager.BuildingInteract");
+		Assert.Equal(Production.resourceLimits[ResourceType.Gold], PPlayer.resources[ResourceType.Gold]);
+		Assert.Equal(capacity - 30, mine.resourceAmount);
+		Assert.Contains(TextGUI.instance.GetComponentsInChildren<UILabel>(), l => l.text == "gui_warning_nostoragespace");
+	}
+
+	[Fact]
+	public void FinishingAnUpgradeNowCostsGemsOrOpensTheBankWhenThereAreTooFew()
+	{
+		StartGame();
+		var store = (PStore)Building(119).pData;
+		Upgrade(store.unit as CityBuilding);
+		int gems = PPlayer.resources[ResourceType.Gem];
+		int price = Mathf.CeilToInt(GamePricing.speedUpPrice(Production.GetBuildingUpgradeTime(store)));
+		Host.Press("GUIManager.BuildingFinishUpgrade");
+		Host.Press("PopupGUI.Confirm");
+		Engine.Run(0.2f);
+		Assert.Equal(2, store.level);
+		Assert.InRange(PPlayer.resources[ResourceType.Gem], gems - price - 1, gems - price + 1);
+
+		Production.SetResource(ResourceType.Gem, 0);
+		Upgrade(Building(43));
+		Host.Press("GUIManager.BuildingFinishUpgrade");
+		Host.Press("PopupGUI.Confirm");
+		Assert.True(GUIManager.inBankMenu);
+		Assert.Equal(1, Building(43).pData.level);
+	}
 }
