@@ -1,21 +1,28 @@
 using UnityEngine;
 
 /// <summary>
-/// Unit card in the barrack's training queue. The first card of the queue shows the training of
-/// its current unit on a progress bar.
+/// Unit card in the barrack's training queue; its cancel button takes a unit of its kind out of
+/// the queue. The first card of the queue shows the training of its current unit on a progress bar.
 /// </summary>
 public class TrainingUnitIcon : UnitIcon
 {
 	[SerializeField] private UIProgressBar	progressBar;
 	[SerializeField] private UILabel		timeLabel;
+	[SerializeField] private UIButton		cancelButton;
 
 	private PBarrack barrack;
 
 	protected override void Awake ()
 	{
 		base.Awake ();
+		cancelButton.onClick.Add (new EventDelegate (this, "CancelButton"));
 		// Only the card given a barrack shows the bar.
 		NGUITools.SetActive (progressBar.gameObject, false);
+	}
+
+	private void CancelButton ()
+	{
+		GUIBarrackWindow.instance.CancelUnit (ut);
 	}
 
 	/// <summary>

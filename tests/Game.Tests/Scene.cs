@@ -15,9 +15,26 @@ public abstract class Scene : IDisposable
 
 	protected Scene()
 	{
-		Engine.Reset();
+		NewProcess();
 		Engine.output = log;
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+	}
+
+	/// <summary>
+	/// What a new run of the program starts without: every object, and the game's static events,
+	/// whose handlers belonged to the objects of the run before.
+	/// </summary>
+	static void NewProcess()
+	{
+		Engine.Reset();
+		foreach(System.Type t in System.Array.FindAll(typeof(GUIManager).Assembly.GetTypes(), t => !t.ContainsGenericParameters))
+		{
+			foreach(var f in t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+			{
+				if(typeof(System.Delegate).IsAssignableFrom(f.FieldType) && !f.IsLiteral && !f.IsInitOnly)
+					f.SetValue(null, null);
+			}
+		}
 	}
 
 	/// <summary>Loads a scene that build makes, as the first scene of the player.</summary>
@@ -38,7 +55,7 @@ public abstract class Scene : IDisposable
 	/// <summary>Quits and starts the game again, as a second run with the same player's files.</summary>
 	protected void Restart()
 	{
-		Engine.Reset();
+		NewProcess();
 		Engine.output = log;
 		StartGame();
 	}

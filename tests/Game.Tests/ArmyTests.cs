@@ -1,0 +1,182 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class ArmyTests : Scene
+{
+	static CityBuilding Building(int id)
+	{
+		return (CityBuilding)PItem.GetAll<PBuilding>().Find(b => b.id == id).unit;
+	}
+
+	static void Interact(CityBuilding building)
+	{
+		Engine.Run(0.5f);
+		Host.Tap(Camera.main.WorldToScreenPoint(building.centerPosition));
+		Host.Press("GUIManager.BuildingInteract");
+	}
+
+	/// <summary>Builds the building through the shop and lets its build time pass.</summary>
+	void Build(int id)
+	{
+		Production.SetResource(ResourceType.Gold, 500);
+		Production.SetResource(ResourceType.Wood, 100);
+		Host.Press("GUIManager.ShowShopMenu");
+		Host.Press("Category " + ((CityBuildingData)Data.GetByID(id)).category);
+		Engine.Run(1f);
+		BuildingCard card = Field<GUIItemList>(GUIManager.instance, "buildingCards").list.Cast<BuildingCard>()
+			.First(c => c.gameObject.activeSelf && Field<UILabel>(c, "nameLabel").text == id + "_name");
+		Field<UIButton>(card, "button").gameObject.SendMessage("OnClick");
+		Host.Press("GUIManager.ConfirmConstruction");
+		Engine.Run(0.2f);
+		PBuilding built = PItem.GetAll<PBuilding>().Last();
+		built.upgradeTimestamp = Production.currentTimestamp - 1;
+		Engine.Run(1.5f);
+		Assert.Equal(1, built.level);
+	}
+
+	static UnitIcon Icon(GUIItemList list, int unitID)
+	{
+		return list.list.Cast<UnitIcon>().First(i => i.gameObject.activeSelf && i.ut.ID == unitID);
+	}
+
+	[Fact]
+	public void ABarrackTrainsOrderedUnitsRefundsACancelAndDismissesOnlyWhatItHolds()
+	{
+		StartGame();
+		var barrack = (Barrack)Building(43);
+		Interact(barrack);
+		var window = GUIBarrackWindow.instance;
+		int gold = PPlayer.resources[ResourceType.Gold], swordmen = barrack.pData.units[0].amount;
+		Icon(window.aUnitIcons, 30).portraitSprite.gameObject.SendMessage("OnClick");
+		Icon(window.aUnitIcons, 31).portraitSprite.gameObject.SendMessage("OnClick");
+		Assert.Equal(2, barrack.pData.queue.Count);
+		Assert.Equal(gold - 10 - 12, PPlayer.resources[ResourceType.Gold]);
+
+		// The crossbowman is cancelled from the queue, its price back.
+		Field<UIButton>(Icon(window.tUnitIcons, 31), "cancelButton").gameObject.SendMessage("OnClick");
+		Assert.Single(barrack.pData.queue);
+		Assert.Equal(gold - 10, PPlayer.resources[ResourceType.Gold]);
+
+		// The ironclad needs more episode progress.
+		Icon(window.aUnitIcons, 32).portraitSprite.gameObject.SendMessage("OnClick");
+		Assert.Single(barrack.pData.queue);
+
+		barrack.pData.finishTimestamp = Production.currentTimestamp - 1;
+		Engine.Run(1f);
+		Assert.Empty(barrack.pData.queue);
+		Assert.Equal(swordmen + 1, barrack.pData.units[0].amount);
+
+		Field<UIButton>(Icon(window.aUnitIcons, 30), "dismissButton").gameObject.SendMessage("OnClick");
+		Engine.Run(1f);
+		Host.Press("PopupGUI.UnitRangePlus");
+		Host.Press("PopupGUI.UnitRangeConfirm");
+		Assert.Equal(swordmen - 1, barrack.pData.units[0].amount);
+	}
+
+	[Fact]
+	public void TheLabResearchesAUnitGradeUpToItsOwnLevel()
+	{
+		StartGame();
+		Build(52);
+		PLab lab = Production.labs;
+		Interact(lab.unit as CityBuilding);
+		Assert.True(GUIManager.inLab);
+		var icon = Icon(Field<GUIItemList>(GUILabWindow.instance, "unitIcons"), 30);
+		icon.portraitSprite.gameObject.SendMessage("OnClick");
+		Engine.Run(1f);
+		Production.SetResource(ResourceType.Wood, 100);
+		int gold = PPlayer.resources[ResourceType.Gold];
+		Host.Press("GUIInfoWindow.Upgrade");
+		Engine.Run(0.2f);
+		Assert.Equal(30, (int)lab.queuedUpgrade.Key);
+		Assert.Equal(gold - 200, PPlayer.resources[ResourceType.Gold]);
+		lab.finishTimestamp = Production.currentTimestamp - 1;
+		Engine.Run(1f);
+		Assert.Equal(2, PPlayer.getLevel(30));
+
+		// Grade 3 needs a lab of level 2: the info window offers no upgrade.
+		Host.Press("GUIInfoWindow.Upgrade");
+		Engine.Run(0.2f);
+		Assert.Equal(ID.None, lab.queuedUpgrade.Key);
+	}
+
+	static void Upgrade(CityBuilding building)
+	{
+		Engine.Run(0.5f);
+		Host.Tap(Camera.main.WorldToScreenPoint(building.centerPosition));
+		Host.Press("GUIManager.BuildingInfo");
+		Engine.Run(1f);
+		Host.Press("GUIInfoWindow.Upgrade");
+		Engine.Run(0.2f);
+		building.pData.upgradeTimestamp = Production.currentTimestamp - 1;
+		Engine.Run(1.5f);
+	}
+
+	static KnownSpellIcon Known(int spellID)
+	{
+		return Field<GUIItemList>(GUIManager.instance, "kSpellIcons").list.Cast<KnownSpellIcon>().First(i => Field<int>(i, "spellId") == spellID);
+	}
+
+	[Fact]
+	public void TheMageTowerTeachesSpellsAndFillsAsManySlotsAsItsLevelGives()
+	{
+		StartGame();
+		Production.SetResource(ResourceType.Stone, 100);
+		Upgrade(Production.castle.unit as CityBuilding);
+		Build(34);
+		PMageTower tower = Production.mageTower;
+		Interact(tower.unit as CityBuilding);
+		Assert.True(GUIManager.inMageTower);
+		Assert.Equal(1, Player.spellSlots);
+
+		Field<UIButton>(Known(20), "button").gameObject.SendMessage("OnClick");
+		Assert.Equal(20, tower.availableSpells[0]);
+		// One slot at tower level 1: the second spell has no room.
+		Field<UIButton>(Known(21), "button").gameObject.SendMessage("OnClick");
+		Assert.DoesNotContain(21, tower.availableSpells);
+		Field<GUIItemList>(GUIManager.instance, "aSpellIcons").list[0].gameObject.SendMessage("OnClick");
+		Assert.Equal(0, tower.availableSpells[0]);
+
+		Field<UIButton>(Known(21), "infoButton").gameObject.SendMessage("OnClick");
+		Engine.Run(1f);
+		Production.SetResource(ResourceType.Gold, 500);
+		Host.Press("GUIInfoWindow.Upgrade");
+		Engine.Run(0.2f);
+		Assert.Equal(21, (int)tower.queuedUpgrade.Key);
+		tower.finishTimestamp = Production.currentTimestamp - 1;
+		Engine.Run(1f);
+		Assert.Equal(2, PPlayer.getLevel(21));
+	}
+
+	[Fact]
+	public void TheHeroGrowsByExperienceRespawnsInTimeAndWearsArtInItsOpenSlots()
+	{
+		StartGame();
+		PHeroCamp camp = PItem.GetAll<PHeroCamp>()[0];
+		camp.hero.curExp = 25;
+		DataLoader.SaveProfile();
+		Restart();
+		camp = PItem.GetAll<PHeroCamp>()[0];
+		Assert.Equal(2, camp.hero.level);
+
+		Production.instance.HeroRespawn(camp.hero);
+		Assert.True(Production.GetHeroRespawnTime(camp) > 0);
+		camp.hero.respawnTimestamp = Production.currentTimestamp - 1;
+		Engine.Run(1.5f);
+		Assert.Equal(0, camp.hero.respawnTimestamp);
+
+		Interact(camp.unit as CityBuilding);
+		var inventory = Field<GUIItemList>(GUIHeroWindow.instance, "inventorySlotList").list;
+		var slots = Field<System.Collections.Generic.List<EquipmentSlot>>(GUIHeroWindow.instance, "slots");
+		PArt boots = PPlayer.bag.art[0];
+		inventory[0].gameObject.SendMessage("OnDragStart");
+		slots[1].gameObject.SendMessage("OnDrop");
+		Assert.Same(boots, camp.hero.bag.art[1]);
+		Assert.Null(PPlayer.bag.art[0]);
+		// Level 2 opens three slots: the fourth takes nothing.
+		slots[1].gameObject.SendMessage("OnDragStart");
+		slots[3].gameObject.SendMessage("OnDrop");
+		Assert.Same(boots, camp.hero.bag.art[1]);
+	}
+}
