@@ -67,6 +67,14 @@ public class ArmyTests : Scene
 		Assert.Empty(barrack.pData.queue);
 		Assert.Equal(swordmen + 1, barrack.pData.units[0].amount);
 
+		// Finishing the queue now costs gems.
+		Icon(window.aUnitIcons, 31).portraitSprite.gameObject.SendMessage("OnClick");
+		int gems = PPlayer.resources[ResourceType.Gem];
+		Host.Press("GUIBarrackWindow.CompleteQueue");
+		Host.Press("PopupGUI.Confirm");
+		Assert.Empty(barrack.pData.queue);
+		Assert.True(PPlayer.resources[ResourceType.Gem] < gems);
+
 		Field<UIButton>(Icon(window.aUnitIcons, 30), "dismissButton").gameObject.SendMessage("OnClick");
 		Engine.Run(1f);
 		Host.Press("PopupGUI.UnitRangePlus");
