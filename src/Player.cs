@@ -237,9 +237,7 @@ public class Player : MonoBehaviour {
 	
 	public static int getEnemyElo(float prob, int playerElo = -1) {
 		if(playerElo < 0) playerElo = PPlayer.resources[ResourceType.RatingPvP];
-		// Inverse of winProb. The prob argument is a percentage-like value here (e.g. 83), so
-		// 1/prob - 1 goes negative and Log10 yields NaN; a fraction in (0,1) gives the matching
-		// rating, floored at 0.
+		// Inverse of winProb: a win probability in (0,1) gives the matching rating, floored at 0.
 		int rating = Mathf.RoundToInt(500f * Mathf.Log10(1f/prob - 1f) + playerElo);
 		return Mathf.Max(rating,0);
 	}
@@ -316,9 +314,9 @@ public class Player : MonoBehaviour {
 		
 		// Requests only fill up to the budget of 3 left after existing opponents.
 		while(stepped < 3 && emptyPVPs.Count > 0) {
-			// Slot index sets the target strength: slot 0 asks with 83, slot 1 with 80, dropping 3
-			// per slot, and the result arrives later through enemyGetter into that same slot.
-			Static.instance.StartCoroutine(DataTransfer.GetEnemyInfo(getEnemyElo(83 - emptyPVPs[0]*3,-1),emptyPVPs[0],enemyGetter));
+			// Slot index sets the target strength: slot 0 asks for an 83% win chance, slot 1 for 80%,
+			// dropping 3 per slot, and the result arrives later through enemyGetter into that same slot.
+			Static.instance.StartCoroutine(DataTransfer.GetEnemyInfo(getEnemyElo((83 - emptyPVPs[0]*3) / 100f,-1),emptyPVPs[0],enemyGetter));
 			emptyPVPs.RemoveAt(0);
 			stepped++;
 		}

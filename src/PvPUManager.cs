@@ -94,6 +94,8 @@ public class PvPUManager : BattleUManager
 		// included.
 		Static.instance.InitNav();
 		
+		// The highlight built for the field before the base came is dropped; it is built again below.
+		HighlightArea.instance.StopAllCoroutines();
 		HighlightArea.instance.gameObject.SetActive(true);
 		
 		StartCoroutine(HighlightArea.instance.Start());

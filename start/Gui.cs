@@ -48,6 +48,14 @@ public static partial class Host
 				made.Add(Child(root.transform, part.Name).AddComponent(part));
 			foreach(Component c in made)
 				Wire(c);
+			// The PvP map: an island for each of the player's 22 opponent and territory slots.
+			for(int i = 0; i < 22; i++)
+				Child<IslandIcon>(Get<Transform>(made[0], "pvpMap"), "PvP Island " + i);
+			// The battle's final screen: its victory and defeat folds in one panel that opens with a clip.
+			GameObject final = Child(made[0].transform, "Combat Final");
+			Clips(final, "GUIManager.combatFinal");
+			Get<GameObject>(made[0], "combatFinalVictoryFold").transform.parent = final.transform;
+			Get<GameObject>(made[0], "combatFinalDefeatedFold").transform.parent = final.transform;
 			// The shop's category tabs.
 			Transform shop = Child(root.transform, "Shop").transform;
 			foreach(Category category in Enum.GetValues(typeof(Category)))

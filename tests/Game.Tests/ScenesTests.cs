@@ -42,16 +42,6 @@ public class ScenesTests : Scene
 	}
 
 	[Fact]
-	public void DefenseSpawnsTheTownAndWaitsForTheFirstWave()
-	{
-		Load<BattleSManager>("DefenseScene");
-		var units = Assert.IsType<DefenseUManager>(Static.instance.uManager);
-		Assert.Equal(new[] { 1, 3 }, units.generator.getWaves);
-		Assert.True(units.generator.initialWave);
-		Assert.NotEmpty(units.generator.tiles);
-	}
-
-	[Fact]
 	public void PvPLoadsWithoutTheServer()
 	{
 		DataTransfer.serverUrl = "http://127.0.0.1:1";

@@ -1,0 +1,156 @@
+using System.Collections.Generic;
+using System.Linq;
+using Prime31;
+using UnityEngine;
+using Xunit;
+
+public class TutorialTests : Scene
+{
+	/// <summary>A step's one trigger; a button trigger is the hero's button.</summary>
+	static List<ScenarioTrigger> On(TriggerType type, GameObject target = null, float value = 0f)
+	{
+		return new List<ScenarioTrigger> { new ScenarioTrigger { type = type, target = target, trigValue = value, button = GUIManager.TutorialButton.Hero } };
+	}
+
+	/// <summary>A scenario with its steps in order, on an object that is not yet active, as a scene file holds it.</summary>
+	static SceneScenario Scenario(string prefix, params SceneBasic[] steps)
+	{
+		var go = new GameObject(prefix);
+		go.SetActive(false);
+		SceneScenario scenario = go.AddComponent<SceneScenario>();
+		scenario.dialogPrefix = prefix;
+		foreach(SceneBasic step in steps)
+		{
+			step.triggers = step.triggers ?? new List<ScenarioTrigger>();
+			scenario.ids.Add(step.id);
+			if(step is TutorialStep)
+				scenario.tutor.Add((TutorialStep)step);
+			else if(step is SceneTalk)
+				scenario.talks.Add((SceneTalk)step);
+			else if(step is SceneAction)
+				scenario.acts.Add((SceneAction)step);
+			else
+				scenario.focus.Add((SceneFocus)step);
+		}
+		return scenario;
+	}
+
+	/// <summary>Taps the dialog once it is shown.</summary>
+	static void Tap()
+	{
+		Engine.Run(1f);
+		Host.Press("GUIManager.DialogClick");
+	}
+
+	static string Said()
+	{
+		return Field<string>(GUIManager.instance, "speechKey") + " " + Field<DialogTail>(GUIManager.instance, "tail");
+	}
+
+	[Fact]
+	public void ABattlesScenarioRunsItsStepsOnTheirTriggersAndCompletesTutorialLines()
+	{
+		StartGame();
+		PPlayer.tutorialComplete[TutorialLines.usePortal] = false;
+		Static.instance.LoadScene(new SceneParam { sceneName = "BattleNextGen" });
+		while(Application.loadedLevelName != "BattleNextGen")
+			Engine.Step();
+		// The scene holds its scenario, which the battle starts: two dialogs, a focus when the orc
+		// is half dead, the goblin's walk, a highlight on the hero's button, then the city and the
+		// defense tutorial lines as side scripts.
+		var units = (BattleUManager)Static.instance.uManager;
+		DamageDealer orc = units.units.OfType<DamageDealer>().First(u => u.data.ID == 3);
+		Attacker goblin = units.units.OfType<Attacker>().First(u => u.data.ID == 1);
+		GameObject place = new GameObject("Place");
+		place.transform.position = goblin.transform.position + new Vector3(0f, 0f, -2f);
+		SceneScenario city = Scenario("city", new SceneTalk { id = 0, leftFace = SceneTalk.TalkerFace.enchantress, tail = DialogTail.left });
+		SceneScenario defense = Scenario("def", new SceneTalk { id = 0, leftFace = SceneTalk.TalkerFace.champion, tail = DialogTail.left });
+		city.sideScript = defense.sideScript = true;
+		city.ttrLine = TutorialLines.usePortal;
+		defense.ttrLine = TutorialLines.defTutor;
+		defense.mainStep = 0;
+		SceneScenario main = Scenario("tut",
+			new SceneTalk { id = 0, leftFace = SceneTalk.TalkerFace.champion, tail = DialogTail.left },
+			new SceneTalk { id = 1, rightFace = SceneTalk.TalkerFace.orc, tail = DialogTail.right, subFinal = true, triggers = On(TriggerType.timeSkip, null, 1f) },
+			new SceneFocus { id = 2, target = orc.transform, triggers = On(TriggerType.unitHP, orc.gameObject, 50f) },
+			new SceneAction { id = 3, actor = goblin.gameObject, target = place, action = CinematicAction.walk },
+			new TutorialStep { id = 4, tapMarker = orc.transform, markerSize = new Vector2(100f, 100f), triggers = On(TriggerType.faceButton) },
+			new SceneAction { id = 5, actor = city.gameObject, action = CinematicAction.oldScene },
+			new SceneAction { id = 6, actor = defense.gameObject, action = CinematicAction.oldScene });
+		foreach(SceneScenario scenario in new[] { city, defense, main })
+			scenario.gameObject.SetActive(true);
+		Engine.Step();
+		Assert.Equal("tut_0 left", Said());
+		Assert.Equal(((MeleeData)Data.GetByID(86)).mainImage, Field<Sprite>(GUIManager.instance, "leftCharacter"));
+
+		// A second tap while the next dialog waits for its time is the old dialog's, and is dropped.
+		Tap();
+		Host.Press("GUIManager.DialogClick");
+		Assert.Equal("tut_0 left", Said());
+		Engine.Run(1f);
+		Assert.Equal("tut_1 right", Said());
+		Assert.Equal(((MeleeData)Data.GetByID(3)).mainImage, Field<Sprite>(GUIManager.instance, "rightCharacter"));
+		Tap();
+		Host.Press("GUIManager.StartCombat");
+		foreach(int step in new[] { 2, 3 })
+		{
+			Assert.Equal(step, main.currentStep);
+			orc.TakeDamage(orc.data.maxHP[orc.idx] * 3 / 10);
+		}
+		for(int i = 0; i < 10 && main.currentStep == 3; i++)
+			Engine.Run(1f);
+		Assert.True((goblin.transform.position - place.transform.position).magnitude < 0.2f);
+
+		// The hero's button is the one to press: a tap on the highlight before it does nothing.
+		HighLighting highlight = GUIManager.instance.transform.root.GetComponentInChildren<HighLighting>();
+		GameObject region = Field<UIWidget>(highlight, "region").gameObject;
+		region.SendMessage("OnClick");
+		Assert.Equal(4, main.currentStep);
+		Assert.True(GUIManager.guiLocked);
+		((CombatIconHero)Field<GUIItemList>(GUIManager.instance, "heroIcons").list[0]).iconSprite.gameObject.SendMessage("OnClick");
+		Assert.True(Field<GameObject>(highlight, "overlay").activeSelf);
+		region.SendMessage("OnClick");
+
+		// The side scripts complete their lines, and the defense tutorial goes on in its scene.
+		Assert.Equal("city_0 left", Said());
+		Assert.False(Player.cityTutorialComplete);
+		Tap();
+		Assert.True(Player.cityTutorialComplete);
+		Assert.Equal("def_0 left", Said());
+		Assert.True(Player.defTutorialComplete);
+		Tap();
+		Engine.Run(4f);
+		Assert.Equal("DefenseScene", Application.loadedLevelName);
+		Assert.True(Player.TDAvaliable);
+	}
+
+	[Fact]
+	public void TheGemBankShowsFiveOffersAndAddsGemsOnlyWhenTheStoreAnswersPaid()
+	{
+		StartGame();
+		int gems = PPlayer.resources[ResourceType.Gem];
+		Host.Press("GUIManager.ShowBankMenu");
+		Assert.True(GUIManager.inBankMenu);
+		var cards = Field<GUIItemList>(GUIManager.instance, "gemCards");
+		Assert.Equal(5, cards.activeCount);
+		Assert.Equal(new[] { "$0.99", "$1.99", "$4.99", "$9.99", "$19.99" }, cards.list.Select(c => Field<UILabel>(c, "priceLabel").text));
+		Assert.StartsWith("4000 ", Field<UILabel>(cards.list[4], "amountLabel").text);
+
+		// The billing stand-in answers not paid: no gems, and the game says so, for each offer.
+		foreach(int offer in new[] { 0, 3 })
+			Field<UIButton>(cards.list[offer], "buyButton").gameObject.SendMessage("OnClick");
+		Assert.Equal(gems, PPlayer.resources[ResourceType.Gem]);
+		Assert.Equal(2, TextGUI.instance.GetComponentsInChildren<UILabel>(true).Count(l => l.text == "gui_warning_purchasefailed"));
+
+		// Paid, as only a test's own call makes it: 250 gems and their 5% bonus.
+		GoogleIAB.answerPaid = true;
+		Field<UIButton>(cards.list[1], "buyButton").gameObject.SendMessage("OnClick");
+		Assert.Equal(gems + 262, PPlayer.resources[ResourceType.Gem]);
+	}
+
+	public override void Dispose()
+	{
+		GoogleIAB.answerPaid = false;
+		base.Dispose();
+	}
+}
