@@ -263,21 +263,12 @@ public class BattleSManager : SceneManager
 	}
 
 	/// <summary>
-	/// A spell button is the selected CombatIcon while it casts (hero and barrack buttons clear
-	/// that selection first) and sends its spell id: the Darkfog spell comes as Fighters and is
-	/// laid on the water like a bridge, the other spells come as Hero and are cast on the ground.
-	/// Barracks and hero buttons send their index and keep their type.
+	/// A combat button sends what it puts on the field: a barrack's or hero's index, or a spell's
+	/// id (the Darkfog spell is laid on the water like a bridge).
 	/// </summary>
 	private void OnCombatCast(SpawnType type, int id)
 	{
-		if (CombatIcon.selectedCombatIcon == null)
-		{
-			spawner.SetSpawnProp(type, id);
-		}
-		else
-		{
-			spawner.SetSpawnProp(type == SpawnType.Fighters ? SpawnType.Bridge : SpawnType.Magic, id);
-		}
+		spawner.SetSpawnProp(type, id);
 	}
 
 	/// <summary>

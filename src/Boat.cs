@@ -141,9 +141,8 @@ public class Boat : MonoBehaviour
             Unit unit = uManager.spawn(uData.data.ID, hero.level);
             Attacker attck = unit as Attacker;
 
-            uManager.AttachArt(attck);
-
             attck.pData = hero;
+            uManager.AttachArt(attck);
             attck.defendPoint = transform.position + bounds.center;
             attck.searchRadius = 9;
             attck.team = UnitTeam.Attackers;

@@ -3872,7 +3872,7 @@ public class GUIManager : MonoBehaviour
                     // Cost grows with each cast in that slot. Example: manaReq 10, delta 5, cast
                     // twice already gives 20.
                     var spawnCount = csd.spell.manaReq + (Static.instance.uManager as BattleUManager).spellSpawnCount[i] * csd.spell.delta;
-                    var castType = csd.ID == 24 ? SpawnType.Fighters : SpawnType.Hero;								// Darkfog processing
+                    var castType = csd.ID == 24 ? SpawnType.Bridge : SpawnType.Magic;								// Darkfog processing
                     (spellIcons[i1] as CombatIcon).SetCombatButton(Production.mageTower.availableSpells[i], csd.activIcon, castType, spawnCount);
                     (spellIcons[i1] as CombatIcon).SetLabelColor(am >= spawnCount ? Color.white : Color.red);
                 }
@@ -3955,7 +3955,7 @@ public class GUIManager : MonoBehaviour
             {
                 var csd = Item.GetAll<CitySpellData>().Find(s => s.ID == Production.mageTower.availableSpells[i]);
                 var spawnCount = csd.spell.manaReq + (Static.instance.uManager as BattleUManager).spellSpawnCount[i] * csd.spell.delta;
-                var castType = csd.ID == 24 ? SpawnType.Fighters : SpawnType.Hero;							 
+                var castType = csd.ID == 24 ? SpawnType.Bridge : SpawnType.Magic;							 
                 (spellIcons[i1] as CombatIcon).SetCombatButton(Production.mageTower.availableSpells[i], csd.activIcon, castType, spawnCount);
                 (spellIcons[i1] as CombatIcon).SetLabelColor(amount >= spawnCount ? Color.white : Color.red);
             }

@@ -28,8 +28,8 @@ public class LootableBuilding : BattleBuilding
         base.TakeDamage(damageTaken);
         
         // Payout keeps the remaining amount equal to HP share of the start amount; e.g. base 100
-        // at half HP leaves 50.
-        float part = (float)HP / (float)data.maxHP[idx];
+        // at half HP leaves 50; a blow past 0 HP pays no more than is left.
+        float part = (float)Mathf.Max(HP, 0) / (float)data.maxHP[idx];
         int lootPiece = Mathf.CeilToInt(amount - part * baseAmount);
         // Pieces of 1 or less are held back and paid later with a larger piece.
         if (lootPiece > 1)

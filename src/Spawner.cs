@@ -12,12 +12,13 @@ public class Spawner : MonoBehaviour {
 
 	private LayerMask spawnMask;
 
-	void Awake(){
+	void Start(){
 		uManager = Static.instance.uManager as BattleUManager;
 		spawnMask |= LayersManager.groundMask;
 		spawnMask |= LayersManager.waterMask;
 		// This replaces whatever preClick handler the camera had, so only one spawner receives
-		// clicks.
+		// clicks. It is set in Start: the camera clears its handlers when the level has loaded,
+		// after the scene's Awakes.
 		Static.instance.MainCamera.preClick = OnClick;
 	}
 

@@ -48,6 +48,12 @@ public static partial class Host
 				made.Add(Child(root.transform, part.Name).AddComponent(part));
 			foreach(Component c in made)
 				Wire(c);
+			// The battle's final screen: the victory and defeat folds in one panel that plays its
+			// opening clip.
+			GameObject final = Child(made[0].transform, "Combat Final");
+			Clips(final, "GUIManager.combatFinal");
+			foreach(string fold in new[] { "combatFinalVictoryFold", "combatFinalDefeatedFold" })
+				((GameObject)typeof(GUIManager).GetField(fold, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(made[0])).transform.parent = final.transform;
 			// The shop's category tabs.
 			Transform shop = Child(root.transform, "Shop").transform;
 			foreach(Category category in Enum.GetValues(typeof(Category)))

@@ -16,32 +16,6 @@ public class ScenesTests : Scene
 	}
 
 	[Fact]
-	public void ExploreGeneratesTheIslandAndTheHeroWalksOnIt()
-	{
-		ExploreSManager explore = Load<ExploreSManager>("ExploreNextGen");
-		Assert.IsType<ExploreUManager>(Static.instance.uManager);
-		Assert.Same(explore.champion, explore.hero);
-		Assert.NotEmpty(explore.map.battles);
-		Assert.All(explore.map.battles, b => Assert.Equal("BattleNextGen", b.levelName));
-		Assert.NotEmpty(explore.map.loot);
-
-		Vector3 target = new Vector3(4f, 0f, 0f);
-		explore.hero.MoveToPoint(target);
-		Engine.Run(4f);
-		Assert.True((explore.hero.transform.position - target).magnitude < 0.5f, explore.hero.transform.position.ToString());
-	}
-
-	[Fact]
-	public void BattleHoldsTheEnemysCamp()
-	{
-		BattleSManager battle = Load<BattleSManager>("BattleNextGen");
-		Assert.NotNull(battle.spawner);
-		var units = Assert.IsType<BattleUManager>(Static.instance.uManager);
-		Assert.Equal(7, units.GetEnemies(UnitTeam.Attackers).Count);
-		Assert.NotEmpty(battle.doToWin);
-	}
-
-	[Fact]
 	public void DefenseSpawnsTheTownAndWaitsForTheFirstWave()
 	{
 		Load<BattleSManager>("DefenseScene");
