@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -20,21 +23,74 @@ public abstract class Scene : IDisposable
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 	}
 
+	// The game's static fields as a new run of the program has them, taken before the first run.
+	static List<KeyValuePair<FieldInfo, object>> firstRun;
+
 	/// <summary>
-	/// What a new run of the program starts without: every object, and the game's static events,
-	/// whose handlers belonged to the objects of the run before.
+	/// A new run of the program: no objects, and the game's static fields as they start, so that
+	/// nothing of the run before remains (its events' handlers, its lists, its flags).
 	/// </summary>
 	static void NewProcess()
 	{
 		Engine.Reset();
-		foreach(System.Type t in System.Array.FindAll(typeof(GUIManager).Assembly.GetTypes(), t => !t.ContainsGenericParameters))
+		if(firstRun == null)
 		{
-			foreach(var f in t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+			firstRun = new List<KeyValuePair<FieldInfo, object>>();
+			foreach(Type t in Array.FindAll(typeof(GUIManager).Assembly.GetTypes(), t => !t.ContainsGenericParameters))
 			{
-				if(typeof(System.Delegate).IsAssignableFrom(f.FieldType) && !f.IsLiteral && !f.IsInitOnly)
-					f.SetValue(null, null);
+				foreach(FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if(!f.IsLiteral)
+						firstRun.Add(new KeyValuePair<FieldInfo, object>(f, Copy(f.GetValue(null))));
+				}
+			}
+			return;
+		}
+		foreach(var pair in firstRun)
+		{
+			object now = pair.Key.GetValue(null);
+			if(now is IList && !(now is Array) || now is IDictionary)
+			{
+				// Lists kept in readonly fields are emptied and refilled in place.
+				var fresh = Copy(pair.Value);
+				if(now is IList)
+				{
+					((IList)now).Clear();
+					foreach(object o in (IList)fresh)
+						((IList)now).Add(o);
+				}
+				else
+				{
+					((IDictionary)now).Clear();
+					foreach(DictionaryEntry e in (IDictionary)fresh)
+						((IDictionary)now)[e.Key] = e.Value;
+				}
+			}
+			else if(!pair.Key.IsInitOnly)
+			{
+				pair.Key.SetValue(null, Copy(pair.Value));
 			}
 		}
+	}
+
+	static object Copy(object value)
+	{
+		if(value is Delegate || value is UnityEngine.Object)
+			return null;
+		if(value is Array)
+			return ((Array)value).Clone();
+		if(value is IList || value is IDictionary)
+		{
+			object copy = Activator.CreateInstance(value.GetType());
+			if(value is IList)
+				foreach(object o in (IList)value)
+					((IList)copy).Add(o);
+			else
+				foreach(DictionaryEntry e in (IDictionary)value)
+					((IDictionary)copy)[e.Key] = e.Value;
+			return copy;
+		}
+		return value;
 	}
 
 	/// <summary>Loads a scene that build makes, as the first scene of the player.</summary>
