@@ -25,13 +25,13 @@ public class StartTests : Scene
 	{
 		StartGame();
 		Production.SetResource(ResourceType.Gem, 77);
-		SceneManager city = Static.instance.sManager;
-		Static.instance.LoadScene(new SceneParam { sceneName = "NewCity" });
+		Assert.Equal("Explore Music", AudioController.playingMusic);
+		Static.instance.LoadScene(new SceneParam { sceneName = "BattleNextGen" });
 		Engine.Run(4f);
 		Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "profile.dat")));
-		Assert.NotSame(city, Static.instance.sManager);
-		Assert.True(Static.instance.sManager);
-		Assert.Equal("Explore Music", AudioController.playingMusic);
+		Assert.Equal("BattleNextGen", Application.loadedLevelName);
+		Assert.IsType<BattleSManager>(Static.instance.sManager);
+		Assert.Equal("Battle Music", AudioController.playingMusic);
 
 		Restart();
 		Assert.Equal(77, PPlayer.resources[ResourceType.Gem]);
