@@ -4811,9 +4811,10 @@ public class GUIManager : MonoBehaviour
         FloatingGUI.instance.HidePointer();
         Static.instance.MainCamera.clickableObject = null;
 
-        // ID.None unlocks the GUI and clears the highlight.
+        // ID.None unlocks the GUI and clears the highlight, and the tap hooks with it.
         if (id == 0)
         {
+            CityBuilding.buildingList.ForEach(x => x.tutorialProgress = null);
             instance.ToggleGUI(true, null);
             return;
         }

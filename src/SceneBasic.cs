@@ -14,8 +14,8 @@ public class SceneBasic {
 		play();
 	}
 	/// <summary>
-	/// Building callbacks fire for any building; only the matching one unsubscribes the handler and
-	/// clears the highlight.
+	/// Building callbacks fire for any building; only the matching one unsubscribes the handler,
+	/// clears the highlight and plays the step.
 	/// </summary>
 	public virtual void play(PBuilding dummy) {
 		if (triggers != null) {
@@ -24,10 +24,11 @@ public class SceneBasic {
 					(int)trigger.buildingID == dummy.data.getID()) {
 					Production.onBuildingUpgradeDone -= play;
 					GUIManager.BuildingToggleHighlight(ID.None);
+					play();
+					return;
 				}
 			}
 		}
-		play();
 	}
 	public virtual void play() {
 		// Negative ids are standalone hints and always freeze units; scenario steps do so only

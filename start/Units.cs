@@ -45,7 +45,7 @@ public static partial class Host
 					else if(kind == "GenDecorData")
 						Engine.RegisterPrefab(name, go => go.AddComponent<SpriteRenderer>());
 					else if(kind.EndsWith("BuildingData") || kind == "WallData" || kind == "TowerData")
-						Building(name, item.GetProperty("size").GetInt32());
+						Building(name, item.GetProperty("size").GetInt32(), kind == "WallData");
 					else if(kind == "MeleeData" || kind == "RangerData")
 						UnitPrefab(name);
 					else if(kind == "PrefabData")
@@ -77,9 +77,10 @@ public static partial class Host
 
 	/// <summary>
 	/// A building of size cells, tapped through its collider on the Clickable layer, with a flag and
-	/// a store's goods as the code looks them up.
+	/// a store's goods as the code looks them up; a wall's sprite is its first child, whose sprite
+	/// the wall's joints choose.
 	/// </summary>
-	static void Building(string name, int size)
+	static void Building(string name, int size, bool wall = false)
 	{
 		Engine.RegisterPrefab(name, go =>
 		{
@@ -88,7 +89,10 @@ public static partial class Host
 			var box = go.AddComponent<BoxCollider>();
 			box.size = new Vector3(size, 0.5f, size);
 			box.center = new Vector3(size * 0.5f, 0.25f, size * 0.5f);
-			go.AddComponent<SpriteRenderer>();
+			if(wall)
+				Child(go.transform, "Sprite").AddComponent<SpriteRenderer>();
+			else
+				go.AddComponent<SpriteRenderer>();
 			go.AddComponent<UnitComponent>().sprites = new[] { Blank(name + " empty"), Blank(name + " some"), Blank(name + " half"), Blank(name + " full") };
 			Child(go.transform, "Flag").AddComponent<SpriteRenderer>();
 			Child(go.transform, "good").AddComponent<SpriteRenderer>();

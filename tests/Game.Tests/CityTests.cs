@@ -4,18 +4,18 @@ using Xunit;
 
 public class CityTests : Scene
 {
-	static CityBuilding Building(int id)
+	internal static CityBuilding Building(int id)
 	{
 		return (CityBuilding)PItem.GetAll<PBuilding>().Find(b => b.id == id).unit;
 	}
 
-	static void Tap(CityBuilding building)
+	internal static void Tap(CityBuilding building)
 	{
 		Host.Tap(Camera.main.WorldToScreenPoint(building.centerPosition));
 	}
 
 	/// <summary>Presses the shop card of that building in its category's tab.</summary>
-	void Buy(int id)
+	internal static void Buy(int id)
 	{
 		Host.Press("GUIManager.ShowShopMenu");
 		Host.Press("Category " + ((CityBuildingData)Data.GetByID(id)).category);
@@ -26,7 +26,7 @@ public class CityTests : Scene
 	}
 
 	/// <summary>Lets the building's timer run out, as time passing would.</summary>
-	static void Finish(PBuilding building)
+	internal static void Finish(PBuilding building)
 	{
 		building.upgradeTimestamp = Production.currentTimestamp - 1;
 		Engine.Run(1.5f);
@@ -181,6 +181,50 @@ public class CityTests : Scene
 		DataLoader.SaveProfile();
 		Restart();
 		Assert.Equal(new Vector3(-2f, 0f, -2f), PItem.GetAll<PStore>()[0].pos);
+	}
+
+	static Vector3[] Places(CityWall[] walls)
+	{
+		return walls.Select(w => w.transform.parent.position).ToArray();
+	}
+
+	[Fact]
+	public void ARowOfWallsIsDraggedAndTurnedAsOneAndKeptOnlyWhereTheTownStaysWhole()
+	{
+		StartGame();
+		Buy((int)ID.CityWall);
+		for(int i = 0; i < 3; i++)
+		{
+			Host.Press("GUIManager.ConfirmConstruction");
+			Engine.Run(0.2f);
+		}
+		Host.Press("GUIManager.CancelConstruction");
+		Engine.Run(1f);
+		CityWall[] walls = PItem.GetAll<PBuilding>().FindAll(b => b.id == 118).Select(b => (CityWall)b.unit).ToArray();
+		Assert.Equal(new[] { new Vector3(-1f, 0f, -1f), new Vector3(0f, 0f, -1f), new Vector3(1f, 0f, -1f) }, Places(walls));
+
+		// The middle piece's interact takes its whole row, which then moves as one.
+		Tap(walls[1]);
+		Assert.True(Field<UIButton>(GUIManager.instance, "buildingInteractButton").gameObject.activeSelf);
+		Host.Press("GUIManager.BuildingInteract");
+		Assert.Equal(3, GUIManager.instance.currentBuildings.Count);
+		Drag(walls[1], new Vector3(2f, 0f, -1f));
+		Vector3[] moved = { new Vector3(1f, 0f, -1f), new Vector3(2f, 0f, -1f), new Vector3(3f, 0f, -1f) };
+		Assert.Equal(moved, Places(walls));
+		// Off the town the row is put back.
+		Drag(walls[1], new Vector3(2f, 0f, -6f));
+		Assert.Equal(moved, Places(walls));
+
+		// Interact again turns the row a quarter; each piece shows its joint with the piece at -z.
+		Host.Press("GUIManager.BuildingInteract");
+		Engine.Run(0.2f);
+		Vector3[] turned = { new Vector3(1f, 0f, -3f), new Vector3(1f, 0f, -2f), new Vector3(1f, 0f, -1f) };
+		Assert.Equal(turned, Places(walls));
+		Assert.Equal(new[] { "Wall 1 0", "Wall 1 2", "Wall 1 2" }, walls.Select(w => w.GetComponentInChildren<SpriteRenderer>().sprite.name));
+
+		DataLoader.SaveProfile();
+		Restart();
+		Assert.Equal(turned, PItem.GetAll<PBuilding>().FindAll(b => b.id == 118).Select(b => b.pos));
 	}
 
 	[Fact]

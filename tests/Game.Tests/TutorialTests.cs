@@ -7,9 +7,9 @@ using Xunit;
 public class TutorialTests : Scene
 {
 	/// <summary>A step's one trigger; a button trigger is the hero's button.</summary>
-	static List<ScenarioTrigger> On(TriggerType type, GameObject target = null, float value = 0f)
+	static List<ScenarioTrigger> On(TriggerType type, GameObject target = null, float value = 0f, int building = 0)
 	{
-		return new List<ScenarioTrigger> { new ScenarioTrigger { type = type, target = target, trigValue = value, button = GUIManager.TutorialButton.Hero } };
+		return new List<ScenarioTrigger> { new ScenarioTrigger { type = type, target = target, trigValue = value, button = GUIManager.TutorialButton.Hero, buildingID = (ID)building } };
 	}
 
 	/// <summary>A scenario with its steps in order, on an object that is not yet active, as a scene file holds it.</summary>
@@ -122,6 +122,64 @@ public class TutorialTests : Scene
 		Engine.Run(4f);
 		Assert.Equal("DefenseScene", Application.loadedLevelName);
 		Assert.True(Player.TDAvaliable);
+	}
+
+	[Fact]
+	public void StepsWaitForTheirBuildingTappedTheirBuildingBuiltAndTheirChestOpened()
+	{
+		StartGame();
+		// No scene manager of the city starts a scenario: the test starts it as the battle's and the island's do.
+		SceneScenario city = Scenario("city",
+			new SceneTalk { id = 0, triggers = On(TriggerType.buildingTap, null, 0f, 51) },
+			new SceneTalk { id = 1, triggers = On(TriggerType.buildingBuild, null, 0f, 116) });
+		city.gameObject.SetActive(true);
+		city.loadScene();
+		Engine.Run(1f);
+		// Only the castle answers a tap: the mine's is dropped.
+		CityTests.Tap(CityTests.Building(114));
+		Assert.Equal(" none", Said());
+		CityTests.Tap(CityTests.Building(51));
+		Tap();
+		Assert.Equal(1, city.currentStep);
+
+		// A sawmill built is not the quarry that the step waits for.
+		foreach(int id in new[] { 115, 116 })
+		{
+			Assert.Equal("city_0 none", Said());
+			CityTests.Buy(id);
+			Host.Press("GUIManager.ConfirmConstruction");
+			Engine.Run(0.2f);
+			CityTests.Finish(PItem.GetAll<PBuilding>().Last());
+		}
+		Assert.Equal("city_1 none", Said());
+		Tap();
+		Assert.Equal(int.MaxValue, city.currentStep);
+		// The castle's tap hook went with its step.
+		CityTests.Tap(CityTests.Building(51));
+		Engine.Run(1f);
+		Assert.Equal("city_1 none", Said());
+
+		// On the island, the step waits for its chest, not for another one.
+		PPlayer.savedScenarios["Explore_0_1"] = new PExploreScenario { seed = 8 };
+		Host.Press("GUIManager.PortalButton");
+		Host.Press("GUIManager.BuildingInteract");
+		ExploreTests.Click(ExploreTests.Island(0, 1));
+		while(Application.loadedLevelName != "ExploreNextGen")
+			Engine.Step();
+		SceneTalk opened = new SceneTalk { id = 1, triggers = On(TriggerType.objectUse) };
+		SceneScenario island = Scenario("isl", new SceneTalk { id = 0, subFinal = true }, opened);
+		island.gameObject.SetActive(true);
+		Engine.Run(3f);
+		// The generated island's chests stand once it has started.
+		MapManager map = ((ExploreSManager)Static.instance.sManager).map;
+		opened.triggers[0].target = map.loot[0].gameObject;
+		Tap();
+		ExploreTests.Tap(map.loot[1].transform.position + Vector3.up * 0.5f);
+		Engine.Run(6f);
+		Assert.Equal("isl_0 none", Said());
+		ExploreTests.Tap(map.loot[0].transform.position + Vector3.up * 0.5f);
+		Engine.Run(6f);
+		Assert.Equal("isl_1 none", Said());
 	}
 
 	[Fact]
