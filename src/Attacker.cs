@@ -248,6 +248,7 @@ public class Attacker : Mover {
         // Jumps to the point on the far side of the wall's bounds; this needs a target with
         // bounds.
         movePath.Add(trans.position.RevertClosestPoint(targetBounds.Value));
+        curPoint = 0;
         startJumpPoint = trans.position;
         target = null;
     }

@@ -1,6 +1,8 @@
-// The start's explore and battle scenes: what the scene files ExploreNextGen, BattleNextGen,
-// DefenseScene and PvPScene would hold, and the prefabs that the explore map places.
+// The start's explore and battle scenes: what the scene files ExploreNextGen, ExploreCitadel,
+// BattleNextGen, BattleLair, DefenseScene and PvPScene would hold, and the prefabs that the explore
+// map places.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 public static partial class Host
@@ -107,10 +109,22 @@ public static partial class Host
 	}
 
 	/// <summary>
-	/// An island generated from the game data, in the water: the map with its prefabs and the
-	/// border clouds under the manager, and the champion and enchantress at the start of its way.
+	/// An island generated from the game data, with the map's prefabs.
 	/// </summary>
 	static void BuildExplore()
+	{
+		MapManager map = Explore();
+		map.enemyPrefab = ((GameObject)Resources.Load("Enemy Camp")).GetComponent<MapEnemy>();
+		map.altarPrefab = ((GameObject)Resources.Load("Altar")).GetComponent<Altar>();
+		map.bridgePrefab = ((GameObject)Resources.Load("Bridge")).GetComponent<Bridge>();
+		map.keyChestPrefab = ((GameObject)Resources.Load("Chest")).GetComponent<LootChest>();
+	}
+
+	/// <summary>
+	/// What every explore scene holds, in the water: the map and the border clouds under the
+	/// manager, and the champion and enchantress at the start of its way.
+	/// </summary>
+	static MapManager Explore()
 	{
 		BuildStatic();
 		Sea(200, "Water");
@@ -118,10 +132,6 @@ public static partial class Host
 		scene.NextSceneName = "NewCity";
 		scene.mainHeroMarker = Child(scene.transform, "Main Hero Marker").transform;
 		MapManager map = scene.map = Child(scene.transform, "Map").AddComponent<MapManager>();
-		map.enemyPrefab = ((GameObject)Resources.Load("Enemy Camp")).GetComponent<MapEnemy>();
-		map.altarPrefab = ((GameObject)Resources.Load("Altar")).GetComponent<Altar>();
-		map.bridgePrefab = ((GameObject)Resources.Load("Bridge")).GetComponent<Bridge>();
-		map.keyChestPrefab = ((GameObject)Resources.Load("Chest")).GetComponent<LootChest>();
 		BorderClouds clouds = Child(scene.transform, "Border Clouds").AddComponent<BorderClouds>();
 		foreach(string side in new[] { "top", "bottom", "left", "right" })
 		{
@@ -132,6 +142,41 @@ public static partial class Host
 		(scene.champion = Put("Explore Hero 1", Vector3.zero).AddComponent<Hero>()).name = "Champion";
 		(scene.enchantress = Put("Explore Hero 1", Vector3.right).AddComponent<Hero>()).name = "Enchantress";
 		new GameObject("Units").AddComponent<ExploreUManager>();
+		return map;
+	}
+
+	/// <summary>
+	/// The first episode's last island, made by hand: three areas in a row along x, each next one
+	/// across a road that its altar, in the area before, opens. A gold chest lies in the first, a
+	/// camp and the dragon's lair in the second, and the island's treasure in the last.
+	/// </summary>
+	static void BuildCitadel()
+	{
+		MapManager map = Explore();
+		map.handMade = true;
+		map.roads = new MapManager.Road[2];
+		for(int a = 0; a < 3; a++)
+		{
+			In(map, Put("Island Default 4", new Vector3(a * 5 - 2, 0f, -2f)));
+			if(a < 2)
+				map.roads[a] = new MapManager.Road { altar = In(map, Put("Altar", new Vector3(a * 5 - 1, 0f, 1f))).GetComponent<Altar>(),
+					blocks = new[] { In(map, Put("Island Default 1", new Vector3(a * 5 + 2, 0f, -0.5f))) } };
+		}
+		In(map, Put("Enemy Camp", new Vector3(5.5f, 0f, -1f)));
+		In(map, Put("Enemy Camp", new Vector3(6f, 0f, 1f))).GetComponent<MapEnemy>().levelName = "BattleLair";
+		LootChest gold = In(map, Put("Chest", new Vector3(1f, 0f, -1.5f))).GetComponent<LootChest>();
+		gold.dropType = Loot.LootType.coin;
+		gold.dropCount = 50;
+		LootChest treasure = In(map, Put("Chest", new Vector3(10f, 0f, 0f))).GetComponent<LootChest>();
+		treasure.dropType = Loot.LootType.emerald;
+		treasure.dropCount = 10;
+		map.mainObjective = treasure;
+	}
+
+	static GameObject In(MapManager map, GameObject go)
+	{
+		go.transform.parent = map.transform;
+		return go;
 	}
 
 	/// <summary>
@@ -162,22 +207,83 @@ public static partial class Host
 
 	/// <summary>
 	/// The enemy's camp on four tiles: a castle and a gold store at its back, goblins, an orc and a
-	/// shaman before them, each restoring its data from its serialized ID.
+	/// shaman before them, and a palisade closing off the island's south-eastern corner, where a
+	/// tower and a goblin stand. Each restores its data from its serialized ID.
 	/// </summary>
 	static void BuildBattle()
 	{
 		Battle<BattleSManager, BattleUManager>();
-		for(int i = 0; i < 4; i++)
-			Put("Island Default 4", new Vector3(i % 2 * 4 - 4, 0f, i / 2 * 4 - 4));
+		Field(4);
 		Enemy<BattleBuilding>("Castle 1", 56, new Vector3(-2f, 0f, 2f));
 		LootableBuilding store = Enemy<LootableBuilding>("Gold Store 1", 150, new Vector3(-2f, 0f, -2f));
 		store.resourceType = ResourceType.Gold;
 		store.amount = 100;
+		for(int i = 0; i < 4; i++)
+			Enemy<Wall>("Wall 1", 80, new Vector3(i + 0.5f, 0f, -2f));
+		for(int i = 2; i < 4; i++)
+			Enemy<Wall>("Wall 1", 80, new Vector3(-0.5f, 0f, -i - 0.5f));
+		Enemy<Tower>("Tower 1", 190, new Vector3(0.75f, 0f, -3.25f));
 		Enemy<Attacker>("GoblinMelee 1", 1, new Vector3(1.5f, 0f, 1.5f));
-		Enemy<Attacker>("GoblinMelee 1", 1, new Vector3(1.5f, 0f, -1.5f));
+		Enemy<Attacker>("GoblinMelee 1", 1, new Vector3(3f, 0f, -3f));
 		Enemy<Archer>("GoblinRanged 1", 2, new Vector3(-0.5f, 0f, 0.5f));
 		Enemy<Attacker>("Orc 1", 3, new Vector3(2.5f, 0f, 0.5f));
-		Enemy<Archer>("Shaman 1", 97, new Vector3(-0.5f, 0f, -1.5f));
+		Enemy<Archer>("Shaman 1", 97, new Vector3(0.5f, 0f, 0f));
+	}
+
+	/// <summary>
+	/// The island of a battle: four tiles of size cells around the middle.
+	/// </summary>
+	static void Field(int size)
+	{
+		for(int i = 0; i < 4; i++)
+			Put("Island Default " + size, new Vector3(i % 2 * size - size, 0f, i / 2 * size - size));
+	}
+
+	/// <summary>
+	/// The dragon's lair, which the hand-made island's enemy names: the dragon flies to its next
+	/// perch at 70% and 35% of its health (and once more as it falls); a shaman summons a troll or
+	/// an orc every 6 seconds while it lives and the army is on the field, and keeps the troll at
+	/// the landing whole, with a word to the player, whenever the troll's health falls to half.
+	/// </summary>
+	static void BuildLair()
+	{
+		Battle<BattleSManager, BattleUManager>();
+		Field(4);
+		Dragon dragon = Enemy<Dragon>("Dragon 1", 180, new Vector3(-2.5f, 0f, 2.5f));
+		dragon.myDragon = dragon.transform.GetChild(0);
+		dragon.nextMove = 70f;
+		dragon.wayPoints = new List<Transform>();
+		foreach(Vector3 perch in new[] { new Vector3(-3f, 0f, -3f), new Vector3(-3f, 0f, 0f), new Vector3(-1f, 0f, 3f) })
+		{
+			Transform point = Child(null, "Perch").transform;
+			point.position = perch;
+			dragon.wayPoints.Add(point);
+		}
+
+		// The summoner's look has a cast state, whose event brings the summoned unit.
+		Archer shaman = Enemy<Archer>("Shaman 1", 97, new Vector3(-2f, 0f, -2f));
+		Animator look = shaman.GetComponent<Animator>();
+		var clips = new List<AnimationClip>(look.runtimeAnimatorController.animationClips);
+		clips.Add(new AnimationClip { name = "cast", length = 0.5f, events = new[] { new AnimationEvent { time = 0.4f, functionName = "doCast" } } });
+		look.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = clips.ToArray() };
+		MobSpawner spawner = shaman.gameObject.AddComponent<MobSpawner>();
+		spawner.spawnCaster = shaman;
+		spawner.casterAnimation = shaman.gameObject.AddComponent<CinematicAnim>();
+		spawner.spawnInterval = 6f;
+		spawner.unitsToSpawn = new[] { ID.Troll, ID.Orc };
+		spawner.spawnParticlesPrefab = Put("Summon Particles", new Vector3(-1f, 0f, -2.5f));
+		spawner.spawnParticlesPrefab.SetActive(false);
+
+		// The troll keeps its post until the army comes near.
+		Attacker troll = Enemy<Attacker>("Troll 1", 4, new Vector3(2f, 0f, 1f));
+		troll.searchRadius = 2.5f;
+		HealerProtection protection = troll.gameObject.AddComponent<HealerProtection>();
+		protection.HPPercent = 50f;
+		protection.healer = shaman.gameObject;
+		protection.healParticlesPrefab = (GameObject)Resources.Load("Heal Particles");
+		protection.hint = new SceneTalk { triggers = new List<ScenarioTrigger>(), subFinal = true, leftFace = SceneTalk.TalkerFace.shaman, rightFace = SceneTalk.TalkerFace.troll };
+		// The scene's scenario, which has no steps: the hint speaks under its dialog prefix.
+		new GameObject("Scenario").AddComponent<SceneScenario>().dialogPrefix = "lair";
 	}
 
 	/// <summary>

@@ -9,7 +9,9 @@ public static partial class Host
 		RegisterMapPrefabs();
 		Engine.RegisterScene("NewCity", BuildCity);
 		Engine.RegisterScene("ExploreNextGen", BuildExplore);
+		Engine.RegisterScene("ExploreCitadel", BuildCitadel);
 		Engine.RegisterScene("BattleNextGen", BuildBattle);
+		Engine.RegisterScene("BattleLair", BuildLair);
 		Engine.RegisterScene("DefenseScene", BuildDefense);
 		Engine.RegisterScene("PvPScene", BuildPvP);
 	}
@@ -45,8 +47,9 @@ public static partial class Host
 				for(int level = -1; level < 3; level++)
 					Child<IslandIcon>(map.GetComponent<Transform>(), "Island " + level).levelIndex = level;
 			});
+			// The first episode ends on an island made by hand.
 			for(int level = 0; level < 3; level++)
-				episode.pathNodes.Add(new MapEpisode.PathNode { sceneName = "ExploreNextGen", navPrice = e * 3 + level });
+				episode.pathNodes.Add(new MapEpisode.PathNode { sceneName = e == 0 && level == 2 ? "ExploreCitadel" : "ExploreNextGen", navPrice = e * 3 + level });
 			st.story.episodes.Add(episode);
 		}
 		st.Pathfinding = Child(go.transform, "Pathfinding").AddComponent<AstarPath>();

@@ -45,7 +45,7 @@ public static partial class Host
 					else if(kind == "GenDecorData")
 						Engine.RegisterPrefab(name, go => go.AddComponent<SpriteRenderer>());
 					else if(kind.EndsWith("BuildingData") || kind == "WallData" || kind == "TowerData")
-						Building(name, item.GetProperty("size").GetInt32());
+						Building(name, item.GetProperty("size").GetInt32(), kind == "TowerData");
 					else if(kind == "MeleeData" || kind == "RangerData")
 						UnitPrefab(name);
 					else if(kind == "PrefabData")
@@ -58,6 +58,7 @@ public static partial class Host
 		Engine.RegisterPrefab("Fireball Bullet", go => go.AddComponent<FireBall>());
 		Engine.RegisterPrefab("Heal Bullet", go => go.AddComponent<Heal>());
 		Engine.RegisterPrefab("Quake Bullet", go => go.AddComponent<Quake>());
+		Engine.RegisterPrefab("Dragon 1", Dragon);
 	}
 
 	/// <summary>
@@ -77,9 +78,10 @@ public static partial class Host
 
 	/// <summary>
 	/// A building of size cells, tapped through its collider on the Clickable layer, with a flag and
-	/// a store's goods as the code looks them up.
+	/// a store's goods as the code looks them up; a tower has its watchman on top, who looks like
+	/// a crossbowman or a goblin archer as the tower's side is.
 	/// </summary>
-	static void Building(string name, int size)
+	static void Building(string name, int size, bool watched = false)
 	{
 		Engine.RegisterPrefab(name, go =>
 		{
@@ -94,6 +96,16 @@ public static partial class Host
 			Child(go.transform, "good").AddComponent<SpriteRenderer>();
 			Animation anim = go.AddComponent<Animation>();
 			anim.clips = new[] { new AnimationClip { name = "Selection", length = 0.5f } };
+			if(!watched)
+				return;
+			GameObject man = Child(go.transform, "Watchman");
+			man.transform.localPosition = new Vector3(size * 0.5f, 1.5f, size * 0.5f);
+			man.AddComponent<SpriteRenderer>();
+			man.AddComponent<Animator>();
+			TowerMan watch = man.AddComponent<TowerMan>();
+			watch.asHuman = ID.Crossbow;
+			watch.asGoblin = ID.GoblinRanged;
+			Set(watch, "sID", (int)ID.GoblinRanged);
 		});
 	}
 
@@ -109,6 +121,26 @@ public static partial class Host
 			go.AddComponent<UnitComponent>();
 			go.AddComponent<Animator>().runtimeAnimatorController = UnitController();
 		});
+	}
+
+	/// <summary>
+	/// The dragon: its model is a child that turns, and its rise and landing clips end by telling
+	/// it so.
+	/// </summary>
+	static void Dragon(GameObject go)
+	{
+		go.AddComponent<SpriteRenderer>();
+		go.AddComponent<UnitComponent>();
+		Child(go.transform, "Model").AddComponent<SpriteRenderer>();
+		RuntimeAnimatorController flight = UnitController();
+		var states = new List<AnimationClip>(flight.animationClips);
+		foreach(string side in new[] { "_up", "_side", "_down" })
+		{
+			foreach(string clip in new[] { "rise", "land" })
+				states.Add(new AnimationClip { name = clip + side, length = 0.5f, events = new[] { new AnimationEvent { time = 0.5f, functionName = "halfStateEnded" } } });
+		}
+		flight.animationClips = states.ToArray();
+		go.AddComponent<Animator>().runtimeAnimatorController = flight;
 	}
 
 	static Sprite Blank(string name)

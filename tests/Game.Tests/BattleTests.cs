@@ -65,6 +65,18 @@ public class BattleTests : Scene
 		ExploreTests.Tap(point);
 	}
 
+	/// <summary>Runs frames until the condition holds, going on from each dialog the fight stops for.</summary>
+	static void Until(System.Func<bool> condition, float seconds = 30f)
+	{
+		for(float t = 0f; t < seconds && !condition(); t += Time.deltaTime)
+		{
+			if(GUIManager.inDialog)
+				Host.Press("GUIManager.DialogClick");
+			Engine.Step();
+		}
+		Assert.True(condition());
+	}
+
 	static string Messages()
 	{
 		return string.Join(",", Field<UILabel[]>(TextGUI.instance, "labels").Select(l => l.text));
@@ -122,8 +134,9 @@ public class BattleTests : Scene
 		// The store's 100 gold is paid as it is damaged, never more; a last piece of 1 is held back.
 		Assert.InRange(units.resourcesLoot[ResourceType.Gold], 99, 100);
 		Assert.Equal(gold + units.resourcesLoot[ResourceType.Gold], PPlayer.resources[ResourceType.Gold]);
-		// Each building gives 3 mana and each soldier 1; the last kill ends the battle instead.
-		Assert.InRange(units.mana, 7, 8);
+		// Each building gives 3 mana and each soldier 1, walls nothing; the last kill ends the
+		// battle instead.
+		Assert.InRange(units.mana, 10, 11);
 		Assert.True(hero.curExp > 0);
 		Assert.Equal(10 - units.victims.GetValueOrDefault(30), barrack.units[0].amount);
 		Assert.True(Shown("combatFinalVictoryFold"));
@@ -213,5 +226,68 @@ public class BattleTests : Scene
 		Assert.All(defenders, d => Assert.Equal(d.data.group == UnitGroup.Soldier ? 2 : 1, d.level));
 		Assert.Equal(60, defenders.First(d => d.data.ID == 1).HP);
 		Assert.Equal(4000, defenders.First(d => d.data.ID == 56).HP);
+	}
+
+	[Fact]
+	public void TheTowerShootsTheArmyWhichBreaksThroughThePalisadeThatTheDefendersJump()
+	{
+		Enter();
+		// Swordmen only: none of them shoots over the palisade.
+		barrack.units[1].amount = 0;
+		Tower tower = units.units.OfType<Tower>().Single();
+		List<Wall> walls = units.units.OfType<Wall>().ToList();
+		Attacker goblin = units.GetEnemies(UnitTeam.Attackers).OfType<Attacker>().Single(a => a.transform.position.z < -2f);
+		Deploy();
+		// The goblin behind the palisade goes for the army over its own wall, which stands.
+		float height = 0f;
+		Until(() => (height = Mathf.Max(height, goblin.transform.position.y)) > 0f && goblin.transform.position.z > -1.45f);
+		Assert.True(height > 1f, height.ToString());
+		Assert.All(walls, w => Assert.True(w && w.HP == 200));
+		// The army's way to what the palisade holds leads through a wall, which it attacks; the
+		// tower shoots those who come near.
+		Until(() => units.units.OfType<Attacker>().Any(a => a.team == UnitTeam.Attackers && a.target is Wall), 90f);
+		Until(() => walls.Any(w => w.HP < 200));
+		Transform projectiles = PoolManager.Pools["Projectiles"].transform;
+		Until(() => projectiles.Cast<Transform>().Any(t => t.gameObject.activeSelf && Field<Unit>(t.GetComponent<Bullet>(), "from") == tower));
+		Assert.Equal(UnitTeam.Attackers, tower.target.team);
+	}
+
+	[Fact]
+	public void TheLairsDragonFliesAtItsThresholdsAndItsShamanSummonsAndKeepsTheTrollWhole()
+	{
+		StartGame();
+		barrack = Army(10);
+		camp = ExploreTests.Citadel().map.battles[1];
+		Attack();
+		Assert.Equal("BattleLair", Application.loadedLevelName);
+		Dragon dragon = units.units.OfType<Dragon>().Single();
+		Attacker troll = units.units.OfType<Attacker>().Single(a => a.data.ID == 4);
+		Vector3 perch = dragon.wayPoints[0].position;
+		var born = new List<Attacker>();
+		Object.FindObjectsOfType<MobSpawner>().Single().onNewSpawn += u => born.Add((Attacker)u);
+		// With no army on the field the shaman summons nothing.
+		Engine.Run(7f);
+		Assert.Empty(born);
+
+		// The hero lands by the dragon: at 70% of its health it rises and flies to its first perch.
+		Host.Press("GUIManager.StartCombat");
+		Icon("heroIcons", 0);
+		Tap(new Vector3(0f, 0f, 7f));
+		Until(() => dragon.onTheMove);
+		Assert.True(dragon.HP <= 210 && dragon.wayPoints.Count == 2, dragon.HP.ToString());
+		Until(() => !dragon.onTheMove);
+		Assert.True((dragon.transform.position - perch).magnitude < 0.1f);
+		// A troll for 5 stone or an orc for 10 gold comes out of the shaman's circle.
+		Until(() => born.Count > 0);
+		Assert.All(born, a => Assert.True(a.data.ID == 4 ? a.resourceType == ResourceType.Stone && a.amount == 5
+			: a.data.ID == 3 && a.resourceType == ResourceType.Gold && a.amount == 10));
+
+		// The barrack's army falls on the troll at the landing: at half its health the shaman makes
+		// it whole, and says so while the fight stands.
+		Icon("combatIcons", 0);
+		Tap(new Vector3(7f, 0f, 0f));
+		Until(() => GUIManager.inDialog);
+		Assert.Equal(troll.data.maxHP[troll.idx], troll.HP);
+		Assert.All(units.units.OfType<Attacker>(), a => Assert.False(a.enabled));
 	}
 }

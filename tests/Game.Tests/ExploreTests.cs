@@ -31,6 +31,19 @@ public class ExploreTests : Scene
 		return (ExploreSManager)Static.instance.sManager;
 	}
 
+	/// <summary>Sails to the first episode's last island, which is made by hand, paying its two tokens.</summary>
+	internal static ExploreSManager Citadel()
+	{
+		PPlayer.episodeProgress[0] = 2;
+		Host.Press("GUIManager.PortalButton");
+		Host.Press("GUIManager.BuildingInteract");
+		Click(Island(0, 2));
+		Click(Island(0, 2));
+		Engine.Run(4f);
+		Assert.Equal("ExploreCitadel", Application.loadedLevelName);
+		return (ExploreSManager)Static.instance.sManager;
+	}
+
 	/// <summary>Taps the point, first dragging the view until it shows the point.</summary>
 	internal static void Tap(Vector3 point)
 	{
@@ -170,7 +183,8 @@ public class ExploreTests : Scene
 		Engine.Run(4f);
 		Assert.Equal("BattleNextGen", Application.loadedLevelName);
 		BattleTests.Deploy();
-		Engine.Run(45f);
+		for(int i = 0; i < 180 && Field<bool>(Static.instance.sManager, "inCombat"); i++)
+			Engine.Run(1f);
 		Assert.True(Field<GameObject>(GUIManager.instance, "combatFinalVictoryFold").activeInHierarchy);
 		Host.Press("GUIManager.CombatFinalContinue");
 		Engine.Run(4f);
@@ -239,7 +253,37 @@ public class ExploreTests : Scene
 		stacks.AddRange(army);
 		Click(Island(0, 2));
 		Engine.Run(4f);
-		Assert.Equal("ExploreNextGen", Application.loadedLevelName);
+		Assert.Equal("ExploreCitadel", Application.loadedLevelName);
 		Assert.Equal(2, ExploreSManager.currentLevel);
+	}
+
+	[Fact]
+	public void OnAHandMadeIslandTheCloudsClearWhenItsAltarsAreLitAndItsEnemiesBeaten()
+	{
+		StartGame();
+		BattleTests.Army(10);
+		// The dragon's lair was beaten on an earlier visit.
+		PPlayer.savedScenarios["Explore_0_2"] = new PExploreScenario { enemies = { false, true } };
+		ExploreSManager island = Citadel();
+		Assert.True(island.map.handMade);
+		Altar first = island.map.roads[0].altar, second = island.map.roads[1].altar;
+		// The second altar lies past the first one's road, which is still closed.
+		Tap(second.transform.position + Vector3.up * 0.5f);
+		Engine.Run(6f);
+		Assert.Equal(AltarState.off, second.state);
+		Tap(first.transform.position + Vector3.up * 0.5f);
+		Engine.Run(6f);
+		Assert.Equal(AltarState.on, first.state);
+		Assert.True(island.GetComponentInChildren<BorderClouds>());
+
+		// The camp is beaten; the clouds still wait for the second altar.
+		Beat(island.map.battles[0]);
+		island = Assert.IsType<ExploreSManager>(Static.instance.sManager);
+		BorderClouds clouds = island.GetComponentInChildren<BorderClouds>();
+		Assert.True(clouds);
+		Tap(island.map.roads[1].altar.transform.position + Vector3.up * 0.5f);
+		Engine.Run(6f);
+		Assert.Equal(AltarState.on, island.map.roads[1].state);
+		Assert.False(clouds);
 	}
 }
