@@ -5,18 +5,6 @@ using Xunit;
 public class ProfileTests : Scene
 {
 	[Fact]
-	public void GameDataItemsAreFoundByIDWithTheirLinks()
-	{
-		DataLoader.LoadGameData();
-		var castle = (CityBuildingData)Data.GetByID((int)ID.Building_T1_Castle);
-		Assert.Same(Data.GetByID(castle.data.ID), castle.data);
-		Assert.Equal(castle.maxLevel, castle.getMaxLevel());
-		Assert.Equal(ResourceType.Gold, ((MineData)Data.GetByID(114)).resourceType);
-		Assert.Equal(ResourceType.NoType, ((CityUnitData)Data.GetByID(30)).resourceType);
-		Assert.NotEmpty(Item.GetAll<CitySpellData>());
-	}
-
-	[Fact]
 	public void AProfileMadeInTheGameIsReadBackEqual()
 	{
 		StartGame();

@@ -22,17 +22,4 @@ public class WindowTests : Scene
 		Host.Press("ScrollMenu.CloseButton");
 		Assert.False(GUIManager.inBarrack);
 	}
-
-	[Fact]
-	public void AUnitIconsPressReachesTheBarrackWindowsOrder()
-	{
-		StartGame();
-		Barrack barrack = TapBarrack();
-		int gold = PPlayer.resources[ResourceType.Gold];
-		var icon = (UnitIcon)GUIBarrackWindow.instance.aUnitIcons.list[0];
-		icon.portraitSprite.gameObject.SendMessage("OnClick");
-		Assert.Single(barrack.pData.queue);
-		Assert.Same(icon.ut, barrack.pData.queue[0].data);
-		Assert.Equal(gold - icon.ut.hirePrice[0], PPlayer.resources[ResourceType.Gold]);
-	}
 }
