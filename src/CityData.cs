@@ -37,10 +37,6 @@ public class WallData : BuildingData {
 public class StorageData : CityBuildingData {
 	public int[] capacity;
 	public ResourceType resorceType;
-
-	public override ResourceType resourceType {
-		get { return resorceType; }
-	}
 }
 
 [Serializable]
@@ -157,9 +153,9 @@ public class CityUnitData: Data, IUnitData {
 	}
 
 	/// <summary>
-	/// The resource that this unit stands for: a store's or mine's kind, none for the others.
+	/// The resource that units of this data carry as loot: none, as the player's units carry none.
 	/// </summary>
-	public virtual ResourceType resourceType {
+	public ResourceType resourceType {
 		get { return ResourceType.NoType; }
 	}
 

@@ -70,8 +70,6 @@ public class IABController : MonoBehaviour
 	{
 		Purchase offer = Array.Find(purchases, x => x.sku == paid.productId);
 		Production.AddToPlayer(ResourceType.Gem, offer.rubyCount + offer.getBonus());
-		// Gems are spent, not kept: consuming lets the store sell the same offer again.
-		GoogleIAB.consumeProduct(paid.productId);
 	}
 
 	private void PurchaseFailed(string error)

@@ -7,6 +7,5 @@ public enum SpawnType
 	Magic,
 	Hero,
 	Barracks,
-	Bridge,
-	Fighters
+	Bridge
 }

@@ -9,15 +9,8 @@ public static class AudioController
 	/// <summary>The music that plays, or null.</summary>
 	public static string playingMusic { get; private set; }
 
-	/// <summary>The last sound played and its volume.</summary>
-	public static string lastSound { get; private set; }
-	public static float lastVolume { get; private set; }
-
-	public static void Play(string audioID, float volume)
-	{
-		lastSound = audioID;
-		lastVolume = volume;
-	}
+	/// <summary>A sound: there is no sound device, so nothing plays.</summary>
+	public static void Play(string audioID, float volume) { }
 
 	public static void PlayMusic(string audioID) { playingMusic = audioID; }
 	public static void StopMusic() { playingMusic = null; }

@@ -1,7 +1,6 @@
 // Stand-in for Prime31's billing plug-in (Google In-App Billing): the calls and events that the game's
 // IABController uses. No store is here, so every purchase is answered as not paid unless a test says so.
 using System;
-using System.Collections.Generic;
 
 namespace Prime31
 {
@@ -36,22 +35,12 @@ namespace Prime31
 		/// <summary>False: the store answers every purchase as not paid. Only a test sets it.</summary>
 		public static bool answerPaid;
 
-		// Bought and not yet consumed products, which the store will not sell again until consumed.
-		static readonly HashSet<string> owned = new HashSet<string>();
-
 		public static void purchaseProduct(string sku)
 		{
 			if(!answerPaid)
 				GoogleIABManager.PurchaseFailed("Purchase not paid");
-			else if(!owned.Add(sku))
-				GoogleIABManager.PurchaseFailed("Item already owned");
 			else
 				GoogleIABManager.PurchaseSucceeded(new GooglePurchase { productId = sku });
-		}
-
-		public static void consumeProduct(string sku)
-		{
-			owned.Remove(sku);
 		}
 	}
 }

@@ -112,12 +112,12 @@ namespace UnityEngine
 		public TouchPhase phase { get; set; }
 	}
 
-	/// <summary>State that the host sets with the Set methods; a press is "down" for one frame.</summary>
+	/// <summary>State that the host sets with the Set methods; a press is "down" for one frame; no touches, the host presses with the mouse.</summary>
 	public static class Input
 	{
 		static Vector3 mouse;
 		static bool pressed, wasPressed, pressedDown;
-		static Touch[] touchList = new Touch[0];
+		static readonly Touch[] touchList = new Touch[0];
 		static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> keysThisFrame = new HashSet<KeyCode>();
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
@@ -138,7 +138,6 @@ namespace UnityEngine
 			pressed = buttonPressed;
 		}
 
-		public static void SetTouches(params Touch[] list) { touchList = list; }
 		public static void PressKey(KeyCode key) { keysDown.Add(key); }
 		public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
 
@@ -159,7 +158,6 @@ namespace UnityEngine
 		{
 			mouse = Vector3.zero;
 			pressed = wasPressed = pressedDown = false;
-			touchList = new Touch[0];
 			keysDown.Clear();
 			keysThisFrame.Clear();
 			axes.Clear();
