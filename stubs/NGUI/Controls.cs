@@ -27,21 +27,21 @@ public class UIToggle : MonoBehaviour
 {
 	static readonly List<UIToggle> toggles = new List<UIToggle>();
 
-	[SerializeField] bool mValue;
+	[SerializeField] bool ticked;
 	public int group;
 
 	public bool value
 	{
-		get { return mValue; }
+		get { return ticked; }
 		set
 		{
-			mValue = value;
+			ticked = value;
 			if(!value || group == 0)
 				return;
 			foreach(UIToggle other in toggles.ToArray())
 			{
 				if(other != this && other && other.group == group)
-					other.mValue = false;
+					other.ticked = false;
 			}
 		}
 	}
@@ -53,11 +53,11 @@ public class UIToggle : MonoBehaviour
 /// <summary>A bar filled to its value, from 0 to 1; the foreground widget is the filled part.</summary>
 public class UIProgressBar : MonoBehaviour
 {
-	[SerializeField] float mValue = 1f;
+	[SerializeField] float fill = 1f;
 
 	public UIWidget foregroundWidget;
 
-	public float value { get { return mValue; } set { mValue = Mathf.Clamp01(value); } }
+	public float value { get { return fill; } set { fill = Mathf.Clamp01(value); } }
 }
 
 /// <summary>A progress bar that the player can drag.</summary>
@@ -97,12 +97,12 @@ public class UIGrid : MonoBehaviour
 /// <summary>A scrolled area; its drag amount (0 to 1 on each axis) says where the content is scrolled to.</summary>
 public class UIScrollView : MonoBehaviour
 {
-	[NonSerialized] Vector2 mDragAmount;
+	[NonSerialized] Vector2 scrollPoint;
 
 	/// <summary>Scrolls to the amount, kept within the content: 0 is the top left, 1 the bottom right.</summary>
 	public void SetDragAmount(float x, float y, bool updateScrollbars)
 	{
-		mDragAmount = new Vector2(Mathf.Clamp01(x), Mathf.Clamp01(y));
+		scrollPoint = new Vector2(Mathf.Clamp01(x), Mathf.Clamp01(y));
 	}
 
 	/// <summary>Scrolls back to the top left.</summary>
@@ -129,18 +129,18 @@ public class UIDragScrollView : MonoBehaviour
 public class TypewriterEffect : MonoBehaviour
 {
 	[SerializeField] int charsPerSecond = 20;
-	[NonSerialized] float mShown;
+	[NonSerialized] float shownChars;
 
 	/// <summary>Starts revealing the label's text again from its first character.</summary>
 	public void ResetToBeginning()
 	{
-		mShown = 0f;
+		shownChars = 0f;
 	}
 
 	void Update()
 	{
 		UILabel label = GetComponent<UILabel>();
-		if(label != null && mShown < label.text.Length)
-			mShown = Mathf.Min(label.text.Length, mShown + charsPerSecond * Time.deltaTime);
+		if(label != null && shownChars < label.text.Length)
+			shownChars = Mathf.Min(label.text.Length, shownChars + charsPerSecond * Time.deltaTime);
 	}
 }

@@ -11,8 +11,8 @@ using UnityEngine;
 [Serializable]
 public class EventDelegate
 {
-	[SerializeField] MonoBehaviour mTarget;
-	[SerializeField] string mMethodName;
+	[SerializeField] MonoBehaviour receiver;
+	[SerializeField] string methodToCall;
 
 	EventDelegate()
 	{
@@ -20,29 +20,29 @@ public class EventDelegate
 
 	public EventDelegate(MonoBehaviour target, string methodName)
 	{
-		mTarget = target;
-		mMethodName = methodName;
+		receiver = target;
+		methodToCall = methodName;
 	}
 
 	/// <summary>Calls the method; a destroyed target is skipped, a missing method is logged.</summary>
 	internal void Execute()
 	{
-		if(mTarget == null || string.IsNullOrEmpty(mMethodName))
+		if(receiver == null || string.IsNullOrEmpty(methodToCall))
 			return;
 		MethodInfo method = null;
-		for(Type t = mTarget.GetType(); t != null && method == null; t = t.BaseType)
+		for(Type t = receiver.GetType(); t != null && method == null; t = t.BaseType)
 		{
 			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-			method = t.GetMethod(mMethodName, flags, null, Type.EmptyTypes, null);
+			method = t.GetMethod(methodToCall, flags, null, Type.EmptyTypes, null);
 		}
 		if(method == null)
 		{
-			Debug.LogError("EventDelegate: " + mTarget.GetType().Name + " has no method " + mMethodName + "()");
+			Debug.LogError("EventDelegate: " + receiver.GetType().Name + " has no method " + methodToCall + "()");
 			return;
 		}
 		try
 		{
-			method.Invoke(mTarget, null);
+			method.Invoke(receiver, null);
 		}
 		catch(TargetInvocationException e)
 		{

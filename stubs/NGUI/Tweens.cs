@@ -15,8 +15,8 @@ public abstract class UITweener : MonoBehaviour
 	public float duration = 1f;
 
 	// Progress from 0 (from) to 1 (to), and the way it goes.
-	[NonSerialized] float mFactor;
-	[NonSerialized] bool mReverse;
+	[NonSerialized] float played;
+	[NonSerialized] bool backwards;
 
 	public void PlayForward()
 	{
@@ -30,25 +30,25 @@ public abstract class UITweener : MonoBehaviour
 
 	void Play(bool reverse)
 	{
-		mReverse = reverse;
+		backwards = reverse;
 		enabled = true;
 	}
 
 	/// <summary>Puts the tweener back to where its way starts: `from` forward, `to` in reverse.</summary>
 	public void ResetToBeginning()
 	{
-		mFactor = mReverse ? 1f : 0f;
-		Sample(mFactor);
+		played = backwards ? 1f : 0f;
+		Sample(played);
 	}
 
 	void Update()
 	{
 		float step = duration > 0f ? Time.deltaTime / duration : 1f;
-		mFactor += mReverse ? -step : step;
-		bool done = mReverse ? mFactor <= 1e-5f : mFactor >= 1f - 1e-5f;
+		played += backwards ? -step : step;
+		bool done = backwards ? played <= 1e-5f : played >= 1f - 1e-5f;
 		if(done)
-			mFactor = mReverse ? 0f : 1f;
-		Sample(mFactor);
+			played = backwards ? 0f : 1f;
+		Sample(played);
 		if(done)
 			enabled = false;
 	}
@@ -90,8 +90,8 @@ public abstract class UITweener : MonoBehaviour
 		if(tween == null)
 			tween = go.AddComponent<T>();
 		tween.duration = duration;
-		tween.mFactor = 0f;
-		tween.mReverse = false;
+		tween.played = 0f;
+		tween.backwards = false;
 		tween.enabled = true;
 		return tween;
 	}
@@ -101,7 +101,7 @@ public abstract class UITweener : MonoBehaviour
 	{
 		if(duration > 0f)
 			return;
-		mFactor = 1f;
+		played = 1f;
 		Sample(1f);
 		enabled = false;
 	}
@@ -122,7 +122,7 @@ public class TweenAlpha : UITweener
 	public float to = 1f;
 
 	// The value when the object has no widget or panel.
-	[SerializeField] float mValue = 1f;
+	[SerializeField] float ownAlpha = 1f;
 
 	public float value
 	{
@@ -133,11 +133,11 @@ public class TweenAlpha : UITweener
 				return ((UIPanel)rect).alpha;
 			if(rect is UIWidget)
 				return ((UIWidget)rect).alpha;
-			return mValue;
+			return ownAlpha;
 		}
 		set
 		{
-			mValue = value;
+			ownAlpha = value;
 			UIRect rect = GetComponent<UIRect>();
 			if(rect is UIPanel)
 				((UIPanel)rect).alpha = value;
@@ -159,18 +159,18 @@ public class TweenColor : UITweener
 	public Color to = Color.white;
 
 	// The value when the object has no widget.
-	[SerializeField] Color mValue = Color.white;
+	[SerializeField] Color ownColor = Color.white;
 
 	Color value
 	{
 		get
 		{
 			UIWidget widget = GetComponent<UIWidget>();
-			return widget != null ? widget.color : mValue;
+			return widget != null ? widget.color : ownColor;
 		}
 		set
 		{
-			mValue = value;
+			ownColor = value;
 			UIWidget widget = GetComponent<UIWidget>();
 			if(widget != null)
 				widget.color = value;

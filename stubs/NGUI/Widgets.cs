@@ -29,23 +29,23 @@ public class UIWidget : UIRect
 {
 	public enum Pivot { Center, BottomRight }
 
-	[SerializeField] Color mColor = Color.white;
-	[SerializeField] int mWidth = 100;
-	[SerializeField] int mHeight = 100;
-	[SerializeField] Pivot mPivot = Pivot.Center;
-	[SerializeField] Material mMaterial;
+	[SerializeField] Color tint = Color.white;
+	[SerializeField] int pixelWidth;
+	[SerializeField] int pixelHeight;
+	[SerializeField] Pivot pivotPoint;
+	[SerializeField] Material drawMaterial;
 
-	public Color color { get { return mColor; } set { mColor = value; } }
-	public int width { get { return mWidth; } set { mWidth = value; } }
-	public int height { get { return mHeight; } set { mHeight = value; } }
-	public Pivot pivot { get { return mPivot; } set { mPivot = value; } }
-	public Material material { get { return mMaterial; } set { mMaterial = value; } }
+	public Color color { get { return tint; } set { tint = value; } }
+	public int width { get { return pixelWidth; } set { pixelWidth = value; } }
+	public int height { get { return pixelHeight; } set { pixelHeight = value; } }
+	public Pivot pivot { get { return pivotPoint; } set { pivotPoint = value; } }
+	public Material material { get { return drawMaterial; } set { drawMaterial = value; } }
 
 	/// <summary>The widget's alpha is its colour's; TweenAlpha fades it.</summary>
 	internal float alpha
 	{
-		get { return mColor.a; }
-		set { mColor.a = value; }
+		get { return tint.a; }
+		set { tint.a = value; }
 	}
 }
 
@@ -55,23 +55,23 @@ public class UIWidget : UIRect
 /// </summary>
 public class UILabel : UIWidget
 {
-	[SerializeField] string mText = "";
-	[NonSerialized] UILocalize mLocalize;
+	[SerializeField] string content = "";
+	[NonSerialized] UILocalize localizer;
 
-	public string text { get { return mText; } set { mText = value ?? ""; } }
+	public string text { get { return content; } set { content = value ?? ""; } }
 
 	/// <summary>The label's UILocalize on its object, added when it has none.</summary>
 	public UILocalize localize
 	{
 		get
 		{
-			if(mLocalize == null)
+			if(localizer == null)
 			{
-				mLocalize = GetComponent<UILocalize>();
-				if(mLocalize == null)
-					mLocalize = gameObject.AddComponent<UILocalize>();
+				localizer = GetComponent<UILocalize>();
+				if(localizer == null)
+					localizer = gameObject.AddComponent<UILocalize>();
 			}
-			return mLocalize;
+			return localizer;
 		}
 	}
 
@@ -85,17 +85,17 @@ public class UILabel : UIWidget
 /// <summary>A widget that shows a Unity sprite.</summary>
 public class UI2DSprite : UIWidget
 {
-	[SerializeField] Sprite mSprite;
+	[SerializeField] Sprite shownSprite;
 
-	public Sprite sprite2D { get { return mSprite; } set { mSprite = value; } }
+	public Sprite sprite2D { get { return shownSprite; } set { shownSprite = value; } }
 }
 
 /// <summary>A panel: its alpha (0 to 1) applies to the widgets under it.</summary>
 public class UIPanel : UIRect
 {
-	[SerializeField] float mAlpha = 1f;
+	[SerializeField] float opacity = 1f;
 
-	public float alpha { get { return mAlpha; } set { mAlpha = Mathf.Clamp01(value); } }
+	public float alpha { get { return opacity; } set { opacity = Mathf.Clamp01(value); } }
 
 	/// <summary>NGUI rebuilds the panel's draw calls here; nothing is drawn, so nothing is rebuilt.</summary>
 	public void Refresh()
