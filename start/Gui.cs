@@ -2,11 +2,44 @@
 // would, with the item that each list and floating group makes.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
 public static partial class Host
 {
+	// The pages that a toggle of the GUI manager shows: the page, the toggle, and the manager's
+	// widgets on it. The battle's two are on the HUD, the others in the scroll menu.
+	static readonly string[][] Pages =
+	{
+		new[] { "Shop", "shopToggle", "buildingCards" },
+		new[] { "Mage Tower", "mageTowerToggle", "kSpellIcons", "aSpellIcons", "availableSpellsLabel" },
+		new[] { "Bank", "bankToggle", "gemCards" },
+		new[] { "PvP", "pvpToggle", "pvpList", "pvpMapNode", "pvpRewardGrid", "pvpRewardCollectLabel", "pvpRewardCollectButton", "pvpRewardOn", "pvpRewardOff" },
+		new[] { "Rating", "ratingToggle", "ratingList", "ratingPanel", "ratingScroll", "pvpFoldHighlight", "defenseFoldHighlight", "pvpFoldButton", "defenseFoldButton" },
+		new[] { "Map", "mapMenuToggle", "mapNode", "navcoinLabel" },
+		new[] { "Combat Menu", "combatMenuToggle", "combatButtonPanelTweener", "combatEndButtonTweener", "combatIcons", "heroIcons", "spellIcons", "combatTasks", "resourceToggleSprite" },
+		new[] { "Combat Final", "combatFinalToggle", "combatFinalVictoryFold", "combatFinalDefeatedFold", "cUnitIcons" },
+	};
+
+	// The buttons of the handlers that no field of the GUI stands for: where each sits (a page,
+	// the HUD, or a field of the handler's class), and the handlers, named <Class>.<Method>.
+	static readonly string[][] Places =
+	{
+		new[] { "HUD", "GUIManager.ShowShopMenu", "GUIManager.ShowBankMenu", "GUIManager.PortalButton", "GUIManager.OnGoHomeButton",
+			"PopupGUI.ShowSettings", "PopupGUI.ShowShopTransition" },
+		new[] { "Rating", "GUIManager.RatingTop", "GUIManager.RatingShowMe" },
+		new[] { "Combat Final", "GUIManager.CombatFinalContinue" },
+		new[] { "heroPickMenu", "GUIManager.PickLeftHero", "GUIManager.PickRightHero", "GUIManager.Confirm" },
+		new[] { "resourceShortageGameObject", "PopupGUI.Cancel" },
+		new[] { "settingsGameObject", "PopupGUI.Cancel" },
+		new[] { "unitRangeGameObject", "PopupGUI.UnitRangeMinus", "PopupGUI.UnitRangePlus", "PopupGUI.Cancel" },
+		new[] { "upgradeFoldAlphaTweener", "GUIInfoWindow.Upgrade" },
+		new[] { "currentUpgradeFoldAlphaTweener", "GUIInfoWindow.CompleteUpgrade" },
+		new[] { "trainingUnitsPanel", "GUIBarrackWindow.CompleteQueue" },
+		new[] { "fold", "GUIArtshopWindow.Craft", "GUIArtshopWindow.PremiumCraft" },
+	};
+
 	static void RegisterGui()
 	{
 		var lists = new Dictionary<string, Type>
@@ -25,10 +58,8 @@ public static partial class Host
 			{ "notificationPrefab", typeof(FloatingNotification) }, { "warningPrefab", typeof(FloatingWarning) },
 			{ "numberPrefab", typeof(FloatingNumber) }, { "constructionPrefab", typeof(FloatingConstructionMenu) },
 			{ "FloatingGUI.pointer", typeof(FloatingPointer) }, { "manaParticlePrefab", typeof(ParticleSystem) },
-			{ "resourceParticlesPrefabs", typeof(ParticleSystem) },
+			{ "resourceParticlesPrefabs", typeof(ParticleSystem) }, { "GUIManager.pvpMap", typeof(Transform) },
 		};
-// A battle's loot bars, and the targets of their particles: Wood, Stone, Iron and Gold.
-		counts["GUIManager.combatResourceBars"] = counts["GUIManager.combatResourceParticleAttractors"] = 4;
 		foreach(var pair in lists)
 			listItems[pair.Key] = pair.Value;
 		foreach(var pair in prefabs)
@@ -48,40 +79,92 @@ public static partial class Host
 				made.Add(Child(root.transform, part.Name).AddComponent(part));
 			foreach(Component c in made)
 				Wire(c);
-			// The PvP map: an island for each of the player's 22 opponent and territory slots.
+			GUIManager gui = (GUIManager)made[0];
+			// The PvP map, a template that the GUI copies: an island for each of the player's 22
+			// opponent and territory slots.
 			for(int i = 0; i < 22; i++)
-				Child<IslandIcon>(Field<Transform>(made[0], "pvpMap"), "PvP Island " + i);
-			// The battle's final screen: its victory and defeat folds in one panel that opens with a clip.
-			GameObject final = Child(made[0].transform, "Combat Final");
-			Clips(final, "GUIManager.combatFinal");
-			Field<GameObject>(made[0], "combatFinalVictoryFold").transform.parent = final.transform;
-			Field<GameObject>(made[0], "combatFinalDefeatedFold").transform.parent = final.transform;
+				Child<IslandIcon>(Field<Transform>(gui, "pvpMap"), "PvP Island " + i);
+			Field<Collider2D>(gui, "dialogCollider").name = "DialogBackground";
+			// The pages, each shown while its toggle is on: the scroll menu's and the battle's.
+			Transform scroll = Field<UIPanel>(made[4], "scrollPanel").transform;
+			var pages = new Dictionary<string, Transform>();
+			foreach(string[] page in Pages)
+			{
+				Transform p = pages[page[0]] = Child(page[1] == "combatMenuToggle" || page[1] == "combatFinalToggle" ? gui.transform : scroll, page[0]).transform;
+				Field<UIToggle>(gui, page[1]).gameObject.AddComponent<UIToggledObjects>().activate.Add(p.gameObject);
+				for(int i = 2; i < page.Length; i++)
+					Top(gui, page[i]).transform.parent = p;
+				p.gameObject.SetActive(false);
+			}
+			// The battle's final screen opens with a clip.
+			Clips(pages["Combat Final"].gameObject, "GUIManager.combatFinal");
 			// The shop's category tabs.
-			Transform shop = Child(root.transform, "Shop").transform;
 			foreach(Category category in Enum.GetValues(typeof(Category)))
 			{
-				GameObject tab = Child(shop, "Category " + category);
+				GameObject tab = Child(pages["Shop"], "Category " + category);
 				Clips(tab, "BuildingCategory");
 				var c = tab.AddComponent<BuildingCategory>();
 				c.category = category;
 				Wire(c);
-				tab.AddComponent<UIButton>().onClick.Add(new EventDelegate(c, "Press"));
+				Button(tab).onClick.Add(new EventDelegate(c, "Press"));
 			}
-			// The modes of the HUD are one group of toggles: turning one on turns the others off.
-			foreach(string mode in new[] { "cityMenuToggle", "exploreMenuToggle", "combatMenuToggle", "combatFinalToggle", "mapMenuToggle" })
-				Field<UIToggle>(made[0], mode).group = 1;
+			// The HUD's modes are one group of toggles, the scroll menu's pages another: turning one
+			// on turns the others of its group off.
+			foreach(string mode in new[] { "cityMenuToggle", "exploreMenuToggle", "combatMenuToggle", "combatFinalToggle" })
+				Field<UIToggle>(gui, mode).group = 1;
+			foreach(string[] page in Pages)
+				Field<UIToggle>(gui, page[1]).group = page[1].StartsWith("combat", StringComparison.Ordinal) ? 1 : 2;
 			foreach(AnimationTweener t in root.GetComponentsInChildren<AnimationTweener>(true))
 				Set(t, "clipName", "Tween");
-			// A button for each handler that the GUI's buttons call, named <Class>.<Method>.
-			Transform buttons = Child(root.transform, "Buttons").transform;
-			foreach(Component c in made)
+			// The name popup's field, which sends its text to the popup's input check.
+			UIInput field = Child(Top(made[1], "inputRequestGameObject").transform, "Name Field").AddComponent<UIInput>();
+			field.onSubmit.Add(new EventDelegate((MonoBehaviour)made[1], "ConfirmInput", field, "value"));
+			Button(Top(made[1], "inputRequestConfirmLabel")).onClick.Add(new EventDelegate(field, "Submit"));
+			// A window is a page of the scroll menu too: its widgets are in its panel, shown while its
+			// toggle is on, and the panel starts hidden.
+			foreach(Window w in root.GetComponentsInChildren<Window>(true))
 			{
-				foreach(MethodInfo m in c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+				GameObject fold = Field<GameObject>(w, "fold");
+				w.toggle.group = 2;
+				w.toggle.gameObject.AddComponent<UIToggledObjects>().activate.Add(fold);
+				foreach(Transform child in new List<Transform>(w.transform.Cast<Transform>()))
 				{
-					if(m.ReturnType == typeof(void) && m.GetParameters().Length == 0 && !m.IsSpecialName)
-						Child(buttons, c.GetType().Name + "." + m.Name).AddComponent<UIButton>().onClick.Add(new EventDelegate((MonoBehaviour)c, m.Name));
+					if(child != fold.transform)
+						child.parent = fold.transform;
+				}
+				fold.SetActive(false);
+			}
+			// The buttons of the handlers that no field stands for, in the part that shows them.
+			Transform hud = Child(gui.transform, "HUD").transform;
+			foreach(string[] place in Places)
+			{
+				Transform parent = place[0] == "HUD" ? hud : pages.ContainsKey(place[0]) ? pages[place[0]] : null;
+				for(int i = 1; i < place.Length; i++)
+				{
+					string[] handler = place[i].Split('.');
+					var owner = (MonoBehaviour)made.Find(m => m.GetType().Name == handler[0]);
+					Button(Child(parent ?? Top(owner, place[0]).transform, place[i])).onClick.Add(new EventDelegate(owner, handler[1]));
 				}
 			}
+			// The fades and scalings that show and hide a part: from nothing to whole, still until the
+			// code plays them.
+			foreach(string fade in new[] { "buildingSelectionPanel", "combatButtonPanelTweener", "dialogMainTweener", "heroPickMainTweener" })
+			{
+				TweenAlpha tween = Field<Component>(gui, fade).GetComponent<TweenAlpha>();
+				tween.from = tween.value = 0f;
+				tween.enabled = false;
+			}
+			foreach(string fade in new[] { "upgradeFoldAlphaTweener", "currentUpgradeFoldAlphaTweener" })
+				Field<TweenAlpha>(made[5], fade).from = 0f;
+			TweenScale popup = Field<TweenScale>(made[1], "popupScaleTweener");
+			foreach(TweenScale scale in new[] { Field<TweenScale>(gui, "combatEndButtonTweener"), popup })
+			{
+				scale.from = scale.value = Vector3.zero;
+				scale.enabled = false;
+			}
+			// The selection menu goes once it has faded out; a popup once it has shrunk to nothing.
+			Field<UIPanel>(gui, "buildingSelectionPanel").GetComponent<TweenAlpha>().onFinished.Add(new EventDelegate(gui, "SelectionTransitionComplete"));
+			popup.onFinished.Add(new EventDelegate((MonoBehaviour)made[1], "PopupScaleTweenerCallback", popup, "tweenFactor"));
 		});
 	}
 }

@@ -1,41 +1,72 @@
-// The start's part of the player's input: a tap on the screen, a key, and a press on a GUI button,
-// each as the device and NGUI would deliver it.
+// The start's part of the player's input and of what the screen shows: a tap, a drag and the
+// mouse wheel on the screen, a key, a press on a GUI button, a drag between two of them, text typed
+// into a field, each as the device and NGUI would deliver it; and a look at the screen.
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 public static partial class Host
 {
+	const string commands = "Commands: look, press <button>, key <KeyCode>, tap <x> <y>, drag <x> <y> <x> <y>, drag <button> to <button>, scroll <amount>, type <text>";
+
 	/// <summary>
-	/// Runs one command line of the player's: press, key or tap.
+	/// Runs one command line of the player's.
 	/// </summary>
 	public static void Command(string line)
 	{
-		string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
-		if(words.Length == 2 && words[0] == "press")
-			Press(words[1]);
-		else if(words.Length == 2 && words[0] == "key")
-			Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
-		else if(words.Length == 3 && words[0] == "tap")
-			Tap(new Vector3(float.Parse(words[1]), float.Parse(words[2]), 0f));
-		else if(words.Length > 0)
-			Debug.Log("Commands: press <button>, key <KeyCode>, tap <x> <y>");
+		line = line.Trim();
+		int space = line.IndexOf(' ');
+		string verb = space < 0 ? line : line.Substring(0, space);
+		string rest = space < 0 ? "" : line.Substring(space + 1).Trim();
+		float[] numbers = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : float.NaN).ToArray();
+		bool points = numbers.Length > 0 && !numbers.Any(float.IsNaN);
+		int to = rest.IndexOf(" to ", StringComparison.Ordinal);
+		if(verb == "look" && rest == "")
+			Look();
+		else if(verb == "press" && rest != "")
+		{
+			if(!Press(rest))
+				Debug.Log("No button " + rest);
+		}
+		else if(verb == "key" && Enum.TryParse(rest, out KeyCode key))
+			Input.PressKey(key);
+		else if(verb == "tap" && points && numbers.Length == 2)
+			Tap(new Vector3(numbers[0], numbers[1], 0f));
+		else if(verb == "drag" && points && numbers.Length == 4)
+			Drag(new Vector3(numbers[0], numbers[1], 0f), new Vector3(numbers[2], numbers[3], 0f));
+		else if(verb == "drag" && to > 0)
+			Drag(rest.Substring(0, to).Trim(), rest.Substring(to + 4).Trim());
+		else if(verb == "scroll" && points && numbers.Length == 1)
+			Scroll(numbers[0]);
+		else if(verb == "type" && rest != "")
+			Type(rest);
+		else if(line != "")
+			Debug.Log(commands);
 	}
 
 	/// <summary>
-	/// Presses the active GUI button of that name, as NGUI sends OnClick to it.
+	/// Presses the button of that name that the player sees, as NGUI sends OnClick to it.
 	/// </summary>
 	public static bool Press(string button)
 	{
-		foreach(UIButton b in UnityEngine.Object.FindObjectsOfType<UIButton>())
+		GameObject go = Find(button);
+		if(go == null)
+			return false;
+		go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		return true;
+	}
+
+	static GameObject Find(string button)
+	{
+		foreach(var shown in Pressables())
 		{
-			if(b.name == button)
-			{
-				b.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
-				return true;
-			}
+			if(shown.Key == button)
+				return shown.Value;
 		}
-		Debug.Log("No button " + button);
-		return false;
+		return null;
 	}
 
 	/// <summary>
@@ -55,5 +86,211 @@ public static partial class Host
 	public static void Tap(Transform target)
 	{
 		Tap(Camera.main.WorldToScreenPoint(target.position));
+	}
+
+	/// <summary>
+	/// The mouse pressed at one screen point, moved to the other over a few frames, and released.
+	/// </summary>
+	public static void Drag(Vector3 from, Vector3 to)
+	{
+		const int steps = 10;
+		for(int i = 0; i <= steps; i++)
+		{
+			Input.SetMouse(Vector3.Lerp(from, to, (float)i / steps), true);
+			Engine.Step();
+		}
+		Input.SetMouse(to, false);
+		Engine.Step();
+	}
+
+	/// <summary>
+	/// NGUI's drag and drop from one button to another: the dragged one starts, the one under the
+	/// release gets the drop, then the dragged one ends.
+	/// </summary>
+	public static void Drag(string from, string to)
+	{
+		GameObject dragged = Find(from), target = Find(to);
+		if(dragged == null || target == null)
+		{
+			Debug.Log("No button " + (dragged == null ? from : to));
+			return;
+		}
+		dragged.SendMessage("OnDragStart", SendMessageOptions.DontRequireReceiver);
+		Engine.Step();
+		target.SendMessage("OnDrop", dragged, SendMessageOptions.DontRequireReceiver);
+		dragged.SendMessage("OnDragEnd", SendMessageOptions.DontRequireReceiver);
+		Engine.Step();
+	}
+
+	/// <summary>
+	/// The mouse wheel turned by that amount for one frame.
+	/// </summary>
+	public static void Scroll(float amount)
+	{
+		Input.SetAxis("Mouse ScrollWheel", amount);
+		Engine.Step();
+		Input.SetAxis("Mouse ScrollWheel", 0f);
+	}
+
+	/// <summary>
+	/// Types the text into the field that the player sees and submits it.
+	/// </summary>
+	public static void Type(string text)
+	{
+		UIInput field = UnityEngine.Object.FindObjectsOfType<UIInput>().FirstOrDefault(i => Shown(i.gameObject));
+		if(field == null)
+		{
+			Debug.Log("No field to type into");
+			return;
+		}
+		field.value = text;
+		field.Submit();
+	}
+
+	/// <summary>
+	/// Prints what the player sees: the buttons, each with its name and its text, the things of the
+	/// world that a tap reaches, each with its point on the screen, and a point of the ground, the
+	/// water and the edge where they show.
+	/// </summary>
+	public static void Look()
+	{
+		var lines = new List<string> { "Scene " + Application.loadedLevelName };
+		foreach(var shown in Pressables())
+		{
+			UILabel label = shown.Value.GetComponentsInChildren<UILabel>().FirstOrDefault(l => l.text != "");
+			lines.Add("  button " + shown.Key + (label != null ? "  \"" + label.text.Replace("\n", " ") + "\"" : ""));
+		}
+		Camera camera = Camera.main;
+		if(camera != null)
+		{
+			foreach(Collider c in UnityEngine.Object.FindObjectsOfType<Collider>())
+			{
+				if(c.gameObject.layer == LayersManager.clickableLayer)
+					World(lines, "thing", c.name == "Trig" ? c.transform.parent.name : c.name, camera, c.bounds.center);
+			}
+			foreach(Unit u in UnityEngine.Object.FindObjectsOfType<Unit>())
+			{
+				if(u.GetComponent<Collider>() == null)
+					World(lines, "unit", u.name, camera, u.transform.position);
+			}
+			foreach(string layer in new[] { "ground", "Water", "edge" })
+			{
+				Vector3? point = Ground(camera, LayerMask.NameToLayer(layer));
+				if(point != null)
+					lines.Add("  " + layer.ToLowerInvariant() + " at " + Point(point.Value));
+			}
+		}
+		Debug.Log(string.Join("\n", lines));
+	}
+
+	static void World(List<string> lines, string kind, string name, Camera camera, Vector3 at)
+	{
+		Vector3 p = camera.WorldToScreenPoint(at);
+		if(p.x >= 0 && p.y >= 0 && p.x < Screen.width && p.y < Screen.height)
+			lines.Add("  " + kind + " " + name.Replace("(Clone)", "") + " at " + Point(p));
+	}
+
+	static string Point(Vector3 p)
+	{
+		return Mathf.RoundToInt(p.x) + " " + Mathf.RoundToInt(p.y);
+	}
+
+	// The screen point nearest the middle whose first hit is on that layer.
+	static Vector3? Ground(Camera camera, int layer)
+	{
+		Vector3? best = null;
+		var middle = new Vector3(Screen.width / 2, Screen.height / 2, 0f);
+		for(int x = 20; x < Screen.width; x += 40)
+		{
+			for(int y = 20; y < Screen.height; y += 40)
+			{
+				var p = new Vector3(x, y, 0f);
+				RaycastHit hit;
+				if(Physics.Raycast(camera.ScreenPointToRay(p), out hit, 1000f, ~0) && hit.collider.gameObject.layer == layer
+					&& (best == null || (p - middle).sqrMagnitude < (best.Value - middle).sqrMagnitude))
+					best = p;
+			}
+		}
+		return best;
+	}
+
+	/// <summary>
+	/// The buttons and items of the GUI that the player sees and can press, each under a name of its
+	/// own: a list item's by its class and its place in the list, a button by the handler that it
+	/// calls, anything else by its object's name.
+	/// </summary>
+	static List<KeyValuePair<string, GameObject>> Pressables()
+	{
+		var found = new List<KeyValuePair<string, GameObject>>();
+		if(GUIManager.instance == null)
+			return found;
+		var seen = new Dictionary<string, int>();
+		foreach(Transform t in GUIManager.instance.transform.parent.GetComponentsInChildren<Transform>())
+		{
+			GameObject go = t.gameObject;
+			if(!Pressable(go) || !Shown(go))
+				continue;
+			string name = NameOf(go);
+			seen.TryGetValue(name, out int n);
+			seen[name] = n + 1;
+			found.Add(new KeyValuePair<string, GameObject>(n == 0 ? name : name + " " + (n + 1), go));
+		}
+		return found;
+	}
+
+	// A button with something to call, or an object that takes clicks or drops itself, whose
+	// collider takes touches: enabled, and not on the layer that the GUI's lock moves it to.
+	static bool Pressable(GameObject go)
+	{
+		Collider2D collider = go.GetComponent<Collider2D>();
+		if(collider != null && (!collider.enabled || go.layer == LayersManager.edgeLayer))
+			return false;
+		UIButton button = go.GetComponent<UIButton>();
+		if(button != null && button.enabled && button.onClick.Count > 0)
+			return true;
+		return go.GetComponentsInChildren<MonoBehaviour>(true).Any(m => m.gameObject == go && (m is DraggableGUIItem || !(m is UIButton) && m.GetType().GetMethod("OnClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null));
+	}
+
+	/// <summary>
+	/// Whether the player sees the object: it is active, and no widget, panel or fade above it is
+	/// transparent and nothing above it is scaled to nothing.
+	/// </summary>
+	static bool Shown(GameObject go)
+	{
+		if(!go.activeInHierarchy)
+			return false;
+		for(Transform t = go.transform; t != null; t = t.parent)
+		{
+			UIWidget widget = t.GetComponent<UIWidget>();
+			UIPanel panel = t.GetComponent<UIPanel>();
+			TweenAlpha fade = t.GetComponent<TweenAlpha>();
+			if(widget != null && widget.color.a < 0.001f || panel != null && panel.alpha < 0.001f || fade != null && fade.value < 0.001f || t.localScale.x == 0f)
+				return false;
+		}
+		return true;
+	}
+
+	static string NameOf(GameObject go)
+	{
+		for(Transform t = go.transform; t != null; t = t.parent)
+		{
+			GUIItem item = t.GetComponent<GUIItem>();
+			for(Transform l = t.parent; item != null && l != null; l = l.parent)
+			{
+				GUIItemList list = l.GetComponent<GUIItemList>();
+				if(list != null && list.list.Contains(item))
+				{
+					string name = item.GetType().Name + " " + list.list.IndexOf(item);
+					return t == go.transform ? name : name + " " + go.name;
+				}
+			}
+		}
+		FloatingElement floating = go.GetComponent<FloatingElement>();
+		if(floating != null)
+			return floating.GetType().Name + " " + Field<Transform>(floating, "target").name.Replace("(Clone)", "");
+		UIButton button = go.GetComponent<UIButton>();
+		if(button != null && button.onClick.Count > 0 && button.onClick[0].target != null && button.onClick[0].target.gameObject != go)
+			return button.onClick[0].target.GetType().Name + "." + button.onClick[0].methodName;
+		return go.name;
 	}
 }

@@ -45,7 +45,7 @@ public static partial class Host
 			episode.mapPrefab = Engine.RegisterPrefab("Episode " + (e + 1) + " Map", map =>
 			{
 				for(int level = -1; level < 3; level++)
-					Child<IslandIcon>(map.GetComponent<Transform>(), "Island " + level).levelIndex = level;
+					Child<IslandIcon>(map.GetComponent<Transform>(), "Island " + e + " " + level).levelIndex = level;
 			});
 			// The first episode ends on an island made by hand.
 			for(int level = 0; level < 3; level++)

@@ -36,18 +36,42 @@ public class UIToggle : MonoBehaviour
 		set
 		{
 			ticked = value;
+			Show();
 			if(!value || group == 0)
 				return;
 			foreach(UIToggle other in toggles.ToArray())
 			{
 				if(other != this && other && other.group == group)
+				{
 					other.ticked = false;
+					other.Show();
+				}
 			}
 		}
 	}
 
+	// Shows or hides the objects that the toggle's UIToggledObjects lists.
+	void Show()
+	{
+		UIToggledObjects objects = GetComponent<UIToggledObjects>();
+		if(objects != null)
+			objects.Set(ticked);
+	}
+
 	void Awake() { toggles.Add(this); }
 	void OnDestroy() { toggles.Remove(this); }
+}
+
+/// <summary>The objects that the toggle on its object shows while it is on.</summary>
+public class UIToggledObjects : MonoBehaviour
+{
+	public List<GameObject> activate = new List<GameObject>();
+
+	internal void Set(bool state)
+	{
+		foreach(GameObject go in activate)
+			NGUITools.SetActive(go, state);
+	}
 }
 
 /// <summary>A bar filled to its value, from 0 to 1; the foreground widget is the filled part.</summary>

@@ -5,14 +5,17 @@ using System.Runtime.ExceptionServices;
 using UnityEngine;
 
 /// <summary>
-/// Calls a parameterless method, public or not, of the target by name. Serialized, so a copy of a
-/// prefab calls the copy of its target.
+/// Calls a method, public or not, of the target by name: with no argument, or with the value of a
+/// property of another object, read when it is called. Serialized, so a copy of a prefab calls the
+/// copy of its target.
 /// </summary>
 [Serializable]
 public class EventDelegate
 {
 	[SerializeField] MonoBehaviour receiver;
 	[SerializeField] string methodToCall;
+	[SerializeField] Component argumentSource;
+	[SerializeField] string argumentProperty;
 
 	EventDelegate()
 	{
@@ -24,16 +27,29 @@ public class EventDelegate
 		methodToCall = methodName;
 	}
 
+	/// <summary>A delegate whose argument is the named property of the source.</summary>
+	public EventDelegate(MonoBehaviour target, string methodName, Component argumentSource, string argumentProperty) : this(target, methodName)
+	{
+		this.argumentSource = argumentSource;
+		this.argumentProperty = argumentProperty;
+	}
+
+	public MonoBehaviour target { get { return receiver; } }
+	public string methodName { get { return methodToCall; } }
+
 	/// <summary>Calls the method; a destroyed target is skipped, a missing method is logged.</summary>
 	internal void Execute()
 	{
 		if(receiver == null || string.IsNullOrEmpty(methodToCall))
 			return;
+		object[] args = null;
+		if(argumentSource != null)
+			args = new[] { argumentSource.GetType().GetProperty(argumentProperty).GetValue(argumentSource) };
 		MethodInfo method = null;
 		for(Type t = receiver.GetType(); t != null && method == null; t = t.BaseType)
 		{
 			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-			method = t.GetMethod(methodToCall, flags, null, Type.EmptyTypes, null);
+			method = t.GetMethod(methodToCall, flags, null, args == null ? Type.EmptyTypes : new[] { args[0].GetType() }, null);
 		}
 		if(method == null)
 		{
@@ -42,7 +58,7 @@ public class EventDelegate
 		}
 		try
 		{
-			method.Invoke(receiver, null);
+			method.Invoke(receiver, args);
 		}
 		catch(TargetInvocationException e)
 		{

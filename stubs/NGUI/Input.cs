@@ -1,4 +1,5 @@
-// Stand-in for the NGUI library: UICamera's hovered object, which the host sets, and UICursor.
+// Stand-in for the NGUI library: UICamera's hovered object, which the host sets, UICursor and UIInput.
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>NGUI's event camera: it sends OnClick and the drag messages to the object under the touch.</summary>
@@ -17,5 +18,19 @@ public static class UICursor
 	public static void Set(Sprite value)
 	{
 		sprite = value;
+	}
+}
+
+/// <summary>A text field: the text typed into it, handed on to its onSubmit delegates.</summary>
+public class UIInput : MonoBehaviour
+{
+	public string value = "";
+	public List<EventDelegate> onSubmit = new List<EventDelegate>();
+
+	/// <summary>Sends the text, as the field does when the player presses Enter.</summary>
+	public void Submit()
+	{
+		foreach(EventDelegate d in onSubmit.ToArray())
+			d.Execute();
 	}
 }

@@ -1,5 +1,6 @@
 // Stand-in for the NGUI library: UITweener and the alpha, colour, scale and position tweeners.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -17,6 +18,12 @@ public abstract class UITweener : MonoBehaviour
 	// Progress from 0 (from) to 1 (to), and the way it goes.
 	[NonSerialized] float played;
 	[NonSerialized] bool backwards;
+
+	/// <summary>Called each time the tweener reaches the end of its way.</summary>
+	public List<EventDelegate> onFinished = new List<EventDelegate>();
+
+	/// <summary>The progress: 0 at `from`, 1 at `to`.</summary>
+	public float tweenFactor { get { return played; } }
 
 	public void PlayForward()
 	{
@@ -49,8 +56,11 @@ public abstract class UITweener : MonoBehaviour
 		if(done)
 			played = backwards ? 0f : 1f;
 		Sample(played);
-		if(done)
-			enabled = false;
+		if(!done)
+			return;
+		enabled = false;
+		foreach(EventDelegate d in onFinished.ToArray())
+			d.Execute();
 	}
 
 	void Sample(float factor)

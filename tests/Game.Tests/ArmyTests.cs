@@ -11,9 +11,8 @@ public class ArmyTests : Scene
 
 	static void Interact(CityBuilding building)
 	{
-		Engine.Run(0.5f);
-		Host.Tap(Camera.main.WorldToScreenPoint(building.centerPosition));
-		Host.Press("GUIManager.BuildingInteract");
+		CityTests.Tap(building);
+		Press("GUIManager.BuildingInteract");
 	}
 
 	/// <summary>Builds the building through the shop and lets its build time pass.</summary>
@@ -21,13 +20,13 @@ public class ArmyTests : Scene
 	{
 		Production.SetResource(ResourceType.Gold, 500);
 		Production.SetResource(ResourceType.Wood, 100);
-		Host.Press("GUIManager.ShowShopMenu");
-		Host.Press("Category " + ((CityBuildingData)Data.GetByID(id)).category);
+		Press("GUIManager.ShowShopMenu");
+		Press("Category " + ((CityBuildingData)Data.GetByID(id)).category);
 		Engine.Run(1f);
 		BuildingCard card = Field<GUIItemList>(GUIManager.instance, "buildingCards").list.Cast<BuildingCard>()
 			.First(c => c.gameObject.activeSelf && Field<UILabel>(c, "nameLabel").text == id + "_name");
-		Field<UIButton>(card, "button").gameObject.SendMessage("OnClick");
-		Host.Press("GUIManager.ConfirmConstruction");
+		Press(card, "button");
+		Press("FloatingConstructionMenu.Confirm");
 		Engine.Run(0.2f);
 		PBuilding built = PItem.GetAll<PBuilding>().Last();
 		built.upgradeTimestamp = Production.currentTimestamp - 1;
@@ -48,18 +47,18 @@ public class ArmyTests : Scene
 		Interact(barrack);
 		var window = GUIBarrackWindow.instance;
 		int gold = PPlayer.resources[ResourceType.Gold], swordmen = barrack.pData.units[0].amount;
-		Icon(window.aUnitIcons, 30).portraitSprite.gameObject.SendMessage("OnClick");
-		Icon(window.aUnitIcons, 31).portraitSprite.gameObject.SendMessage("OnClick");
+		Press(Icon(window.aUnitIcons, 30), "portraitSprite");
+		Press(Icon(window.aUnitIcons, 31), "portraitSprite");
 		Assert.Equal(2, barrack.pData.queue.Count);
 		Assert.Equal(gold - 10 - 12, PPlayer.resources[ResourceType.Gold]);
 
 		// The crossbowman is cancelled from the queue, its price back.
-		Field<UIButton>(Icon(window.tUnitIcons, 31), "cancelButton").gameObject.SendMessage("OnClick");
+		Press(Icon(window.tUnitIcons, 31), "cancelButton");
 		Assert.Single(barrack.pData.queue);
 		Assert.Equal(gold - 10, PPlayer.resources[ResourceType.Gold]);
 
 		// The ironclad needs more episode progress.
-		Icon(window.aUnitIcons, 32).portraitSprite.gameObject.SendMessage("OnClick");
+		Press(Icon(window.aUnitIcons, 32), "portraitSprite");
 		Assert.Single(barrack.pData.queue);
 
 		barrack.pData.finishTimestamp = Production.currentTimestamp - 1;
@@ -68,17 +67,17 @@ public class ArmyTests : Scene
 		Assert.Equal(swordmen + 1, barrack.pData.units[0].amount);
 
 		// Finishing the queue now costs gems.
-		Icon(window.aUnitIcons, 31).portraitSprite.gameObject.SendMessage("OnClick");
+		Press(Icon(window.aUnitIcons, 31), "portraitSprite");
 		int gems = PPlayer.resources[ResourceType.Gem];
-		Host.Press("GUIBarrackWindow.CompleteQueue");
-		Host.Press("PopupGUI.Confirm");
+		Press("GUIBarrackWindow.CompleteQueue");
+		Press("PopupGUI.Confirm");
 		Assert.Empty(barrack.pData.queue);
 		Assert.True(PPlayer.resources[ResourceType.Gem] < gems);
 
-		Field<UIButton>(Icon(window.aUnitIcons, 30), "dismissButton").gameObject.SendMessage("OnClick");
+		Press(Icon(window.aUnitIcons, 30), "dismissButton");
 		Engine.Run(1f);
-		Host.Press("PopupGUI.UnitRangePlus");
-		Host.Press("PopupGUI.UnitRangeConfirm");
+		Press("PopupGUI.UnitRangePlus");
+		Press("PopupGUI.UnitRangeConfirm");
 		Assert.Equal(swordmen - 1, barrack.pData.units[0].amount);
 	}
 
@@ -91,11 +90,11 @@ public class ArmyTests : Scene
 		Interact(lab.unit as CityBuilding);
 		Assert.True(GUIManager.inLab);
 		var icon = Icon(Field<GUIItemList>(GUILabWindow.instance, "unitIcons"), 30);
-		icon.portraitSprite.gameObject.SendMessage("OnClick");
+		Press(icon, "portraitSprite");
 		Engine.Run(1f);
 		Production.SetResource(ResourceType.Wood, 100);
 		int gold = PPlayer.resources[ResourceType.Gold];
-		Host.Press("GUIInfoWindow.Upgrade");
+		Press("GUIInfoWindow.Upgrade");
 		Engine.Run(0.2f);
 		Assert.Equal(30, (int)lab.queuedUpgrade.Key);
 		Assert.Equal(gold - 200, PPlayer.resources[ResourceType.Gold]);
@@ -104,21 +103,8 @@ public class ArmyTests : Scene
 		Assert.Equal(2, PPlayer.getLevel(30));
 
 		// Grade 3 needs a lab of level 2: the info window offers no upgrade.
-		Host.Press("GUIInfoWindow.Upgrade");
-		Engine.Run(0.2f);
+		Assert.False(Host.Press("GUIInfoWindow.Upgrade"));
 		Assert.Equal(ID.None, lab.queuedUpgrade.Key);
-	}
-
-	static void Upgrade(CityBuilding building)
-	{
-		Engine.Run(0.5f);
-		Host.Tap(Camera.main.WorldToScreenPoint(building.centerPosition));
-		Host.Press("GUIManager.BuildingInfo");
-		Engine.Run(1f);
-		Host.Press("GUIInfoWindow.Upgrade");
-		Engine.Run(0.2f);
-		building.pData.upgradeTimestamp = Production.currentTimestamp - 1;
-		Engine.Run(1.5f);
 	}
 
 	static KnownSpellIcon Known(int spellID)
@@ -131,25 +117,31 @@ public class ArmyTests : Scene
 	{
 		StartGame();
 		Production.SetResource(ResourceType.Stone, 100);
-		Upgrade(Production.castle.unit as CityBuilding);
+		CityTests.Upgrade(Production.castle.unit as CityBuilding);
+		CityTests.Finish(Production.castle);
 		Build(34);
 		PMageTower tower = Production.mageTower;
 		Interact(tower.unit as CityBuilding);
 		Assert.True(GUIManager.inMageTower);
 		Assert.Equal(1, Player.spellSlots);
 
-		Field<UIButton>(Known(20), "button").gameObject.SendMessage("OnClick");
+		Press(Known(20), "button");
 		Assert.Equal(20, tower.availableSpells[0]);
 		// One slot at tower level 1: the second spell has no room.
-		Field<UIButton>(Known(21), "button").gameObject.SendMessage("OnClick");
+		Press(Known(21), "button");
 		Assert.DoesNotContain(21, tower.availableSpells);
-		Field<GUIItemList>(GUIManager.instance, "aSpellIcons").list[0].gameObject.SendMessage("OnClick");
+		Press(Field<GUIItemList>(GUIManager.instance, "aSpellIcons").list[0]);
 		Assert.Equal(0, tower.availableSpells[0]);
 
-		Field<UIButton>(Known(21), "infoButton").gameObject.SendMessage("OnClick");
-		Engine.Run(1f);
+		// The spell's next grade needs a tower of level 2.
 		Production.SetResource(ResourceType.Gold, 500);
-		Host.Press("GUIInfoWindow.Upgrade");
+		Production.SetResource(ResourceType.Wood, 100);
+		CityTests.Upgrade(tower.unit as CityBuilding);
+		CityTests.Finish(tower);
+		Interact(tower.unit as CityBuilding);
+		Press(Known(21), "infoButton");
+		Engine.Run(1f);
+		Press("GUIInfoWindow.Upgrade");
 		Engine.Run(0.2f);
 		Assert.Equal(21, (int)tower.queuedUpgrade.Key);
 		tower.finishTimestamp = Production.currentTimestamp - 1;

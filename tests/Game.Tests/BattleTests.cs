@@ -46,7 +46,7 @@ public class BattleTests : Scene
 	/// <summary>The attack button, then the barrack's boat and the hero's, each on the water.</summary>
 	internal static void Deploy()
 	{
-		Host.Press("GUIManager.StartCombat");
+		Press("GUIManager.StartCombat");
 		Icon("combatIcons", 0);
 		Tap(new Vector3(7f, 0f, 0f));
 		Icon("heroIcons", 0);
@@ -57,7 +57,7 @@ public class BattleTests : Scene
 	static void Icon(string list, int i)
 	{
 		var icon = Field<GUIItemList>(GUIManager.instance, list)[i];
-		Field<UIButton>(icon, "button").gameObject.SendMessage("OnClick");
+		Press(icon, "button");
 	}
 
 	static void Tap(Vector3 point)
@@ -71,7 +71,7 @@ public class BattleTests : Scene
 		for(float t = 0f; t < seconds && !condition(); t += Time.deltaTime)
 		{
 			if(GUIManager.inDialog)
-				Host.Press("GUIManager.DialogClick");
+				Press("GUIManager.DialogClick");
 			Engine.Step();
 		}
 		Assert.True(condition());
@@ -92,7 +92,7 @@ public class BattleTests : Scene
 	{
 		Enter(5);
 		PItem.GetAll<PHeroCamp>()[0].hero.bag.art = new[] { new PArt { id = 60, level = 1 } };
-		Host.Press("GUIManager.StartCombat");
+		Press("GUIManager.StartCombat");
 		Icon("combatIcons", 0);
 		// Boats need water: a tap on the island is refused.
 		Tap(new Vector3(0f, 0f, 0f));
@@ -187,7 +187,7 @@ public class BattleTests : Scene
 		Assert.False(Shown("combatFinalVictoryFold"));
 		Assert.Equal(units.victims.Count, Field<GUIItemList>(GUIManager.instance, "cUnitIcons").intendedAmount);
 		Assert.Equal(3 - units.victims.GetValueOrDefault(30), barrack.units[0].amount);
-		Host.Press("GUIManager.CombatFinalContinue");
+		Press("GUIManager.CombatFinalContinue");
 		Engine.Run(4f);
 		var island = Assert.IsType<ExploreSManager>(Static.instance.sManager);
 		Assert.False(island.map.battles[0].isLooted);
@@ -195,12 +195,12 @@ public class BattleTests : Scene
 		// Retreat before the attack, back to the island; then an interrupted attack is lost.
 		camp = island.map.battles[0];
 		Attack();
-		Host.Press("GUIManager.CancelCombat");
+		Press("GUIManager.CancelCombat");
 		Engine.Run(4f);
 		camp = Assert.IsType<ExploreSManager>(Static.instance.sManager).map.battles[0];
 		Attack();
-		Host.Press("GUIManager.StartCombat");
-		Host.Press("GUIManager.InterruptCombat");
+		Press("GUIManager.StartCombat");
+		Press("GUIManager.InterruptCombat");
 		Assert.True(Shown("combatFinalDefeatedFold"));
 		Assert.Equal(-1, Static.instance.Player.lastBattleID);
 	}
@@ -211,8 +211,8 @@ public class BattleTests : Scene
 		StartGame();
 		// The first episode is done: the second episode's first island, unlocked for its tokens.
 		PPlayer.episodeProgress[0] = 3;
-		Host.Press("GUIManager.PortalButton");
-		Host.Press("GUIManager.BuildingInteract");
+		Press("GUIManager.PortalButton");
+		Press("GUIManager.BuildingInteract");
 		ExploreTests.Click(ExploreTests.Island(1, 0));
 		Assert.Equal(2, PPlayer.resources[ResourceType.Token]);
 		PPlayer.savedScenarios["Explore_1_0"] = new PExploreScenario { seed = 3 };
@@ -270,7 +270,7 @@ public class BattleTests : Scene
 		Assert.Empty(born);
 
 		// The hero lands by the dragon: at 70% of its health it rises and flies to its first perch.
-		Host.Press("GUIManager.StartCombat");
+		Press("GUIManager.StartCombat");
 		Icon("heroIcons", 0);
 		Tap(new Vector3(0f, 0f, 7f));
 		Until(() => dragon.onTheMove);

@@ -9,20 +9,22 @@ public class CityTests : Scene
 		return (CityBuilding)PItem.GetAll<PBuilding>().Find(b => b.id == id).unit;
 	}
 
+	/// <summary>Taps the building once the camera has come to rest.</summary>
 	internal static void Tap(CityBuilding building)
 	{
+		Engine.Run(1f);
 		Host.Tap(Camera.main.WorldToScreenPoint(building.centerPosition));
 	}
 
 	/// <summary>Presses the shop card of that building in its category's tab.</summary>
 	internal static void Buy(int id)
 	{
-		Host.Press("GUIManager.ShowShopMenu");
-		Host.Press("Category " + ((CityBuildingData)Data.GetByID(id)).category);
+		Press("GUIManager.ShowShopMenu");
+		Press("Category " + ((CityBuildingData)Data.GetByID(id)).category);
 		Engine.Run(1f);
 		var cards = Field<GUIItemList>(GUIManager.instance, "buildingCards");
 		BuildingCard card = cards.list.Cast<BuildingCard>().First(c => c.gameObject.activeSelf && Field<UILabel>(c, "nameLabel").text == id + "_name");
-		Field<UIButton>(card, "button").gameObject.SendMessage("OnClick");
+		Press(card, "button");
 	}
 
 	/// <summary>Lets the building's timer run out, as time passing would.</summary>
@@ -32,13 +34,14 @@ public class CityTests : Scene
 		Engine.Run(1.5f);
 	}
 
-	/// <summary>Taps the building, opens its info and presses Upgrade once the window is shown.</summary>
-	static void Upgrade(CityBuilding building)
+	/// <summary>Taps the building, opens its info (the castle's is its interact) and presses Upgrade
+	/// once the window is shown.</summary>
+	internal static void Upgrade(CityBuilding building)
 	{
 		Tap(building);
-		Host.Press("GUIManager.BuildingInfo");
+		Press(building.data.ID == 51 ? "GUIManager.BuildingInteract" : "GUIManager.BuildingInfo");
 		Engine.Run(1f);
-		Host.Press("GUIInfoWindow.Upgrade");
+		Press("GUIInfoWindow.Upgrade");
 		Engine.Run(0.2f);
 	}
 
@@ -48,7 +51,7 @@ public class CityTests : Scene
 		StartGame();
 		int buildings = PItem.GetAll<PBuilding>().Count, gold = PPlayer.resources[ResourceType.Gold];
 		Buy(115);
-		Host.Press("GUIManager.ConfirmConstruction");
+		Press("FloatingConstructionMenu.Confirm");
 		Engine.Run(0.2f);
 		var mill = PItem.GetAll<PBuilding>().Last();
 		Assert.Equal(buildings + 1, PItem.GetAll<PBuilding>().Count);
@@ -61,19 +64,19 @@ public class CityTests : Scene
 		Assert.Null(mill.unit.GetComponentInChildren<Scaffold>());
 
 		Buy((int)ID.CityWall);
-		Host.Press("GUIManager.ConfirmConstruction");
+		Press("FloatingConstructionMenu.Confirm");
 		Engine.Run(0.2f);
 		Assert.Equal((int)ID.CityWall, PItem.GetAll<PBuilding>().Last().id);
 		Assert.Equal((int)ID.CityWall, GUIManager.instance.currentBuilding.data.ID);
 		Assert.NotSame(PItem.GetAll<PBuilding>().Last().unit, GUIManager.instance.currentBuilding);
 
 		// Too little stone for the lab: the popup asks for gems, and declining builds nothing.
-		Host.Press("GUIManager.CancelConstruction");
+		Press("FloatingConstructionMenu.Cancel");
 		Production.SetResource(ResourceType.Gold, 0);
 		Buy(52);
-		Host.Press("GUIManager.ConfirmConstruction");
+		Press("FloatingConstructionMenu.Confirm");
 		Engine.Run(0.2f);
-		Host.Press("PopupGUI.Cancel");
+		Press("PopupGUI.Cancel");
 		Engine.Run(0.2f);
 		Assert.Equal(buildings + 2, PItem.GetAll<PBuilding>().Count);
 	}
@@ -108,7 +111,8 @@ public class CityTests : Scene
 		var barrack = Building(43);
 		Upgrade(barrack);
 		Assert.True(Production.BuildingIsCurrentlyUpgrading(barrack.pData));
-		Host.Press("GUIManager.BuildingCancel");
+		Tap(barrack);
+		Press("GUIManager.BuildingCancel");
 		Assert.False(Production.BuildingIsCurrentlyUpgrading(barrack.pData));
 		Assert.Equal(1, barrack.pData.level);
 
@@ -117,10 +121,11 @@ public class CityTests : Scene
 		Production.SetResource(ResourceType.Wood, 100);
 		int buildings = PItem.GetAll<PBuilding>().Count;
 		Buy(115);
-		Host.Press("GUIManager.ConfirmConstruction");
+		Press("FloatingConstructionMenu.Confirm");
 		Engine.Run(0.2f);
 		Assert.Equal(buildings + 1, PItem.GetAll<PBuilding>().Count);
-		Host.Press("GUIManager.BuildingCancel");
+		Tap((CityBuilding)PItem.GetAll<PBuilding>().Last().unit);
+		Press("GUIManager.BuildingCancel");
 		Engine.Step();
 		Assert.Equal(buildings, PItem.GetAll<PBuilding>().Count);
 		Assert.DoesNotContain(CityBuilding.buildingList, b => b.data.ID == 115);
@@ -195,10 +200,10 @@ public class CityTests : Scene
 		Buy((int)ID.CityWall);
 		for(int i = 0; i < 3; i++)
 		{
-			Host.Press("GUIManager.ConfirmConstruction");
+			Press("FloatingConstructionMenu.Confirm");
 			Engine.Run(0.2f);
 		}
-		Host.Press("GUIManager.CancelConstruction");
+		Press("FloatingConstructionMenu.Cancel");
 		Engine.Run(1f);
 		CityWall[] walls = PItem.GetAll<PBuilding>().FindAll(b => b.id == 118).Select(b => (CityWall)b.unit).ToArray();
 		Assert.Equal(new[] { new Vector3(-1f, 0f, -1f), new Vector3(0f, 0f, -1f), new Vector3(1f, 0f, -1f) }, Places(walls));
@@ -206,7 +211,7 @@ public class CityTests : Scene
 		// The middle piece's interact takes its whole row, which then moves as one.
 		Tap(walls[1]);
 		Assert.True(Field<UIButton>(GUIManager.instance, "buildingInteractButton").gameObject.activeSelf);
-		Host.Press("GUIManager.BuildingInteract");
+		Press("GUIManager.BuildingInteract");
 		Assert.Equal(3, GUIManager.instance.currentBuildings.Count);
 		Drag(walls[1], new Vector3(2f, 0f, -1f));
 		Vector3[] moved = { new Vector3(1f, 0f, -1f), new Vector3(2f, 0f, -1f), new Vector3(3f, 0f, -1f) };
@@ -216,7 +221,7 @@ public class CityTests : Scene
 		Assert.Equal(moved, Places(walls));
 
 		// Interact again turns the row a quarter; each piece shows its joint with the piece at -z.
-		Host.Press("GUIManager.BuildingInteract");
+		Press("GUIManager.BuildingInteract");
 		Engine.Run(0.2f);
 		Vector3[] turned = { new Vector3(1f, 0f, -3f), new Vector3(1f, 0f, -2f), new Vector3(1f, 0f, -1f) };
 		Assert.Equal(turned, Places(walls));
@@ -232,24 +237,24 @@ public class CityTests : Scene
 	{
 		StartGame();
 		Tap(Building(51));
-		Host.Press("GUIManager.BuildingInteract");
+		Press("GUIManager.BuildingInteract");
 		Assert.True(GUIManager.inInfo);
 		Assert.False(GUIManager.inMap);
 		Engine.Run(0.5f);
 		Tap(Building(55));
-		Host.Press("GUIManager.BuildingInteract");
+		Press("GUIManager.BuildingInteract");
 		Assert.True(GUIManager.inMap);
 		Engine.Run(0.5f);
 		Tap(Building(44));
-		Host.Press("GUIManager.BuildingInteract");
+		Press("GUIManager.BuildingInteract");
 		Assert.True(GUIHeroWindow.instance.toggle.value);
 		Engine.Run(0.5f);
 		Tap(Building(43));
-		Host.Press("GUIManager.BuildingInteract");
+		Press("GUIManager.BuildingInteract");
 		Assert.True(GUIManager.inBarrack);
 
 		// The barrack's notification of free room leads to the same window.
-		Host.Press("ScrollMenu.CloseButton");
+		Press("ScrollMenu.CloseButton");
 		FloatingGUI.instance.UseViaNotification(Building(43));
 		Assert.True(GUIManager.inBarrack);
 	}
@@ -270,7 +275,7 @@ public class CityTests : Scene
 		int space = Production.GetResourceSpace(ResourceType.Gold);
 		Production.SetResource(ResourceType.Gold, Production.resourceLimits[ResourceType.Gold] - 30);
 		Tap(Building(114));
-		Host.Press("GUIManager.BuildingInteract");
+		Press("GUIManager.BuildingInteract");
 		Assert.Equal(Production.resourceLimits[ResourceType.Gold], PPlayer.resources[ResourceType.Gold]);
 		Assert.Equal(capacity - 30, mine.resourceAmount);
 		Assert.Contains(TextGUI.instance.GetComponentsInChildren<UILabel>(), l => l.text == "gui_warning_nostoragespace");
@@ -284,16 +289,19 @@ public class CityTests : Scene
 		Upgrade(store.unit as CityBuilding);
 		int gems = PPlayer.resources[ResourceType.Gem];
 		int price = Mathf.CeilToInt(GamePricing.speedUpPrice(Production.GetBuildingUpgradeTime(store)));
-		Host.Press("GUIManager.BuildingFinishUpgrade");
-		Host.Press("PopupGUI.Confirm");
+		Tap(store.unit as CityBuilding);
+		Press("GUIManager.BuildingFinishUpgrade");
+		Press("PopupGUI.Confirm");
 		Engine.Run(0.2f);
 		Assert.Equal(2, store.level);
 		Assert.InRange(PPlayer.resources[ResourceType.Gem], gems - price - 1, gems - price + 1);
 
 		Production.SetResource(ResourceType.Gem, 0);
+		Production.SetResource(ResourceType.Wood, 100);
 		Upgrade(Building(43));
-		Host.Press("GUIManager.BuildingFinishUpgrade");
-		Host.Press("PopupGUI.Confirm");
+		Tap(Building(43));
+		Press("GUIManager.BuildingFinishUpgrade");
+		Press("PopupGUI.Confirm");
 		Assert.True(GUIManager.inBankMenu);
 		Assert.Equal(1, Building(43).pData.level);
 	}

@@ -11,10 +11,9 @@ public class DefenseTests : Scene
 		// The defense tutorial is done (TutorialTests completes its line), so the port offers it.
 		PPlayer.tutorialComplete[TutorialLines.defTutor] = true;
 		CityBuilding port = (CityBuilding)PItem.GetAll<PBuilding>().Find(b => b.id == 55).unit;
-		UIButton defense = Field<UIButton>(GUIManager.instance, "portalDefenseButton");
-		Host.Tap(Camera.main.WorldToScreenPoint(port.centerPosition));
-		defense.gameObject.SendMessage("OnClick");
-		Host.Press("PopupGUI.Confirm");
+		CityTests.Tap(port);
+		Press("GUIManager.PortalDefense");
+		Press("PopupGUI.Confirm");
 		Engine.Run(4f);
 		Assert.Equal("DefenseScene", Application.loadedLevelName);
 		// The town stands: every building, the barrack's five swordsmen and the camp's hero.
@@ -29,7 +28,7 @@ public class DefenseTests : Scene
 		{
 			Assert.Equal(new[] { wave, 3 }, units.generator.getWaves);
 			Assert.Equal(new[] { 15 + 5 * wave + "", 50 * wave + "", "-0" }, rates.Take(3).Select(l => l.text));
-			Host.Press("GUIManager.StartCombat");
+			Press("GUIManager.StartCombat");
 			Engine.Run(8f);
 			var enemies = units.getUnitsByTeam(UnitTeam.Defenders);
 			Assert.Equal(wave * (wave + 1) / 2, Object.FindObjectsOfType<BoatWave>().Length);
@@ -44,15 +43,15 @@ public class DefenseTests : Scene
 		Assert.True(units.resourcesLoot[ResourceType.Stone] >= 150 && units.resourcesLoot[ResourceType.Gold] > 50);
 		Assert.Equal(20 + 10, PPlayer.resources[ResourceType.RatingTD]);
 		Assert.True(Field<GameObject>(GUIManager.instance, "combatFinalVictoryFold").activeInHierarchy);
-		Host.Press("GUIManager.CombatFinalContinue");
+		Press("GUIManager.CombatFinalContinue");
 		Engine.Run(4f);
 		Assert.Equal("NewCity", Application.loadedLevelName);
 
 		// Right after a defense the next one waits: the popup offers no confirmation.
-		Host.Tap(Camera.main.WorldToScreenPoint(port.centerPosition));
-		defense.gameObject.SendMessage("OnClick");
-		Assert.False(Field<UILabel>(PopupGUI.instance, "characterConfirmConfirmLabel").transform.parent.gameObject.activeSelf);
+		CityTests.Tap(CityTests.Building(55));
+		Press("GUIManager.PortalDefense");
+		Assert.False(Host.Press("PopupGUI.Confirm"));
 		Assert.Equal("gui_towndefense_wait", Field<UILabel>(PopupGUI.instance, "characterConfirmDescriptionLabel").text);
-		Host.Press("PopupGUI.Cancel");
+		Press("PopupGUI.Cancel");
 	}
 }

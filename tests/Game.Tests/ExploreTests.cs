@@ -14,9 +14,10 @@ public class ExploreTests : Scene
 		return map.GetComponentsInChildren<IslandIcon>().First(i => i.levelIndex == level);
 	}
 
-	internal static void Click(Component c)
+	/// <summary>Presses the island's icon by its name on the screen.</summary>
+	internal static void Click(IslandIcon island)
 	{
-		c.gameObject.SendMessage("OnClick");
+		Press(island.name);
 	}
 
 	/// <summary>Sails from the port to the next island, generated from that seed.</summary>
@@ -24,8 +25,8 @@ public class ExploreTests : Scene
 	{
 		if(seed != 0)
 			PPlayer.savedScenarios["Explore_0_1"] = new PExploreScenario { seed = seed };
-		Host.Press("GUIManager.PortalButton");
-		Host.Press("GUIManager.BuildingInteract");
+		Press("GUIManager.PortalButton");
+		Press("GUIManager.BuildingInteract");
 		Click(Island(0, 1));
 		Engine.Run(4f);
 		return (ExploreSManager)Static.instance.sManager;
@@ -35,8 +36,8 @@ public class ExploreTests : Scene
 	internal static ExploreSManager Citadel()
 	{
 		PPlayer.episodeProgress[0] = 2;
-		Host.Press("GUIManager.PortalButton");
-		Host.Press("GUIManager.BuildingInteract");
+		Press("GUIManager.PortalButton");
+		Press("GUIManager.BuildingInteract");
 		Click(Island(0, 2));
 		Click(Island(0, 2));
 		Engine.Run(4f);
@@ -107,7 +108,7 @@ public class ExploreTests : Scene
 		Tap(wood.transform.position + Vector3.up * 0.5f);
 		Engine.Run(4f);
 		Assert.Equal(stock + 25, PPlayer.resources[ResourceType.Wood]);
-		Host.Press("GUIManager.OnGoHomeButton");
+		Press("GUIManager.OnGoHomeButton");
 		Engine.Run(4f);
 		Assert.Equal("NewCity", Application.loadedLevelName);
 		island = Sail();
@@ -160,7 +161,7 @@ public class ExploreTests : Scene
 		// Too little wood: the shortage popup is cancelled and nothing is built.
 		Production.SetResource(ResourceType.Wood, 20);
 		Tap(trig);
-		Host.Press("PopupGUI.Cancel");
+		Press("PopupGUI.Cancel");
 		Assert.False(bridge.isBuilt);
 		Production.SetResource(ResourceType.Wood, 80);
 		Tap(trig);
@@ -186,7 +187,7 @@ public class ExploreTests : Scene
 		for(int i = 0; i < 180 && Field<bool>(Static.instance.sManager, "inCombat"); i++)
 			Engine.Run(1f);
 		Assert.True(Field<GameObject>(GUIManager.instance, "combatFinalVictoryFold").activeInHierarchy);
-		Host.Press("GUIManager.CombatFinalContinue");
+		Press("GUIManager.CombatFinalContinue");
 		Engine.Run(4f);
 	}
 
@@ -207,8 +208,8 @@ public class ExploreTests : Scene
 		Assert.Equal("NewCity", Application.loadedLevelName);
 		Assert.Equal(2, PPlayer.episodeProgress[0]);
 		Assert.False(PPlayer.savedScenarios.ContainsKey("Explore_0_1"));
-		Host.Press("GUIManager.PortalButton");
-		Host.Press("GUIManager.BuildingInteract");
+		Press("GUIManager.PortalButton");
+		Press("GUIManager.BuildingInteract");
 		Assert.Equal(IslandIcon.IconState.complete, Field<IslandIcon.IconState>(Island(0, 1), "state"));
 		Assert.Equal(IslandIcon.IconState.locked, Field<IslandIcon.IconState>(Island(0, 2), "state"));
 	}
@@ -218,15 +219,15 @@ public class ExploreTests : Scene
 	{
 		StartGame();
 		PPlayer.episodeProgress[0] = 2;
-		Host.Press("GUIManager.PortalButton");
-		Host.Press("GUIManager.BuildingInteract");
+		Press("GUIManager.PortalButton");
+		Press("GUIManager.BuildingInteract");
 		Assert.Equal(IslandIcon.IconState.complete, Field<IslandIcon.IconState>(Island(0, 1), "state"));
 		Assert.Equal(IslandIcon.IconState.project, Field<IslandIcon.IconState>(Island(1, 0), "state"));
 
 		// One token short of the island's two: the shortage popup is cancelled and nothing is paid.
 		Production.SetResource(ResourceType.Token, 1);
 		Click(Island(0, 2));
-		Host.Press("PopupGUI.Cancel");
+		Press("PopupGUI.Cancel");
 		Assert.Equal(1, PPlayer.resources[ResourceType.Token]);
 		Assert.Equal(IslandIcon.IconState.locked, Field<IslandIcon.IconState>(Island(0, 2), "state"));
 

@@ -36,7 +36,7 @@ public class PaymentTests : Scene
 		int gems = PPlayer.resources[ResourceType.Gem];
 		Production.instance.Pay(price, () => paid++);
 		Assert.Equal(1, paid);
-		Host.Press("PopupGUI.Confirm");
+		Press("PopupGUI.Confirm");
 		Assert.Equal(2, paid);
 		Assert.Equal(0, PPlayer.resources[ResourceType.Stone]);
 		Assert.Equal(gems - Mathf.CeilToInt(GamePricing.resPrice(ResourceType.Stone, 10)), PPlayer.resources[ResourceType.Gem]);
@@ -45,7 +45,7 @@ public class PaymentTests : Scene
 		price = new EnumDictionary();
 		price[ResourceType.Iron] = 100000;
 		Production.instance.Pay(price, () => paid++);
-		Host.Press("PopupGUI.Confirm");
+		Press("PopupGUI.Confirm");
 		Assert.Equal(2, paid);
 		Assert.True(GUIManager.inBankMenu);
 	}

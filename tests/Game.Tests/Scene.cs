@@ -16,8 +16,11 @@ public abstract class Scene : IDisposable
 {
 	protected readonly StringWriter log = new StringWriter();
 
+	static Scene current;
+
 	protected Scene()
 	{
+		current = this;
 		NewProcess();
 		Engine.output = log;
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
@@ -114,6 +117,31 @@ public abstract class Scene : IDisposable
 		NewProcess();
 		Engine.output = log;
 		StartGame();
+	}
+
+	/// <summary>Presses the button of that name once the player sees it, within a second.</summary>
+	protected internal static void Press(string button)
+	{
+		for(int frame = 0; !Host.Press(button); frame++)
+		{
+			if(frame == 50)
+			{
+				Host.Look();
+				string text = current.log.ToString();
+				Assert.Fail("No button " + button + ", " + text.Substring(text.LastIndexOf("Scene ")));
+			}
+			Engine.Step();
+		}
+	}
+
+	/// <summary>Presses a button of a list's item by the name that the screen gives it: the item's
+	/// class and place in its list, and the button's own name where it is not the item.</summary>
+	protected internal static void Press(GUIItem item, string button = null)
+	{
+		Transform t = item.transform.parent;
+		while(t.GetComponent<GUIItemList>() == null)
+			t = t.parent;
+		Press(item.GetType().Name + " " + t.GetComponent<GUIItemList>().list.IndexOf(item) + (button == null ? "" : " " + button));
 	}
 
 	/// <summary>A field of the game's, public or not, as the inspector shows it.</summary>

@@ -16,7 +16,7 @@ public class StartTests : Scene
 		Input.PressKey(KeyCode.Escape);
 		Engine.Step();
 		Assert.False(Engine.quitting);
-		Host.Press("PopupGUI.Confirm");
+		Press("PopupGUI.Confirm");
 		Assert.True(Engine.quitting);
 	}
 
@@ -70,7 +70,8 @@ public class StartTests : Scene
 	{
 		StartGame();
 		Assert.Equal(1f, AudioController.GetCategoryVolume("Music"));
-		Host.Press("PopupGUI.ToggleMusic");
+		Press("PopupGUI.ShowSettings");
+		Press("PopupGUI.ToggleMusic");
 		Assert.Equal(0f, AudioController.GetCategoryVolume("Music"));
 		Assert.Null(AudioController.playingMusic);
 

@@ -39,7 +39,7 @@ public class TutorialTests : Scene
 	static void Tap()
 	{
 		Engine.Run(1f);
-		Host.Press("GUIManager.DialogClick");
+		Press("GUIManager.DialogClick");
 	}
 
 	static string Said()
@@ -85,13 +85,13 @@ public class TutorialTests : Scene
 
 		// A second tap while the next dialog waits for its time is the old dialog's, and is dropped.
 		Tap();
-		Host.Press("GUIManager.DialogClick");
+		Press("GUIManager.DialogClick");
 		Assert.Equal("tut_0 left", Said());
 		Engine.Run(1f);
 		Assert.Equal("tut_1 right", Said());
 		Assert.Equal(((MeleeData)Data.GetByID(3)).mainImage, Field<Sprite>(GUIManager.instance, "rightCharacter"));
 		Tap();
-		Host.Press("GUIManager.StartCombat");
+		Press("GUIManager.StartCombat");
 		foreach(int step in new[] { 2, 3 })
 		{
 			Assert.Equal(step, main.currentStep);
@@ -101,15 +101,14 @@ public class TutorialTests : Scene
 			Engine.Run(1f);
 		Assert.True((goblin.transform.position - place.transform.position).magnitude < 0.2f);
 
-		// The hero's button is the one to press: a tap on the highlight before it does nothing.
+		// The hero's button is the one to press: the highlight is not shown before it.
 		HighLighting highlight = GUIManager.instance.transform.root.GetComponentInChildren<HighLighting>();
-		GameObject region = Field<UIWidget>(highlight, "region").gameObject;
-		region.SendMessage("OnClick");
+		Assert.False(Host.Press("HighLighting.RegionTap"));
 		Assert.Equal(4, main.currentStep);
 		Assert.True(GUIManager.guiLocked);
-		((CombatIconHero)Field<GUIItemList>(GUIManager.instance, "heroIcons").list[0]).iconSprite.gameObject.SendMessage("OnClick");
+		Press(Field<GUIItemList>(GUIManager.instance, "heroIcons").list[0], "iconSprite");
 		Assert.True(Field<GameObject>(highlight, "overlay").activeSelf);
-		region.SendMessage("OnClick");
+		Press("HighLighting.RegionTap");
 
 		// The side scripts complete their lines, and the defense tutorial goes on in its scene.
 		Assert.Equal("city_0 left", Said());
@@ -147,7 +146,7 @@ public class TutorialTests : Scene
 		{
 			Assert.Equal("city_0 none", Said());
 			CityTests.Buy(id);
-			Host.Press("GUIManager.ConfirmConstruction");
+			Press("FloatingConstructionMenu.Confirm");
 			Engine.Run(0.2f);
 			CityTests.Finish(PItem.GetAll<PBuilding>().Last());
 		}
@@ -161,8 +160,8 @@ public class TutorialTests : Scene
 
 		// On the island, the step waits for its chest, not for another one.
 		PPlayer.savedScenarios["Explore_0_1"] = new PExploreScenario { seed = 8 };
-		Host.Press("GUIManager.PortalButton");
-		Host.Press("GUIManager.BuildingInteract");
+		Press("GUIManager.PortalButton");
+		Press("GUIManager.BuildingInteract");
 		ExploreTests.Click(ExploreTests.Island(0, 1));
 		while(Application.loadedLevelName != "ExploreNextGen")
 			Engine.Step();
@@ -187,7 +186,7 @@ public class TutorialTests : Scene
 	{
 		StartGame();
 		int gems = PPlayer.resources[ResourceType.Gem];
-		Host.Press("GUIManager.ShowBankMenu");
+		Press("GUIManager.ShowBankMenu");
 		Assert.True(GUIManager.inBankMenu);
 		var cards = Field<GUIItemList>(GUIManager.instance, "gemCards");
 		Assert.Equal(5, cards.activeCount);
@@ -196,13 +195,13 @@ public class TutorialTests : Scene
 
 		// The billing stand-in answers not paid: no gems, and the game says so, for each offer.
 		foreach(int offer in new[] { 0, 3 })
-			Field<UIButton>(cards.list[offer], "buyButton").gameObject.SendMessage("OnClick");
+			Press(cards.list[offer], "buyButton");
 		Assert.Equal(gems, PPlayer.resources[ResourceType.Gem]);
 		Assert.Equal(2, TextGUI.instance.GetComponentsInChildren<UILabel>(true).Count(l => l.text == "gui_warning_purchasefailed"));
 
 		// Paid, as only a test's own call makes it: 250 gems and their 5% bonus.
 		GoogleIAB.answerPaid = true;
-		Field<UIButton>(cards.list[1], "buyButton").gameObject.SendMessage("OnClick");
+		Press(cards.list[1], "buyButton");
 		Assert.Equal(gems + 262, PPlayer.resources[ResourceType.Gem]);
 	}
 

@@ -8,7 +8,7 @@ public class WindowTests : Scene
 	{
 		Barrack barrack = (Barrack)PItem.GetAll<PBarrack>()[0].unit;
 		Host.Tap(Camera.main.WorldToScreenPoint(barrack.centerPosition));
-		Host.Press("GUIManager.BuildingInteract");
+		Press("GUIManager.BuildingInteract");
 		return barrack;
 	}
 
@@ -19,7 +19,7 @@ public class WindowTests : Scene
 		Barrack barrack = TapBarrack();
 		Assert.Same(barrack, Window.currentBuilding);
 		Assert.True(GUIManager.inBarrack);
-		Host.Press("ScrollMenu.CloseButton");
+		Press("ScrollMenu.CloseButton");
 		Assert.False(GUIManager.inBarrack);
 	}
 }
