@@ -155,6 +155,15 @@ public class ArmyTests : Scene
 		tower.finishTimestamp = Production.currentTimestamp - 1;
 		Engine.Run(1f);
 		Assert.Equal(2, PPlayer.getLevel(21));
+
+		// A tower of level 2 has two slots; with both filled, the tower
+		// tells of a spell that can be graded.
+		Production.SetResource(ResourceType.Wood, 100);
+		Upgrade(tower.unit as CityBuilding);
+		Interact(tower.unit as CityBuilding);
+		Field<UIButton>(Known(20), "button").gameObject.SendMessage("OnClick");
+		Field<UIButton>(Known(22), "button").gameObject.SendMessage("OnClick");
+		Assert.Equal(2, Player.availableSpellsCount);
 	}
 
 	[Fact]
