@@ -196,4 +196,19 @@ public class ArmyTests : Scene
 		slots[3].gameObject.SendMessage("OnDrop");
 		Assert.Same(boots, camp.hero.bag.art[1]);
 	}
+
+	[Fact]
+	public void TheArtShopShowsEveryPlaceOfThePlayersBagAndMovesArtBetweenThem()
+	{
+		StartGame();
+		Input.PressKey(KeyCode.Z);
+		Engine.Run(1f);
+		var places = Field<GUIItemList>(GUIArtshopWindow.instance, "inventorySlotList");
+		Assert.Equal(Bag.artLimit, places.activeCount);
+		PArt boots = PPlayer.bag.art[0];
+		places[0].gameObject.SendMessage("OnDragStart");
+		places[4].gameObject.SendMessage("OnDrop");
+		Assert.Same(boots, PPlayer.bag.art[4]);
+		Assert.Null(PPlayer.bag.art[0]);
+	}
 }
