@@ -106,8 +106,10 @@ public class Boat : MonoBehaviour
             foreach (var stack in (barrack as PBarrack).units)
             {
                 CityUnitData uData = Data.GetByID(stack.id) as CityUnitData;
+                // Units that fall while the boat lands lower the stack's amount.
+                int amount = stack.amount;
 
-                for (int i = 0; i < stack.amount; i++)
+                for (int i = 0; i < amount; i++)
                 {
                     // Hitting the population cap skips the rest of this stack only, so later
                     // stacks and the hero still try to spawn.

@@ -90,7 +90,7 @@ public class BattleTests : Scene
 	[Fact]
 	public void TheArmyLandsByBoatOnTheWaterAndGoesAshore()
 	{
-		Enter(5);
+		Enter(12);
 		PItem.GetAll<PHeroCamp>()[0].hero.bag.art = new[] { new PArt { id = 60, level = 1 } };
 		Host.Press("GUIManager.StartCombat");
 		Icon("combatIcons", 0);
@@ -99,13 +99,15 @@ public class BattleTests : Scene
 		Assert.Contains("gui_warning_wrongplace", Messages());
 		Assert.Empty(Object.FindObjectsOfType<Boat>());
 		Tap(new Vector3(7f, 0f, 0f));
+		Engine.Run(10f);
 		Icon("heroIcons", 0);
 		Tap(new Vector3(0f, 0f, 7f));
-		Engine.Run(6f);
+		Engine.Run(3f);
 		Assert.Equal(2, Object.FindObjectsOfType<Boat>().Length);
 		var army = units.units.OfType<Attacker>().Where(a => a.team == UnitTeam.Attackers).ToList();
-		// Each stack's units at its level, on the field or fallen.
-		Assert.Equal(5, army.Count(a => a.pData == barrack.units[0] && a.level == 1) + units.victims.GetValueOrDefault(30));
+		// Each stack's units at its level, on the field or fallen, those that fell while their
+		// boat still landed the rest too.
+		Assert.Equal(12, army.Count(a => a.pData == barrack.units[0] && a.level == 1) + units.victims.GetValueOrDefault(30));
 		Assert.Equal(4, army.Count(a => a.pData == barrack.units[1] && a.level == 2) + units.victims.GetValueOrDefault(31));
 		Attacker hero = army.Single(a => a.pData is PHero);
 		Assert.Equal(4, hero.mod[0]);
