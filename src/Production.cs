@@ -124,7 +124,7 @@ public class Production : MonoBehaviour {
 			bool noArmy = true;
 			foreach(PBarrack barrack in barracks)
 			{
-				if(barrack.units.Count > 0)
+				if(barrack.units.Exists(stack => stack.amount > 0))
 				{
 					noArmy = false;
 					break;
