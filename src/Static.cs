@@ -73,6 +73,21 @@ public class Static : MonoBehaviour
 	{
 		OnLevelWasLoaded();
 	}	
+
+	/// <summary>
+	/// A phone may end a paused game, so the profile is saved when the game is paused and when it
+	/// quits.
+	/// </summary>
+	void OnApplicationPause(bool paused)
+	{
+		if(paused)
+			DataLoader.SaveProfile();
+	}
+
+	void OnApplicationQuit()
+	{
+		DataLoader.SaveProfile();
+	}
 	
 	void SpawnGUI()
 	{

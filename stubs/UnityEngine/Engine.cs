@@ -386,6 +386,13 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>Sends the message to every active behaviour, as the application's messages are sent.</summary>
+		internal static void SendToAll(string name, bool hasValue = false, object value = null)
+		{
+			foreach(MonoBehaviour b in active.ToArray())
+				Call(b, name, hasValue, value);
+		}
+
 		internal static void SendMessage(GameObject go, string name, bool hasValue, object value, SendMessageOptions options)
 		{
 			bool received = false;

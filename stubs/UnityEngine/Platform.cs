@@ -52,8 +52,11 @@ namespace UnityEngine
 			Engine.pendingLevel = name;
 		}
 
+		/// <summary>The game is paused and then quits, as a phone's player tells it.</summary>
 		public static void Quit()
 		{
+			Engine.SendToAll("OnApplicationPause", true);
+			Engine.SendToAll("OnApplicationQuit");
 			Engine.quitRequested = true;
 		}
 	}

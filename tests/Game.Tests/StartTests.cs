@@ -12,12 +12,18 @@ public class StartTests : Scene
 		Assert.Equal("NewCity", Application.loadedLevelName);
 		Assert.Equal(PItem.GetAll<PBuilding>().Count, CityBuilding.buildingList.Count);
 		Assert.All(PItem.GetAll<PBuilding>(), b => Assert.NotNull(b.unit));
+		CityTests.Buy(115);
+		Host.Press("GUIManager.ConfirmConstruction");
+		Engine.Run(0.2f);
 
 		Input.PressKey(KeyCode.Escape);
 		Engine.Step();
 		Assert.False(Engine.quitting);
 		Host.Press("PopupGUI.Confirm");
 		Assert.True(Engine.quitting);
+		// The profile is saved as the game quits.
+		Restart();
+		Assert.Contains(PItem.GetAll<PBuilding>(), b => b.id == 115);
 	}
 
 	[Fact]
