@@ -79,9 +79,12 @@ namespace UnityEngine
 
 	public static class SystemInfo
 	{
-		/// <summary>The host may set it; by default it is made from the machine's and user's names.</summary>
+		/// <summary>
+		/// The host may set it; by default it is made from the machine's and user's names, the same
+		/// from run to run.
+		/// </summary>
 		public static string deviceUniqueIdentifier { get; set; } =
-			Math.Abs((Environment.MachineName + "/" + Environment.UserName).GetHashCode()).ToString("x8");
+			Convert.ToHexString(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName))).ToLowerInvariant();
 	}
 
 	/// <summary>The Android bridge: this stand-in's device answers a setting's value with its own id.</summary>
