@@ -147,6 +147,15 @@ public class ArmyTests : Scene
 		tower.finishTimestamp = Production.currentTimestamp - 1;
 		Engine.Run(1f);
 		Assert.Equal(2, PPlayer.getLevel(21));
+
+		// A tower of level 2 has two slots; with both filled, the tower
+		// tells of a spell that can be graded.
+		Production.SetResource(ResourceType.Wood, 100);
+		Upgrade(tower.unit as CityBuilding);
+		Interact(tower.unit as CityBuilding);
+		Field<UIButton>(Known(20), "button").gameObject.SendMessage("OnClick");
+		Field<UIButton>(Known(22), "button").gameObject.SendMessage("OnClick");
+		Assert.Equal(2, Player.availableSpellsCount);
 	}
 
 	[Fact]
@@ -178,5 +187,20 @@ public class ArmyTests : Scene
 		slots[1].gameObject.SendMessage("OnDragStart");
 		slots[3].gameObject.SendMessage("OnDrop");
 		Assert.Same(boots, camp.hero.bag.art[1]);
+	}
+
+	[Fact]
+	public void TheArtShopShowsEveryPlaceOfThePlayersBagAndMovesArtBetweenThem()
+	{
+		StartGame();
+		Input.PressKey(KeyCode.Z);
+		Engine.Run(1f);
+		var places = Field<GUIItemList>(GUIArtshopWindow.instance, "inventorySlotList");
+		Assert.Equal(Bag.artLimit, places.activeCount);
+		PArt boots = PPlayer.bag.art[0];
+		places[0].gameObject.SendMessage("OnDragStart");
+		places[4].gameObject.SendMessage("OnDrop");
+		Assert.Same(boots, PPlayer.bag.art[4]);
+		Assert.Null(PPlayer.bag.art[0]);
 	}
 }
