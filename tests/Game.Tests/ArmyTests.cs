@@ -148,13 +148,11 @@ public class ArmyTests : Scene
 		Engine.Run(1f);
 		Assert.Equal(2, PPlayer.getLevel(21));
 
-		// A tower of level 2 has two slots; with both filled, the tower
-		// tells of a spell that can be graded.
-		Production.SetResource(ResourceType.Wood, 100);
-		Upgrade(tower.unit as CityBuilding);
+		// A tower of level 2 has two slots; with both filled, the tower tells of a spell that can be
+		// graded.
 		Interact(tower.unit as CityBuilding);
-		Field<UIButton>(Known(20), "button").gameObject.SendMessage("OnClick");
-		Field<UIButton>(Known(22), "button").gameObject.SendMessage("OnClick");
+		Press(Known(20), "button");
+		Press(Known(22), "button");
 		Assert.Equal(2, Player.availableSpellsCount);
 	}
 
@@ -198,8 +196,7 @@ public class ArmyTests : Scene
 		var places = Field<GUIItemList>(GUIArtshopWindow.instance, "inventorySlotList");
 		Assert.Equal(Bag.artLimit, places.activeCount);
 		PArt boots = PPlayer.bag.art[0];
-		places[0].gameObject.SendMessage("OnDragStart");
-		places[4].gameObject.SendMessage("OnDrop");
+		Host.Drag("InventorySlot 0", "InventorySlot 4");
 		Assert.Same(boots, PPlayer.bag.art[4]);
 		Assert.Null(PPlayer.bag.art[0]);
 	}

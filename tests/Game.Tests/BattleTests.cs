@@ -212,18 +212,18 @@ public class BattleTests : Scene
 	{
 		Enter(3);
 		barrack.units[1].amount = 0;
-		Host.Press("GUIManager.StartCombat");
+		Press("GUIManager.StartCombat");
 		Icon("combatIcons", 0);
 		Tap(new Vector3(7f, 0f, 0f));
 		// Every unit falls; the barrack keeps its stack, of none.
 		Until(() => barrack.units[0].amount == 0, 60f);
-		Host.Press("GUIManager.CombatFinalContinue");
+		Press("GUIManager.CombatFinalContinue");
 		Engine.Run(4f);
-		Host.Press("GUIManager.OnGoHomeButton");
+		Press("GUIManager.OnGoHomeButton");
 		Engine.Run(4f);
 		Assert.Equal("NewCity", Application.loadedLevelName);
-		Host.Press("GUIManager.PortalButton");
-		Host.Press("GUIManager.BuildingInteract");
+		Press("GUIManager.PortalButton");
+		Press("GUIManager.BuildingInteract");
 		ExploreTests.Click(ExploreTests.Island(0, 1));
 		Engine.Run(4f);
 		Assert.Equal("NewCity", Application.loadedLevelName);

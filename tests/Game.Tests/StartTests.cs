@@ -13,7 +13,7 @@ public class StartTests : Scene
 		Assert.Equal(PItem.GetAll<PBuilding>().Count, CityBuilding.buildingList.Count);
 		Assert.All(PItem.GetAll<PBuilding>(), b => Assert.NotNull(b.unit));
 		CityTests.Buy(115);
-		Host.Press("GUIManager.ConfirmConstruction");
+		Press("FloatingConstructionMenu.Confirm");
 		Engine.Run(0.2f);
 
 		Input.PressKey(KeyCode.Escape);
