@@ -156,10 +156,7 @@ public static partial class Host
 	{
 		var lines = new List<string> { "Scene " + Application.loadedLevelName };
 		foreach(var shown in Pressables())
-		{
-			UILabel label = shown.Value.GetComponentsInChildren<UILabel>().FirstOrDefault(l => l.text != "");
-			lines.Add("  button " + shown.Key + (label != null ? "  \"" + label.text.Replace("\n", " ") + "\"" : ""));
-		}
+			lines.Add("  button " + shown.Key + Shows(shown.Value));
 		Camera camera = Camera.main;
 		if(camera != null)
 		{
@@ -181,6 +178,21 @@ public static partial class Host
 			}
 		}
 		Debug.Log(string.Join("\n", lines));
+	}
+
+	// What a button shows: its sprite's name and the texts of its labels, or of its list item's.
+	static string Shows(GameObject go)
+	{
+		UI2DSprite sprite = go.GetComponent<UI2DSprite>();
+		GUIItem item = null;
+		for(Transform t = go.transform; t != null && item == null; t = t.parent)
+			item = t.GetComponent<GUIItem>();
+		var texts = go.GetComponentsInChildren<UILabel>().Where(l => l.text != "").Select(l => "\"" + l.text.Replace("\n", " ") + "\"").ToList();
+		if(texts.Count == 0 && item != null)
+			texts = item.GetComponentsInChildren<UILabel>().Where(l => l.text != "").Select(l => "\"" + l.text.Replace("\n", " ") + "\"").ToList();
+		if(sprite != null && sprite.sprite2D != null)
+			texts.Insert(0, "[" + sprite.sprite2D.name + "]");
+		return texts.Count == 0 ? "" : "  " + string.Join(" ", texts);
 	}
 
 	static void World(List<string> lines, string kind, string name, Camera camera, Vector3 at)
