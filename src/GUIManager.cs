@@ -724,6 +724,12 @@ public class GUIManager : MonoBehaviour
         HideDialogMenuInstant();
         HideHeroPickInstant();
 
+        // A new player's tutorial begins with the pick of a hero, then of a name.
+        if (!PPlayer.tutorialComplete[TutorialLines.gender])
+        {
+            ShowHeroPick();
+        }
+
         PreloadElements();
 
         InitializeGUILocks();
@@ -4687,6 +4693,7 @@ public class GUIManager : MonoBehaviour
         }
 
         HideHeroPick();
+        PopupGUI.instance.ShowNameInputRequest();
     }
 
     private void InitializePulseTweener()

@@ -26,7 +26,7 @@ public static partial class Host
 	// the HUD, or a field of the handler's class), and the handlers, named <Class>.<Method>.
 	static readonly string[][] Places =
 	{
-		new[] { "HUD", "GUIManager.ShowShopMenu", "GUIManager.ShowBankMenu", "GUIManager.PortalButton", "GUIManager.OnGoHomeButton",
+		new[] { "HUD", "GUIManager.ShowShopMenu", "GUIManager.ShowBankMenu", "GUIManager.ShowMapMenu", "GUIManager.PortalButton", "GUIManager.OnGoHomeButton",
 			"PopupGUI.ShowSettings", "PopupGUI.ShowShopTransition" },
 		new[] { "Rating", "GUIManager.RatingTop", "GUIManager.RatingShowMe" },
 		new[] { "Combat Final", "GUIManager.CombatFinalContinue" },
@@ -116,6 +116,8 @@ public static partial class Host
 				Field<UIToggle>(gui, page[1]).group = page[1].StartsWith("combat", StringComparison.Ordinal) ? 1 : 2;
 			foreach(AnimationTweener t in root.GetComponentsInChildren<AnimationTweener>(true))
 				Set(t, "clipName", "Tween");
+			// The battle's end button shows a defeat until the goals are met.
+			Top(gui, "interruptCombatButtonVictory").SetActive(false);
 			// The name popup's field, which sends its text to the popup's input check.
 			UIInput field = Child(Top(made[1], "inputRequestGameObject").transform, "Name Field").AddComponent<UIInput>();
 			field.onSubmit.Add(new EventDelegate((MonoBehaviour)made[1], "ConfirmInput", field, "value"));

@@ -148,15 +148,25 @@ public static partial class Host
 	}
 
 	/// <summary>
-	/// Prints what the player sees: the buttons, each with its name and its text, the things of the
-	/// world that a tap reaches, each with its point on the screen, and a point of the ground, the
-	/// water and the edge where they show.
+	/// Prints what the player sees: the buttons, each with its name and its text, the game's
+	/// messages, the things of the world that a tap reaches, each with its point on the screen, and a
+	/// point of the ground, the water and the edge where they show.
 	/// </summary>
 	public static void Look()
 	{
 		var lines = new List<string> { "Scene " + Application.loadedLevelName };
 		foreach(var shown in Pressables())
 			lines.Add("  button " + shown.Key + Shows(shown.Value));
+		if(GUIManager.inDialog)
+			lines.Add("  dialog " + Field<UILabel>(GUIManager.instance, "dialogNameLabel").text + ": \"" + Field<UILabel>(GUIManager.instance, "dialogSpeechLabel").text + "\"");
+		if(TextGUI.instance != null)
+		{
+			foreach(UILabel message in TextGUI.instance.GetComponentsInChildren<UILabel>())
+			{
+				if(message.text != "" && Shown(message.gameObject))
+					lines.Add("  message \"" + message.text + "\"");
+			}
+		}
 		Camera camera = Camera.main;
 		if(camera != null)
 		{
@@ -180,18 +190,18 @@ public static partial class Host
 		Debug.Log(string.Join("\n", lines));
 	}
 
-	// What a button shows: its sprite's name and the texts of its labels, or of its list item's.
+	// What a button shows: the names of its sprites, or of its list item's, and the texts of its
+	// labels, or of its list item's.
 	static string Shows(GameObject go)
 	{
-		UI2DSprite sprite = go.GetComponent<UI2DSprite>();
 		GUIItem item = null;
 		for(Transform t = go.transform; t != null && item == null; t = t.parent)
 			item = t.GetComponent<GUIItem>();
+		UI2DSprite[] sprites = item != null ? item.GetComponentsInChildren<UI2DSprite>() : new[] { go.GetComponent<UI2DSprite>() }.Where(x => x != null).ToArray();
 		var texts = go.GetComponentsInChildren<UILabel>().Where(l => l.text != "").Select(l => "\"" + l.text.Replace("\n", " ") + "\"").ToList();
 		if(texts.Count == 0 && item != null)
 			texts = item.GetComponentsInChildren<UILabel>().Where(l => l.text != "").Select(l => "\"" + l.text.Replace("\n", " ") + "\"").ToList();
-		if(sprite != null && sprite.sprite2D != null)
-			texts.Insert(0, "[" + sprite.sprite2D.name + "]");
+		texts.InsertRange(0, sprites.Where(x => x.sprite2D != null).Select(x => "[" + x.sprite2D.name + "]").Distinct());
 		return texts.Count == 0 ? "" : "  " + string.Join(" ", texts);
 	}
 

@@ -180,6 +180,86 @@ public static partial class Host
 	}
 
 	/// <summary>
+	/// The first island, made by hand: one area with the hero and the enemy's camp, whose battle
+	/// is the combat tutorial; beating it ends the island.
+	/// </summary>
+	static void BuildFirstIsland()
+	{
+		MapManager map = Explore();
+		map.handMade = true;
+		map.roads = new MapManager.Road[0];
+		In(map, Put("Island Default 4", new Vector3(-2f, 0f, -2f)));
+		MapEnemy camp = In(map, Put("Enemy Camp", new Vector3(1.5f, 0f, 1f))).GetComponent<MapEnemy>();
+		camp.levelName = "BattleTutorial";
+		map.mainObjective = camp;
+	}
+
+	/// <summary>
+	/// The combat tutorial: a castle, an orc before it and a goblin behind it, and the scenario
+	/// of two dialogs, a focus on the orc once it is half beaten, the goblin's walk, a highlight on
+	/// the hero's button, then the city's and the defense's tutorial lines as side scripts. The
+	/// scenario's end wins the battle, and the defense line, once it is over, goes on in
+	/// DefenseScene.
+	/// </summary>
+	static void BuildTutorialBattle()
+	{
+		Battle<BattleSManager, BattleUManager>();
+		Field(4);
+		Enemy<BattleBuilding>("Castle 1", 56, new Vector3(-2f, 0f, 2f));
+		Attacker orc = Enemy<Attacker>("Orc 1", 3, new Vector3(1.5f, 0f, 0.5f));
+		// The goblin keeps to its corner behind the castle until it is told to walk.
+		Attacker goblin = Enemy<Attacker>("GoblinMelee 1", 1, new Vector3(-3.5f, 0f, 3.5f));
+		goblin.searchRadius = 1f;
+		GameObject place = new GameObject("Place");
+		place.transform.position = goblin.transform.position + new Vector3(0f, 0f, -2f);
+		SceneScenario city = Scenario("city", new SceneTalk { id = 0, leftFace = SceneTalk.TalkerFace.enchantress, tail = DialogTail.left });
+		// The defense line speaks once the battle is won.
+		SceneScenario defense = Scenario("def", new SceneTalk { id = 0, leftFace = SceneTalk.TalkerFace.champion, tail = DialogTail.left, triggers = On(TriggerType.timeSkip, null, 1f) });
+		city.sideScript = defense.sideScript = true;
+		city.ttrLine = TutorialLines.usePortal;
+		defense.ttrLine = TutorialLines.defTutor;
+		defense.mainStep = 0;
+		SceneScenario main = Scenario("tut",
+			new SceneTalk { id = 0, leftFace = SceneTalk.TalkerFace.champion, tail = DialogTail.left },
+			new SceneTalk { id = 1, rightFace = SceneTalk.TalkerFace.orc, tail = DialogTail.right, subFinal = true, triggers = On(TriggerType.timeSkip, null, 1f) },
+			new SceneFocus { id = 2, target = orc.transform, triggers = On(TriggerType.unitHP, orc.gameObject, 50f) },
+			new SceneAction { id = 3, actor = goblin.gameObject, target = place, action = CinematicAction.walk },
+			new TutorialStep { id = 4, tapMarker = orc.transform, markerSize = new Vector2(100f, 100f), triggers = On(TriggerType.faceButton) },
+			new SceneAction { id = 5, actor = city.gameObject, action = CinematicAction.oldScene },
+			new SceneAction { id = 6, actor = defense.gameObject, action = CinematicAction.oldScene, waitForIt = false });
+		main.endScene = true;
+		// A scenario of the gold line hands its end to the side scripts that it does not wait for.
+		main.ttrLine = TutorialLines.buildGold;
+	}
+
+	/// <summary>A step's one trigger; a button trigger is the hero's button.</summary>
+	static List<ScenarioTrigger> On(TriggerType type, GameObject target = null, float value = 0f)
+	{
+		return new List<ScenarioTrigger> { new ScenarioTrigger { type = type, target = target, trigValue = value, button = GUIManager.TutorialButton.Hero } };
+	}
+
+	/// <summary>A scenario with its steps in order, as a scene file holds one.</summary>
+	public static SceneScenario Scenario(string prefix, params SceneBasic[] steps)
+	{
+		SceneScenario scenario = new GameObject(prefix).AddComponent<SceneScenario>();
+		scenario.dialogPrefix = prefix;
+		foreach(SceneBasic step in steps)
+		{
+			step.triggers = step.triggers ?? new List<ScenarioTrigger>();
+			scenario.ids.Add(step.id);
+			if(step is TutorialStep)
+				scenario.tutor.Add((TutorialStep)step);
+			else if(step is SceneTalk)
+				scenario.talks.Add((SceneTalk)step);
+			else if(step is SceneAction)
+				scenario.acts.Add((SceneAction)step);
+			else
+				scenario.focus.Add((SceneFocus)step);
+		}
+		return scenario;
+	}
+
+	/// <summary>
 	/// What every battle scene holds: its managers, the water that boats land on, the highlight of
 	/// that water, and the spawner on a camera that sees the field as the game's camera does when
 	/// the scene opens.

@@ -9,8 +9,10 @@ public static partial class Host
 		RegisterMapPrefabs();
 		Engine.RegisterScene("NewCity", BuildCity);
 		Engine.RegisterScene("ExploreNextGen", BuildExplore);
+		Engine.RegisterScene("ExploreTutorial", BuildFirstIsland);
 		Engine.RegisterScene("ExploreCitadel", BuildCitadel);
 		Engine.RegisterScene("BattleNextGen", BuildBattle);
+		Engine.RegisterScene("BattleTutorial", BuildTutorialBattle);
 		Engine.RegisterScene("BattleLair", BuildLair);
 		Engine.RegisterScene("DefenseScene", BuildDefense);
 		Engine.RegisterScene("PvPScene", BuildPvP);
@@ -36,7 +38,7 @@ public static partial class Host
 		st.MainCamera.showApproachCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
 
 		st.Player = Child(go.transform, "Player").AddComponent<Player>();
-		st.Player.defaultProfile = "DefaultProfile";
+		st.Player.defaultProfile = newProfile;
 		st.story = Child(go.transform, "Story").AddComponent<GlobalMapManager>();
 		st.story.randomMapLock = new Vector2(0f, 2f);
 		for(int e = 0; e < 2; e++)
@@ -47,9 +49,10 @@ public static partial class Host
 				for(int level = -1; level < 3; level++)
 					Child<IslandIcon>(map.GetComponent<Transform>(), "Island " + e + " " + level).levelIndex = level;
 			});
-			// The first episode ends on an island made by hand.
+			// The first episode begins and ends on islands made by hand.
+			string[] scenes = e == 0 ? new[] { "ExploreTutorial", "ExploreNextGen", "ExploreCitadel" } : new[] { "ExploreNextGen", "ExploreNextGen", "ExploreNextGen" };
 			for(int level = 0; level < 3; level++)
-				episode.pathNodes.Add(new MapEpisode.PathNode { sceneName = e == 0 && level == 2 ? "ExploreCitadel" : "ExploreNextGen", navPrice = e * 3 + level });
+				episode.pathNodes.Add(new MapEpisode.PathNode { sceneName = scenes[level], navPrice = e * 3 + level });
 			st.story.episodes.Add(episode);
 		}
 		st.Pathfinding = Child(go.transform, "Pathfinding").AddComponent<AstarPath>();

@@ -24,7 +24,7 @@ public static class UICursor
 /// <summary>A text field: the text typed into it, handed on to its onSubmit delegates.</summary>
 public class UIInput : MonoBehaviour
 {
-	public string value = "";
+	public string value { get; set; } = "";
 	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 
 	/// <summary>Sends the text, as the field does when the player presses Enter.</summary>

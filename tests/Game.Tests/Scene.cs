@@ -21,6 +21,7 @@ public abstract class Scene : IDisposable
 	protected Scene()
 	{
 		current = this;
+		Host.newProfile = "TownProfile";
 		NewProcess();
 		Engine.output = log;
 		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
@@ -103,9 +104,11 @@ public abstract class Scene : IDisposable
 		Engine.Start("Test");
 	}
 
-	/// <summary>Starts the game as the start does, and lets its first frames run.</summary>
-	protected void StartGame()
+	/// <summary>Starts the game as the start does, for a player who has no saved profile yet and
+	/// starts from that one, and lets its first frames run.</summary>
+	protected void StartGame(string profile = "TownProfile")
 	{
+		Host.newProfile = profile;
 		Host.Register();
 		Engine.Start(Host.firstScene);
 		Engine.Run(1f);

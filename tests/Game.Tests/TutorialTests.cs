@@ -12,29 +12,6 @@ public class TutorialTests : Scene
 		return new List<ScenarioTrigger> { new ScenarioTrigger { type = type, target = target, trigValue = value, button = GUIManager.TutorialButton.Hero, buildingID = (ID)building } };
 	}
 
-	/// <summary>A scenario with its steps in order, on an object that is not yet active, as a scene file holds it.</summary>
-	static SceneScenario Scenario(string prefix, params SceneBasic[] steps)
-	{
-		var go = new GameObject(prefix);
-		go.SetActive(false);
-		SceneScenario scenario = go.AddComponent<SceneScenario>();
-		scenario.dialogPrefix = prefix;
-		foreach(SceneBasic step in steps)
-		{
-			step.triggers = step.triggers ?? new List<ScenarioTrigger>();
-			scenario.ids.Add(step.id);
-			if(step is TutorialStep)
-				scenario.tutor.Add((TutorialStep)step);
-			else if(step is SceneTalk)
-				scenario.talks.Add((SceneTalk)step);
-			else if(step is SceneAction)
-				scenario.acts.Add((SceneAction)step);
-			else
-				scenario.focus.Add((SceneFocus)step);
-		}
-		return scenario;
-	}
-
 	/// <summary>Taps the dialog once it is shown.</summary>
 	static void Tap()
 	{
@@ -48,38 +25,29 @@ public class TutorialTests : Scene
 	}
 
 	[Fact]
-	public void ABattlesScenarioRunsItsStepsOnTheirTriggersAndCompletesTutorialLines()
+	public void ANewPlayerPicksAHeroAndANameAndLearnsToFightOnTheFirstIslandBeforeTheTownAppears()
 	{
-		StartGame();
-		PPlayer.tutorialComplete[TutorialLines.usePortal] = false;
-		Static.instance.LoadScene(new SceneParam { sceneName = "BattleNextGen" });
-		while(Application.loadedLevelName != "BattleNextGen")
-			Engine.Step();
-		// The scene holds its scenario, which the battle starts: two dialogs, a focus when the orc
-		// is half dead, the goblin's walk, a highlight on the hero's button, then the city and the
-		// defense tutorial lines as side scripts.
-		var units = (BattleUManager)Static.instance.uManager;
-		DamageDealer orc = units.units.OfType<DamageDealer>().First(u => u.data.ID == 3);
-		Attacker goblin = units.units.OfType<Attacker>().First(u => u.data.ID == 1);
-		GameObject place = new GameObject("Place");
-		place.transform.position = goblin.transform.position + new Vector3(0f, 0f, -2f);
-		SceneScenario city = Scenario("city", new SceneTalk { id = 0, leftFace = SceneTalk.TalkerFace.enchantress, tail = DialogTail.left });
-		SceneScenario defense = Scenario("def", new SceneTalk { id = 0, leftFace = SceneTalk.TalkerFace.champion, tail = DialogTail.left });
-		city.sideScript = defense.sideScript = true;
-		city.ttrLine = TutorialLines.usePortal;
-		defense.ttrLine = TutorialLines.defTutor;
-		defense.mainStep = 0;
-		SceneScenario main = Scenario("tut",
-			new SceneTalk { id = 0, leftFace = SceneTalk.TalkerFace.champion, tail = DialogTail.left },
-			new SceneTalk { id = 1, rightFace = SceneTalk.TalkerFace.orc, tail = DialogTail.right, subFinal = true, triggers = On(TriggerType.timeSkip, null, 1f) },
-			new SceneFocus { id = 2, target = orc.transform, triggers = On(TriggerType.unitHP, orc.gameObject, 50f) },
-			new SceneAction { id = 3, actor = goblin.gameObject, target = place, action = CinematicAction.walk },
-			new TutorialStep { id = 4, tapMarker = orc.transform, markerSize = new Vector2(100f, 100f), triggers = On(TriggerType.faceButton) },
-			new SceneAction { id = 5, actor = city.gameObject, action = CinematicAction.oldScene },
-			new SceneAction { id = 6, actor = defense.gameObject, action = CinematicAction.oldScene });
-		foreach(SceneScenario scenario in new[] { city, defense, main })
-			scenario.gameObject.SetActive(true);
-		Engine.Step();
+		StartGame("DefaultProfile");
+		// The hero pick, then the name, whose default is refused.
+		Press("GUIManager.PickRightHero");
+		Press("GUIManager.Confirm");
+		Engine.Run(1f);
+		Host.Type("gui_nameinput_default");
+		Assert.Contains(TextGUI.instance.GetComponentsInChildren<UILabel>(), l => l.text == "gui_warning_nameinputerror");
+		Host.Type("Ada");
+		Assert.Equal("Ada", PPlayer.name);
+		Assert.Equal(85, PItem.GetAll<PHeroCamp>()[0].hero.id);
+		Assert.Empty(CityBuilding.buildingList);
+
+		// The map from the HUD leads to the first island, whose camp holds the tutorial's battle.
+		Press("GUIManager.ShowMapMenu");
+		Press("Island 0 0");
+		Engine.Run(4f);
+		Assert.Equal("ExploreTutorial", Application.loadedLevelName);
+		ExploreTests.Tap(((ExploreSManager)Static.instance.sManager).map.mainObjective.transform.position + Vector3.up);
+		Engine.Run(4f);
+		Assert.Equal("BattleTutorial", Application.loadedLevelName);
+		SceneScenario main = Static.instance.sScenario;
 		Assert.Equal("tut_0 left", Said());
 		Assert.Equal(((MeleeData)Data.GetByID(86)).mainImage, Field<Sprite>(GUIManager.instance, "leftCharacter"));
 
@@ -91,36 +59,46 @@ public class TutorialTests : Scene
 		Assert.Equal("tut_1 right", Said());
 		Assert.Equal(((MeleeData)Data.GetByID(3)).mainImage, Field<Sprite>(GUIManager.instance, "rightCharacter"));
 		Tap();
+		// The army lands; once the orc is half beaten the camera shows it and the goblin walks.
 		Press("GUIManager.StartCombat");
-		foreach(int step in new[] { 2, 3 })
-		{
-			Assert.Equal(step, main.currentStep);
-			orc.TakeDamage(orc.data.maxHP[orc.idx] * 3 / 10);
-		}
-		for(int i = 0; i < 10 && main.currentStep == 3; i++)
+		Press("CombatIconBarrack 0 button");
+		ExploreTests.Tap(new Vector3(7f, 0f, 0f));
+		for(int i = 0; i < 60 && main.currentStep != 4; i++)
 			Engine.Run(1f);
-		Assert.True((goblin.transform.position - place.transform.position).magnitude < 0.2f);
+		var units = (BattleUManager)Static.instance.uManager;
+		Attacker goblin = units.units.OfType<Attacker>().First(u => u.data.ID == 1);
+		Assert.True((goblin.transform.position - ((SceneAction)main.getByID(3)).target.transform.position).magnitude < 0.2f);
 
 		// The hero's button is the one to press: the highlight is not shown before it.
 		HighLighting highlight = GUIManager.instance.transform.root.GetComponentInChildren<HighLighting>();
 		Assert.False(Host.Press("HighLighting.RegionTap"));
-		Assert.Equal(4, main.currentStep);
 		Assert.True(GUIManager.guiLocked);
 		Press(Field<GUIItemList>(GUIManager.instance, "heroIcons").list[0], "iconSprite");
 		Assert.True(Field<GameObject>(highlight, "overlay").activeSelf);
 		Press("HighLighting.RegionTap");
 
-		// The side scripts complete their lines, and the defense tutorial goes on in its scene.
+		// The side scripts complete their lines; the scenario's end wins the battle, which ends
+		// the first island and the combat tutorial; the defense tutorial goes on in its scene.
 		Assert.Equal("city_0 left", Said());
 		Assert.False(Player.cityTutorialComplete);
 		Tap();
 		Assert.True(Player.cityTutorialComplete);
+		Engine.Run(1.5f);
 		Assert.Equal("def_0 left", Said());
 		Assert.True(Player.defTutorialComplete);
+		Assert.True(Player.combatTutorialComplete);
+		Assert.True(Field<GameObject>(GUIManager.instance, "combatFinalVictoryFold").activeInHierarchy);
 		Tap();
 		Engine.Run(4f);
 		Assert.Equal("DefenseScene", Application.loadedLevelName);
 		Assert.True(Player.TDAvaliable);
+
+		// Home again, the town stands, and its port offers the defense.
+		Press("GUIManager.CancelCombat");
+		Engine.Run(4f);
+		Assert.Equal("NewCity", Application.loadedLevelName);
+		CityTests.Tap(CityTests.Building(55));
+		Press("GUIManager.PortalDefense");
 	}
 
 	[Fact]
@@ -128,10 +106,9 @@ public class TutorialTests : Scene
 	{
 		StartGame();
 		// No scene manager of the city starts a scenario: the test starts it as the battle's and the island's do.
-		SceneScenario city = Scenario("city",
+		SceneScenario city = Host.Scenario("city",
 			new SceneTalk { id = 0, triggers = On(TriggerType.buildingTap, null, 0f, 51) },
 			new SceneTalk { id = 1, triggers = On(TriggerType.buildingBuild, null, 0f, 116) });
-		city.gameObject.SetActive(true);
 		city.loadScene();
 		Engine.Run(1f);
 		// Only the castle answers a tap: the mine's is dropped.
@@ -166,8 +143,7 @@ public class TutorialTests : Scene
 		while(Application.loadedLevelName != "ExploreNextGen")
 			Engine.Step();
 		SceneTalk opened = new SceneTalk { id = 1, triggers = On(TriggerType.objectUse) };
-		SceneScenario island = Scenario("isl", new SceneTalk { id = 0, subFinal = true }, opened);
-		island.gameObject.SetActive(true);
+		SceneScenario island = Host.Scenario("isl", new SceneTalk { id = 0, subFinal = true }, opened);
 		Engine.Run(3f);
 		// The generated island's chests stand once it has started.
 		MapManager map = ((ExploreSManager)Static.instance.sManager).map;
