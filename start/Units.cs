@@ -45,7 +45,7 @@ public static partial class Host
 					else if(kind == "GenDecorData")
 						Engine.RegisterPrefab(name, go => go.AddComponent<SpriteRenderer>());
 					else if(kind.EndsWith("BuildingData") || kind == "WallData" || kind == "TowerData")
-						Building(name, item.GetProperty("size").GetInt32(), kind == "WallData", kind == "TowerData");
+						Building(name, item.GetProperty("islandSize").GetInt32(), kind == "WallData", kind == "TowerData");
 					else if(kind == "MeleeData" || kind == "RangerData")
 						UnitPrefab(name);
 					else if(kind == "PrefabData")
@@ -77,20 +77,22 @@ public static partial class Host
 	}
 
 	/// <summary>
-	/// A building of size cells, tapped through its collider on the Clickable layer, with a flag and
-	/// a store's goods as the code looks them up; a wall's sprite is its first child, whose sprite
-	/// the wall's joints choose; a tower has its watchman on top, who looks like a crossbowman or
-	/// a goblin archer as the tower's side is.
+	/// A building on an island of size cells, its pivot in the island's middle, where the battle
+	/// code centres the building's footprint; tapped through its collider on the Clickable layer,
+	/// with a flag and a store's goods as the code looks them up; a wall's sprite is its first
+	/// child, whose sprite the wall's joints choose; a tower has its watchman on top, who looks
+	/// like a crossbowman or a goblin archer as the tower's side is.
 	/// </summary>
 	static void Building(string name, int size, bool wall = false, bool watched = false)
 	{
 		Engine.RegisterPrefab(name, go =>
 		{
 			go.layer = LayerMask.NameToLayer("Clickable");
-			// A flat box over the footprint, so that a tap takes the building whose ground it is on.
+			// A flat box over the island, so that a tap takes the building whose ground it is on.
 			var box = go.AddComponent<BoxCollider>();
 			box.size = new Vector3(size, 0.5f, size);
-			box.center = new Vector3(size * 0.5f, 0.25f, size * 0.5f);
+			box.center = new Vector3(0f, 0.25f, 0f);
+			go.transform.position = new Vector3(size * 0.5f, 0f, size * 0.5f);
 			if(wall)
 				Child(go.transform, "Sprite").AddComponent<SpriteRenderer>();
 			else
@@ -103,7 +105,7 @@ public static partial class Host
 			if(!watched)
 				return;
 			GameObject man = Child(go.transform, "Watchman");
-			man.transform.localPosition = new Vector3(size * 0.5f, 1.5f, size * 0.5f);
+			man.transform.localPosition = new Vector3(0f, 1.5f, 0f);
 			man.AddComponent<SpriteRenderer>();
 			man.AddComponent<Animator>();
 			TowerMan watch = man.AddComponent<TowerMan>();

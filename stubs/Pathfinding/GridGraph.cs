@@ -102,13 +102,20 @@ namespace Pathfinding
 			nodes = lay.nodes;
 		}
 
-		/// <summary>Checks the ground and the obstacles again for the nodes in the bounds; penalty and unit stay.</summary>
+		/// <summary>
+		/// Checks the ground and the obstacles again for the nodes whose cells the bounds reach, and
+		/// half a node beyond, as the library widens a physics update by its collision check's
+		/// diameter (one node by default); penalty and unit stay.
+		/// </summary>
 		internal void UpdateArea(Bounds bounds, SceneColliders colliders)
 		{
-			List<GraphNode> area = GetNodesInArea(bounds);
-			foreach(GraphNode node in area)
-				Place((GridNode)node, colliders);
-			ListPool<GraphNode>.Release(area);
+			GridLayout lay = layout;
+			float margin = nodeSize * 0.5f;
+			for(int z = Math.Max(0, lay.Row(bounds.min.z - margin)); z <= Math.Min(lay.depth - 1, lay.Row(bounds.max.z + margin)); z++)
+			{
+				for(int x = Math.Max(0, lay.Column(bounds.min.x - margin)); x <= Math.Min(lay.width - 1, lay.Column(bounds.max.x + margin)); x++)
+					Place(lay.nodes[z * lay.width + x], colliders);
+			}
 		}
 
 		/// <summary>
