@@ -4,23 +4,39 @@ using Xunit;
 
 public class DefenseTests : Scene
 {
-	[Fact]
-	public void ThePortsDefenseSendsWavesByBoatThatPayWhenBeatenAndRaiseTheRating()
+	DefenseUManager units;
+
+	/// <summary>Taps the port and its defense button, and confirms: the defense tutorial is done.</summary>
+	void Defend()
 	{
-		StartGame();
-		// The defense tutorial is done (TutorialTests completes its line), so the port offers it.
 		PPlayer.tutorialComplete[TutorialLines.defTutor] = true;
 		CityBuilding port = (CityBuilding)PItem.GetAll<PBuilding>().Find(b => b.id == 55).unit;
-		UIButton defense = Field<UIButton>(GUIManager.instance, "portalDefenseButton");
 		Host.Tap(Camera.main.WorldToScreenPoint(port.centerPosition));
-		defense.gameObject.SendMessage("OnClick");
+		Field<UIButton>(GUIManager.instance, "portalDefenseButton").gameObject.SendMessage("OnClick");
 		Host.Press("PopupGUI.Confirm");
 		Engine.Run(4f);
 		Assert.Equal("DefenseScene", Application.loadedLevelName);
-		// The town stands: every building, the barrack's five swordsmen and the camp's hero.
-		var units = (DefenseUManager)Static.instance.uManager;
+		units = (DefenseUManager)Static.instance.uManager;
+	}
+
+	/// <summary>Starts the coming wave and lets the fight run until the wave is beaten or the defense ends.</summary>
+	void Wave()
+	{
+		int wave = units.generator.getWaves[0];
+		Host.Press("GUIManager.StartCombat");
+		for(float t = 0f; t < 200f && units.generator.getWaves[0] == wave && !GUIManager.inCombatFinal; t += Time.deltaTime)
+			Engine.Step();
+	}
+
+	[Fact]
+	public void TheGarrisonBeatsTheWavesThatComeByBoatEachPaysItsLootAndTheLastTheRating()
+	{
+		StartGame();
+		// Twenty swordmen of level 3 and four crossbowmen hold the town with the camp's hero.
+		BattleTests.Army(20).units[0].level = 3;
+		Defend();
 		Assert.Equal(PItem.GetAll<PUniqueUnit>().Count, units.generator.tiles.Count);
-		Assert.Equal(6, units.getUnitsByTeam(UnitTeam.Attackers).Count(u => u is Attacker));
+		Assert.Equal(25, units.getUnitsByTeam(UnitTeam.Attackers).Count(u => u is Attacker));
 
 		// Wave n comes in n boats of five and pays 50·n of gold, wood and stone in turn; what is
 		// won grows by 5 a wave, and a rating of 0 has nothing to lose.
@@ -29,16 +45,11 @@ public class DefenseTests : Scene
 		{
 			Assert.Equal(new[] { wave, 3 }, units.generator.getWaves);
 			Assert.Equal(new[] { 15 + 5 * wave + "", 50 * wave + "", "-0" }, rates.Take(3).Select(l => l.text));
-			Host.Press("GUIManager.StartCombat");
-			Engine.Run(8f);
-			var enemies = units.getUnitsByTeam(UnitTeam.Defenders);
+			Assert.False(GUIManager.inCombatFinal);
+			Wave();
 			Assert.Equal(wave * (wave + 1) / 2, Object.FindObjectsOfType<BoatWave>().Length);
 			Assert.Equal(5 * wave, Field<int>(units.generator, "waveSize"));
-			Assert.All(enemies, e => Assert.NotNull(e.transform.parent.GetComponent<BoatWave>()));
-			// The town's garrison and towers beat the wave.
-			foreach(DamageDealer enemy in enemies)
-				enemy.TakeDamage(enemy.HP);
-			Engine.Run(0.5f);
+			Assert.Empty(units.getUnitsByTeam(UnitTeam.Defenders));
 		}
 		Assert.Equal(100, units.resourcesLoot[ResourceType.Wood]);
 		Assert.True(units.resourcesLoot[ResourceType.Stone] >= 150 && units.resourcesLoot[ResourceType.Gold] > 50);
@@ -49,10 +60,44 @@ public class DefenseTests : Scene
 		Assert.Equal("NewCity", Application.loadedLevelName);
 
 		// Right after a defense the next one waits: the popup offers no confirmation.
+		CityBuilding port = (CityBuilding)PItem.GetAll<PBuilding>().Find(b => b.id == 55).unit;
 		Host.Tap(Camera.main.WorldToScreenPoint(port.centerPosition));
-		defense.gameObject.SendMessage("OnClick");
+		Field<UIButton>(GUIManager.instance, "portalDefenseButton").gameObject.SendMessage("OnClick");
 		Assert.False(Field<UILabel>(PopupGUI.instance, "characterConfirmConfirmLabel").transform.parent.gameObject.activeSelf);
 		Assert.Equal("gui_towndefense_wait", Field<UILabel>(PopupGUI.instance, "characterConfirmDescriptionLabel").text);
 		Host.Press("PopupGUI.Cancel");
+	}
+
+	[Fact]
+	public void ATownWhoseGarrisonIsDismissedFallsAndLosesItsRating()
+	{
+		StartGame();
+		Production.SetResource(ResourceType.RatingTD, 100);
+		// The barrack's five swordmen are dismissed through its window; the camp's hero is left.
+		CityBuilding barrack = (CityBuilding)PItem.GetAll<PBuilding>().Find(b => b.id == 43).unit;
+		Engine.Run(0.5f);
+		Host.Tap(Camera.main.WorldToScreenPoint(barrack.centerPosition));
+		Host.Press("GUIManager.BuildingInteract");
+		UnitIcon swordmen = GUIBarrackWindow.instance.aUnitIcons.list.Cast<UnitIcon>().First(i => i.gameObject.activeSelf && i.ut.ID == 30);
+		Field<UIButton>(swordmen, "dismissButton").gameObject.SendMessage("OnClick");
+		for(int i = 1; i < 5; i++)
+			Host.Press("PopupGUI.UnitRangePlus");
+		Host.Press("PopupGUI.UnitRangeConfirm");
+		Host.Press("GUIBarrackWindow.Hide");
+		Defend();
+		Assert.Single(units.getUnitsByTeam(UnitTeam.Attackers).OfType<Attacker>());
+
+		// The hero cannot hold: he falls, a wave stays until its time is out, and the defense is lost
+		// with 10 of the rating and 1 more for each 100 of it.
+		for(int wave = 1; wave <= 3 && !GUIManager.inCombatFinal; wave++)
+			Wave();
+		Assert.True(GUIManager.inCombatFinal);
+		Assert.Empty(units.getUnitsByTeam(UnitTeam.Attackers).OfType<Attacker>());
+		Assert.NotEmpty(units.getUnitsByTeam(UnitTeam.Defenders));
+		Assert.True(Field<GameObject>(GUIManager.instance, "combatFinalDefeatedFold").activeInHierarchy);
+		Assert.Equal(100 - 11, PPlayer.resources[ResourceType.RatingTD]);
+		Host.Press("GUIManager.CombatFinalContinue");
+		Engine.Run(4f);
+		Assert.Equal("NewCity", Application.loadedLevelName);
 	}
 }
