@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 
 public static partial class Host
@@ -85,13 +84,20 @@ public static partial class Host
 			for(int i = 0; i < 22; i++)
 				Child<IslandIcon>(Field<Transform>(gui, "pvpMap"), "PvP Island " + i);
 			Field<Collider2D>(gui, "dialogCollider").name = "DialogBackground";
-			// The pages, each shown while its toggle is on: the scroll menu's and the battle's.
+			// The pages, each shown while its toggle is on: the battle's are modes of the HUD, whose
+			// toggles are one group, and the scroll menu's another; turning one toggle of a group on
+			// turns the others off.
 			Transform scroll = Field<UIPanel>(made[4], "scrollPanel").transform;
 			var pages = new Dictionary<string, Transform>();
+			foreach(string mode in new[] { "cityMenuToggle", "exploreMenuToggle" })
+				Field<UIToggle>(gui, mode).group = 1;
 			foreach(string[] page in Pages)
 			{
-				Transform p = pages[page[0]] = Child(page[1] == "combatMenuToggle" || page[1] == "combatFinalToggle" ? gui.transform : scroll, page[0]).transform;
-				Field<UIToggle>(gui, page[1]).gameObject.AddComponent<UIToggledObjects>().activate.Add(p.gameObject);
+				bool battle = page[1].StartsWith("combat", StringComparison.Ordinal);
+				Transform p = pages[page[0]] = Child(battle ? gui.transform : scroll, page[0]).transform;
+				UIToggle toggle = Field<UIToggle>(gui, page[1]);
+				toggle.group = battle ? 1 : 2;
+				toggle.gameObject.AddComponent<UIToggledObjects>().activate.Add(p.gameObject);
 				for(int i = 2; i < page.Length; i++)
 					Top(gui, page[i]).transform.parent = p;
 				p.gameObject.SetActive(false);
@@ -108,12 +114,6 @@ public static partial class Host
 				Wire(c);
 				Button(tab).onClick.Add(new EventDelegate(c, "Press"));
 			}
-			// The HUD's modes are one group of toggles, the scroll menu's pages another: turning one
-			// on turns the others of its group off.
-			foreach(string mode in new[] { "cityMenuToggle", "exploreMenuToggle", "combatMenuToggle", "combatFinalToggle" })
-				Field<UIToggle>(gui, mode).group = 1;
-			foreach(string[] page in Pages)
-				Field<UIToggle>(gui, page[1]).group = page[1].StartsWith("combat", StringComparison.Ordinal) ? 1 : 2;
 			foreach(AnimationTweener t in root.GetComponentsInChildren<AnimationTweener>(true))
 				Set(t, "clipName", "Tween");
 			// The battle's end button shows a defeat until the goals are met.

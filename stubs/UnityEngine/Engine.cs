@@ -107,7 +107,10 @@ namespace UnityEngine
 				Step();
 		}
 
-		/// <summary>Forgets every object, scene, prefab and state, as a new start of the player.</summary>
+		/// <summary>
+		/// Forgets every object, scene, prefab and state, as a new start of the player; its random
+		/// draws start over the same, so that a run that the host resets repeats.
+		/// </summary>
 		public static void Reset()
 		{
 			foreach(GameObject go in objects.ToArray())
@@ -136,6 +139,7 @@ namespace UnityEngine
 			Time.time = 0f;
 			Time.frameCount = 0;
 			Input.Reset();
+			Random.Reset();
 		}
 
 		#endregion

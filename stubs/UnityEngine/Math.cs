@@ -446,6 +446,8 @@ namespace UnityEngine
 
 		/// <summary>Exclusive of max; returns min when max is not above it.</summary>
 		public static int Range(int min, int max) { return max <= min ? min : random.Next(min, max); }
+
+		internal static void Reset() { random = new System.Random(0); }
 	}
 
 	[Serializable]
