@@ -198,9 +198,10 @@ public static partial class Host
 		for(Transform t = go.transform; t != null && item == null; t = t.parent)
 			item = t.GetComponent<GUIItem>();
 		UI2DSprite[] sprites = item != null ? item.GetComponentsInChildren<UI2DSprite>() : new[] { go.GetComponent<UI2DSprite>() }.Where(x => x != null).ToArray();
-		var texts = go.GetComponentsInChildren<UILabel>().Where(l => l.text != "").Select(l => "\"" + l.text.Replace("\n", " ") + "\"").ToList();
+		Func<Component, List<string>> labels = c => c.GetComponentsInChildren<UILabel>().Where(l => l.text != "").Select(l => "\"" + l.text.Replace("\n", " ") + "\"").ToList();
+		List<string> texts = labels(go.transform);
 		if(texts.Count == 0 && item != null)
-			texts = item.GetComponentsInChildren<UILabel>().Where(l => l.text != "").Select(l => "\"" + l.text.Replace("\n", " ") + "\"").ToList();
+			texts = labels(item);
 		texts.InsertRange(0, sprites.Where(x => x.sprite2D != null).Select(x => "[" + x.sprite2D.name + "]").Distinct());
 		return texts.Count == 0 ? "" : "  " + string.Join(" ", texts);
 	}
