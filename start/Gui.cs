@@ -14,10 +14,10 @@ public static partial class Host
 		new[] { "Shop", "shopToggle", "buildingCards" },
 		new[] { "Mage Tower", "mageTowerToggle", "kSpellIcons", "aSpellIcons", "availableSpellsLabel" },
 		new[] { "Bank", "bankToggle", "gemCards" },
-		new[] { "PvP", "pvpToggle", "pvpList", "pvpMapNode", "pvpRewardGrid", "pvpRewardCollectLabel", "pvpRewardCollectButton", "pvpRewardOn", "pvpRewardOff" },
+		new[] { "PvP", "pvpToggle", "pvpList", "pvpMapNode", "pvpRewardOn", "pvpRewardOff" },
 		new[] { "Rating", "ratingToggle", "ratingList", "ratingPanel", "ratingScroll", "pvpFoldHighlight", "defenseFoldHighlight", "pvpFoldButton", "defenseFoldButton" },
 		new[] { "Map", "mapMenuToggle", "mapNode", "navcoinLabel" },
-		new[] { "Combat Menu", "combatMenuToggle", "combatButtonPanelTweener", "combatEndButtonTweener", "combatIcons", "heroIcons", "spellIcons", "combatTasks", "resourceToggleSprite" },
+		new[] { "Combat Menu", "combatMenuToggle", "combatButtonPanelTweener", "combatEndButtonTweener", "combatBottomPanelTweener", "combatTasks", "resourceToggleSprite" },
 		new[] { "Combat Final", "combatFinalToggle", "combatFinalVictoryFold", "combatFinalDefeatedFold", "cUnitIcons" },
 	};
 

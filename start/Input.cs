@@ -275,8 +275,8 @@ public static partial class Host
 	}
 
 	/// <summary>
-	/// Whether the player sees the object: it is active, and no widget, panel or fade above it is
-	/// transparent and nothing above it is scaled to nothing.
+	/// Whether the player sees the object: it is active, no widget, panel or fade above it is
+	/// transparent, nothing above it is scaled to nothing or slid out of sight.
 	/// </summary>
 	static bool Shown(GameObject go)
 	{
@@ -287,7 +287,11 @@ public static partial class Host
 			UIWidget widget = t.GetComponent<UIWidget>();
 			UIPanel panel = t.GetComponent<UIPanel>();
 			TweenAlpha fade = t.GetComponent<TweenAlpha>();
+			AnimationTweener slide = t.GetComponent<AnimationTweener>();
 			if(widget != null && widget.color.a < 0.001f || panel != null && panel.alpha < 0.001f || fade != null && fade.value < 0.001f || t.localScale.x == 0f)
+				return false;
+			// A part that a clip slides in is out of sight while the clip stands at its start.
+			if(slide != null && !slide.animation.isPlaying && slide.animation[Field<string>(slide, "clipName")].normalizedTime <= 0f)
 				return false;
 		}
 		return true;

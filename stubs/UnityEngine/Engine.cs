@@ -272,7 +272,15 @@ namespace UnityEngine
 
 		#region activation
 
-		internal static void Awaken(GameObject go) { Refresh(go); }
+		/// <summary>The project's script execution order: scripts of a lower number wake before the others.</summary>
+		public static readonly Dictionary<Type, int> executionOrder = new Dictionary<Type, int>();
+
+		internal static void Awaken(GameObject go)
+		{
+			foreach(Component c in go.GetComponentsInChildren<Component>(true).Where(c => executionOrder.ContainsKey(c.GetType())).OrderBy(c => executionOrder[c.GetType()]))
+				Refresh(c);
+			Refresh(go);
+		}
 
 		internal static void Refresh(GameObject go)
 		{

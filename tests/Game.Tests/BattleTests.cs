@@ -205,6 +205,13 @@ public class BattleTests : Scene
 		Press("GUIManager.InterruptCombat");
 		Assert.True(Shown("combatFinalDefeatedFold"));
 		Assert.Equal(-1, Static.instance.Player.lastBattleID);
+
+		// The barrack's icon, unused then, is out of sight until the next attack starts.
+		Press("GUIManager.CombatFinalContinue");
+		Engine.Run(4f);
+		camp = Assert.IsType<ExploreSManager>(Static.instance.sManager).map.battles[0];
+		Attack();
+		Assert.False(Host.Press("CombatIconBarrack 0 button"));
 	}
 
 	[Fact]

@@ -282,6 +282,15 @@ public class CityTests : Scene
 	}
 
 	[Fact]
+	public void AnEmptiedMinesNotificationFadesAway()
+	{
+		StartGame();
+		Press("FloatingNotification Gold Mine 1");
+		Engine.Run(2f);
+		Assert.False(Host.Press("FloatingNotification Gold Mine 1"));
+	}
+
+	[Fact]
 	public void FinishingAnUpgradeNowCostsGemsOrOpensTheBankWhenThereAreTooFew()
 	{
 		StartGame();
