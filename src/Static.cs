@@ -110,6 +110,8 @@ public class Static : MonoBehaviour
 	public void LoadScene(SceneParam param)
     {
 		onLoadParam = param;
+		// The town's menu, and the map in it, close as the scene is left.
+		GUIManager.instance.HideCityMenu();
 		// The handler unsubscribes itself in AfterCloseAnim, so each LoadScene call adds exactly
 		// one load.
 		CloudsTransition.OnAnimEnd += AfterCloseAnim;

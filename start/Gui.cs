@@ -8,9 +8,13 @@ using UnityEngine;
 public static partial class Host
 {
 	// The pages that a toggle of the GUI manager shows: the page, the toggle, and the manager's
-	// widgets on it. The battle's two are on the HUD, the others in the scroll menu.
+	// widgets on it. The HUD's modes (the town, an island, a battle and its end) are on the HUD,
+	// the others in the scroll menu.
+	static readonly string[] Modes = { "cityMenuToggle", "exploreMenuToggle", "combatMenuToggle", "combatFinalToggle" };
 	static readonly string[][] Pages =
 	{
+		new[] { "Town", "cityMenuToggle", "buildingSelectionPanel" },
+		new[] { "Island", "exploreMenuToggle" },
 		new[] { "Shop", "shopToggle", "buildingCards" },
 		new[] { "Mage Tower", "mageTowerToggle", "kSpellIcons", "aSpellIcons", "availableSpellsLabel" },
 		new[] { "Bank", "bankToggle", "gemCards" },
@@ -25,8 +29,10 @@ public static partial class Host
 	// the HUD, or a field of the handler's class), and the handlers, named <Class>.<Method>.
 	static readonly string[][] Places =
 	{
-		new[] { "HUD", "GUIManager.ShowShopMenu", "GUIManager.ShowBankMenu", "GUIManager.ShowMapMenu", "GUIManager.PortalButton", "GUIManager.OnGoHomeButton",
-			"PopupGUI.ShowSettings", "PopupGUI.ShowShopTransition" },
+		new[] { "HUD", "PopupGUI.ShowSettings" },
+		new[] { "Town", "GUIManager.ShowShopMenu", "GUIManager.ShowBankMenu", "GUIManager.ShowMapMenu", "GUIManager.PortalButton" },
+		new[] { "Island", "GUIManager.OnGoHomeButton" },
+		new[] { "resourceBarsRoot", "PopupGUI.ShowShopTransition" },
 		new[] { "Rating", "GUIManager.RatingTop", "GUIManager.RatingShowMe" },
 		new[] { "Combat Final", "GUIManager.CombatFinalContinue" },
 		new[] { "heroPickMenu", "GUIManager.PickLeftHero", "GUIManager.PickRightHero", "GUIManager.Confirm" },
@@ -84,19 +90,17 @@ public static partial class Host
 			for(int i = 0; i < 22; i++)
 				Child<IslandIcon>(Field<Transform>(gui, "pvpMap"), "PvP Island " + i);
 			Field<Collider2D>(gui, "dialogCollider").name = "DialogBackground";
-			// The pages, each shown while its toggle is on: the battle's are modes of the HUD, whose
-			// toggles are one group, and the scroll menu's another; turning one toggle of a group on
-			// turns the others off.
+			// The pages, each shown while its toggle is on: the HUD's modes, whose toggles are one
+			// group, and the scroll menu's pages another; turning one toggle of a group on turns the
+			// others off.
 			Transform scroll = Field<UIPanel>(made[4], "scrollPanel").transform;
 			var pages = new Dictionary<string, Transform>();
-			foreach(string mode in new[] { "cityMenuToggle", "exploreMenuToggle" })
-				Field<UIToggle>(gui, mode).group = 1;
 			foreach(string[] page in Pages)
 			{
-				bool battle = page[1].StartsWith("combat", StringComparison.Ordinal);
-				Transform p = pages[page[0]] = Child(battle ? gui.transform : scroll, page[0]).transform;
+				bool mode = Array.IndexOf(Modes, page[1]) >= 0;
+				Transform p = pages[page[0]] = Child(mode ? gui.transform : scroll, page[0]).transform;
 				UIToggle toggle = Field<UIToggle>(gui, page[1]);
-				toggle.group = battle ? 1 : 2;
+				toggle.group = mode ? 1 : 2;
 				toggle.gameObject.AddComponent<UIToggledObjects>().activate.Add(p.gameObject);
 				for(int i = 2; i < page.Length; i++)
 					Top(gui, page[i]).transform.parent = p;
@@ -138,6 +142,7 @@ public static partial class Host
 			}
 			// The buttons of the handlers that no field stands for, in the part that shows them.
 			Transform hud = Child(gui.transform, "HUD").transform;
+			pages["resourceBarsRoot"] = Top(gui, "resourceBarsRoot").transform;
 			foreach(string[] place in Places)
 			{
 				Transform parent = place[0] == "HUD" ? hud : pages.ContainsKey(place[0]) ? pages[place[0]] : null;

@@ -89,6 +89,9 @@ public class ExploreTests : Scene
 	{
 		StartGame();
 		ExploreSManager island = Sail(8);
+		// On the island the map is gone, and the town's buttons with it.
+		Assert.False(Host.Press("Island 0 1"));
+		Assert.False(Host.Press("GUIManager.ShowShopMenu"));
 		Loot wood = island.map.loot[0], key = island.map.loot[1];
 		Assert.Equal(Loot.LootType.wood, wood.dropType);
 		Assert.Equal(Loot.LootType.keystone, key.dropType);
@@ -111,6 +114,7 @@ public class ExploreTests : Scene
 		Press("GUIManager.OnGoHomeButton");
 		Engine.Run(4f);
 		Assert.Equal("NewCity", Application.loadedLevelName);
+		Assert.False(Host.Press("Island 0 1"));
 		island = Sail();
 		Assert.True(island.map.loot[0].isLooted);
 		Assert.True(island.map.loot[1].isLooted);
