@@ -17,7 +17,8 @@ public static partial class Host
 		new[] { "PvP", "pvpToggle", "pvpList", "pvpMapNode", "pvpRewardGrid", "pvpRewardCollectLabel", "pvpRewardCollectButton", "pvpRewardOn", "pvpRewardOff" },
 		new[] { "Rating", "ratingToggle", "ratingList", "ratingPanel", "ratingScroll", "pvpFoldHighlight", "defenseFoldHighlight", "pvpFoldButton", "defenseFoldButton" },
 		new[] { "Map", "mapMenuToggle", "mapNode", "navcoinLabel" },
-		new[] { "Combat Menu", "combatMenuToggle", "combatButtonPanelTweener", "combatEndButtonTweener", "combatIcons", "heroIcons", "spellIcons", "combatTasks", "resourceToggleSprite" },
+		new[] { "Combat Menu", "combatMenuToggle", "combatButtonPanelTweener", "combatEndButtonTweener", "combatIcons", "heroIcons", "spellIcons", "combatTasks", "resourceToggleSprite",
+			"manaLabel", "timerLabel", "barracksLabel", "tDefRateGO" },
 		new[] { "Combat Final", "combatFinalToggle", "combatFinalVictoryFold", "combatFinalDefeatedFold", "cUnitIcons" },
 	};
 
@@ -102,6 +103,17 @@ public static partial class Host
 					Top(gui, page[i]).transform.parent = p;
 				p.gameObject.SetActive(false);
 			}
+			// The slots of the labels that a part shows, in it: the town's resource bars and their
+			// particles' targets in the bars' root, the battle's loot bars, their targets and the
+			// defense's rates on its panel, the loot won on its final screen, a resource list in its grid.
+			Action<Component, string, Transform> slots = (owner, name, place) => Array.ForEach(Field<Component[]>(owner, name), c => c.transform.parent.parent = place);
+			foreach(string bars in new[] { "cityResourceBars", "cityResourceParticleAttractors" })
+				slots(gui, bars, Top(gui, "resourceBarsRoot").transform);
+			foreach(string bars in new[] { "combatResourceBars", "combatResourceParticleAttractors", "tDefLootLabels" })
+				slots(gui, bars, pages["Combat Menu"]);
+			slots(gui, "trophiesLabels", pages["Combat Final"]);
+			slots(made[1], "missingResourcesLabels", Field<UIGrid>(made[1], "missingResourcesGrid").transform);
+			slots(made[5], "upgradePriceLabels", Field<UIGrid>(made[5], "upgradePriceGrid").transform);
 			// The battle's final screen opens with a clip.
 			Clips(pages["Combat Final"].gameObject, "GUIManager.combatFinal");
 			// The shop's category tabs.

@@ -149,36 +149,52 @@ public static partial class Host
 
 	/// <summary>
 	/// Prints what the player sees: the buttons, each with its name and its text, the game's
-	/// messages, the things of the world that a tap reaches, each with its point on the screen, and a
-	/// point of the ground, the water and the edge where they show.
+	/// messages, the texts of the other labels shown, each under what holds it, the things of the
+	/// world that a tap reaches, each with its point on the screen and its HP where its health bar
+	/// shows, and a point of the ground, the water and the edge where they show.
 	/// </summary>
 	public static void Look()
 	{
 		var lines = new List<string> { "Scene " + Application.loadedLevelName };
+		var printed = new HashSet<UILabel>();
 		foreach(var shown in Pressables())
-			lines.Add("  button " + shown.Key + Shows(shown.Value));
+			lines.Add("  button " + shown.Key + Shows(shown.Value, printed));
 		if(GUIManager.inDialog)
-			lines.Add("  dialog " + Field<UILabel>(GUIManager.instance, "dialogNameLabel").text + ": \"" + Field<UILabel>(GUIManager.instance, "dialogSpeechLabel").text + "\"");
+		{
+			UILabel name = Field<UILabel>(GUIManager.instance, "dialogNameLabel"), speech = Field<UILabel>(GUIManager.instance, "dialogSpeechLabel");
+			printed.UnionWith(new[] { name, speech });
+			lines.Add("  dialog " + name.text + ": \"" + speech.text + "\"");
+		}
 		if(TextGUI.instance != null)
 		{
 			foreach(UILabel message in TextGUI.instance.GetComponentsInChildren<UILabel>())
 			{
+				printed.Add(message);
 				if(message.text != "" && Shown(message.gameObject))
 					lines.Add("  message \"" + message.text + "\"");
 			}
 		}
+		if(GUIManager.instance != null)
+			Labels(lines, printed);
 		Camera camera = Camera.main;
 		if(camera != null)
 		{
+			var hp = new Dictionary<Transform, string>();
+			foreach(Healthbar bar in UnityEngine.Object.FindObjectsOfType<Healthbar>())
+			{
+				DamageDealer dd = Field<DamageDealer>(bar, "dd");
+				if(dd != null && Shown(bar.gameObject))
+					hp[dd.transform] = "  HP " + dd.HP + "/" + dd.data.maxHP[dd.idx];
+			}
 			foreach(Collider c in UnityEngine.Object.FindObjectsOfType<Collider>())
 			{
 				if(c.gameObject.layer == LayersManager.clickableLayer)
-					World(lines, "thing", c.name == "Trig" ? c.transform.parent.name : c.name, camera, c.bounds.center);
+					World(lines, "thing", c.name == "Trig" ? c.transform.parent : c.transform, camera, c.bounds.center, hp);
 			}
 			foreach(Unit u in UnityEngine.Object.FindObjectsOfType<Unit>())
 			{
 				if(u.GetComponent<Collider>() == null)
-					World(lines, "unit", u.name, camera, u.transform.position);
+					World(lines, "unit", u.transform, camera, u.transform.position, hp);
 			}
 			foreach(string layer in new[] { "ground", "Water", "edge" })
 			{
@@ -190,27 +206,88 @@ public static partial class Host
 		Debug.Log(string.Join("\n", lines));
 	}
 
+	// A label's text, in quotes and on one line.
+	static string Quote(UILabel label)
+	{
+		return "\"" + label.text.Replace("\n", " ") + "\"";
+	}
+
 	// What a button shows: the names of its sprites, or of its list item's, and the texts of its
-	// labels, or of its list item's.
-	static string Shows(GameObject go)
+	// labels, or those of its list item that no other button printed; it adds them to those printed.
+	static string Shows(GameObject go, HashSet<UILabel> printed)
 	{
 		GUIItem item = null;
 		for(Transform t = go.transform; t != null && item == null; t = t.parent)
 			item = t.GetComponent<GUIItem>();
 		UI2DSprite[] sprites = item != null ? item.GetComponentsInChildren<UI2DSprite>() : new[] { go.GetComponent<UI2DSprite>() }.Where(x => x != null).ToArray();
-		Func<Component, List<string>> labels = c => c.GetComponentsInChildren<UILabel>().Where(l => l.text != "").Select(l => "\"" + l.text.Replace("\n", " ") + "\"").ToList();
-		List<string> texts = labels(go.transform);
-		if(texts.Count == 0 && item != null)
-			texts = labels(item);
-		texts.InsertRange(0, sprites.Where(x => x.sprite2D != null).Select(x => "[" + x.sprite2D.name + "]").Distinct());
+		Func<Component, UILabel[]> labels = c => c.GetComponentsInChildren<UILabel>().Where(l => l.text != "" && l.enabled).ToArray();
+		UILabel[] shown = labels(go.transform);
+		if(shown.Length == 0 && item != null)
+			shown = labels(item).Except(printed).ToArray();
+		printed.UnionWith(shown);
+		var texts = sprites.Where(x => x.sprite2D != null).Select(x => "[" + x.sprite2D.name + "]").Distinct().Concat(shown.Select(Quote)).ToList();
 		return texts.Count == 0 ? "" : "  " + string.Join(" ", texts);
 	}
 
-	static void World(List<string> lines, string kind, string name, Camera camera, Vector3 at)
+	// The texts of the labels shown that no line has printed yet, a line for each thing that holds
+	// them, in the order of the GUI.
+	static void Labels(List<string> lines, HashSet<UILabel> printed)
+	{
+		var held = new List<KeyValuePair<string, List<string>>>();
+		foreach(UILabel label in GUIManager.instance.transform.parent.GetComponentsInChildren<UILabel>())
+		{
+			if(label.text == "" || !label.enabled || printed.Contains(label) || !Shown(label.gameObject))
+				continue;
+			string text = Quote(label);
+			string holder = Holder(label.transform, ref text);
+			int i = held.FindIndex(h => h.Key == holder);
+			if(i < 0)
+				held.Add(new KeyValuePair<string, List<string>>(holder, new List<string> { text }));
+			else
+				held[i].Value.Add(text);
+		}
+		foreach(var h in held)
+			lines.Add("  text " + h.Key + "  " + string.Join(" ", h.Value));
+	}
+
+	// What holds a label on the screen: a resource bar, whose resource the text is led by; a
+	// floating element or a list's item, by the name that a button of it would have; a window; a
+	// popup; a page of the GUI; else the GUI's part.
+	static string Holder(Transform label, ref string text)
+	{
+		TweenScale popup = PopupGUI.instance != null ? Field<TweenScale>(PopupGUI.instance, "popupScaleTweener") : null;
+		var pages = new HashSet<GameObject>(UnityEngine.Object.FindObjectsOfType<UIToggledObjects>().SelectMany(o => o.activate));
+		for(Transform t = label.parent; t != null; t = t.parent)
+		{
+			ResourceBar bar = t.GetComponent<ResourceBar>();
+			if(bar != null)
+			{
+				foreach(string bars in new[] { "cityResourceBars", "combatResourceBars" })
+				{
+					int i = Array.IndexOf(Field<ResourceBar[]>(GUIManager.instance, bars), bar);
+					if(i >= 0)
+					{
+						text = (ResourceType)(i + 1) + " " + text;
+						return bars;
+					}
+				}
+			}
+			if(t.GetComponent<FloatingElement>() != null || t.GetComponent<GUIItem>() != null)
+				return NameOf(t.gameObject);
+			if(t.GetComponent<Window>() != null || t.GetComponent<UIPanel>() != null || popup != null && t.parent == popup.transform || pages.Contains(t.gameObject) && t.parent.GetComponent<Window>() == null
+				|| t.parent == GUIManager.instance.transform.parent)
+				return t.name;
+		}
+		return label.name;
+	}
+
+	static void World(List<string> lines, string kind, Transform thing, Camera camera, Vector3 at, Dictionary<Transform, string> hp)
 	{
 		Vector3 p = camera.WorldToScreenPoint(at);
+		string health;
+		hp.TryGetValue(thing, out health);
 		if(p.x >= 0 && p.y >= 0 && p.x < Screen.width && p.y < Screen.height)
-			lines.Add("  " + kind + " " + name.Replace("(Clone)", "") + " at " + Point(p));
+			lines.Add("  " + kind + " " + thing.name.Replace("(Clone)", "") + " at " + Point(p) + health);
 	}
 
 	static string Point(Vector3 p)
@@ -309,8 +386,9 @@ public static partial class Host
 			}
 		}
 		FloatingElement floating = go.GetComponent<FloatingElement>();
+		Transform target = floating != null ? Field<Transform>(floating, "target") : null;
 		if(floating != null)
-			return floating.GetType().Name + " " + Field<Transform>(floating, "target").name.Replace("(Clone)", "");
+			return floating.GetType().Name + (target != null ? " " + target.name.Replace("(Clone)", "") : "");
 		UIButton button = go.GetComponent<UIButton>();
 		if(button != null && button.onClick.Count > 0 && button.onClick[0].target != null && button.onClick[0].target.gameObject != go)
 			return button.onClick[0].target.GetType().Name + "." + button.onClick[0].methodName;

@@ -25,11 +25,18 @@ public static class Program
 		});
 		reader.IsBackground = true;
 		reader.Start();
+		// The next command waits until the game has run on for a moment after the last, as a player's
+		// hand would, so that its page, popup or tween and a tap's click have settled.
+		const float settle = 1f;
+		float ready = settle;
 		while(!Engine.quitting)
 		{
 			string command;
-			if(commands.TryTake(out command))
+			if(Time.time >= ready && commands.TryTake(out command))
+			{
 				Host.Command(command);
+				ready = Time.time + settle;
+			}
 			Engine.Step();
 			Thread.Sleep((int)(Time.deltaTime * 1000));
 		}

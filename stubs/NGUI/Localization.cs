@@ -1,4 +1,6 @@
-// Stand-in for the NGUI library: Localization (no text file, so a key is its own text) and UILocalize.
+// Stand-in for the NGUI library: Localization (the texts of the game's Localization file, and a key
+// that it lacks as its own text) and UILocalize.
+using System.Collections.Generic;
 using UnityEngine;
 
 public static class Localization
@@ -31,10 +33,37 @@ public static class Localization
 		}
 	}
 
-	/// <summary>The text of the key in the current language; with no text loaded, the key itself.</summary>
+	// The texts of each key, by language, as the Localization file gives them, read at the first need.
+	static readonly Dictionary<string, Dictionary<string, string>> texts = new Dictionary<string, Dictionary<string, string>>();
+
+	/// <summary>The text of the key in the current language; a key that the file lacks is its own text.</summary>
 	public static string Get(string key)
 	{
-		return key;
+		if(texts.Count == 0)
+			Load();
+		Dictionary<string, string> text;
+		string value;
+		return key != null && texts.TryGetValue(key, out text) && text.TryGetValue(language, out value) ? value : key;
+	}
+
+	// NGUI's Localization file from the Resources, a CSV: the first line "KEY" and the languages,
+	// then a line for each key with its text in each.
+	static void Load()
+	{
+		TextAsset file = Resources.Load("Localization") as TextAsset;
+		if(file == null)
+			return;
+		string[] lines = file.text.Replace("\r", "").Split('\n');
+		string[] header = lines[0].Split(',');
+		for(int i = 1; i < lines.Length; i++)
+		{
+			string[] values = lines[i].Split(',');
+			if(values.Length < 2)
+				continue;
+			var text = texts[values[0]] = new Dictionary<string, string>();
+			for(int l = 1; l < values.Length && l < header.Length; l++)
+				text[header[l]] = values[l];
+		}
 	}
 
 	static void Broadcast(string message)

@@ -85,4 +85,25 @@ public class StartTests : Scene
 		Assert.Equal(0f, AudioController.GetCategoryVolume("Music"));
 		Assert.Equal(1f, AudioController.GetCategoryVolume("SFX"));
 	}
+
+	[Fact]
+	public void LookReadsTheGoldThatABuildingCostsAndItsTimeLeft()
+	{
+		StartGame();
+		Host.Command("look");
+		Assert.Contains("text cityResourceBars  Wood \"100\" Stone \"100\" Iron \"50\" Gold \"500\"", Screen());
+		CityTests.Buy(115);
+		Press("FloatingConstructionMenu.Confirm");
+		Engine.Run(1f);
+		Host.Command("look");
+		Assert.Contains("text cityResourceBars  Wood \"50\" Stone \"100\" Iron \"50\" Gold \"450\"", Screen());
+		Assert.Contains("text FloatingProgress Sawmill 1  \"59s\"", Screen());
+	}
+
+	// The last screen that look printed.
+	string Screen()
+	{
+		string text = log.ToString();
+		return text.Substring(text.LastIndexOf("Scene "));
+	}
 }
