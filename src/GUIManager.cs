@@ -3844,7 +3844,7 @@ public class GUIManager : MonoBehaviour
             (combatIcons[i] as CombatIconBarrack).SetCombatButton(i, barracksButtons[i], SpawnType.Barracks, 0);
 			
             // Barracks with no units are marked done right away and counted as spawned.
-            if (Production.barracks[i].units.Count < 1)
+            if (!Production.barracks[i].units.Exists(stack => stack.amount > 0))
             {
                 (combatIcons[i] as CombatIconBarrack).Done();
                 player.spawnedBarracks++;

@@ -346,7 +346,7 @@ public class GameCamera : MonoBehaviour {
 	IEnumerator HoldRoutine() {
 		float dragFailTime = Time.time + holdInteractTime;
 		m_DragFailed = false;
-		while ((Input.mousePosition - dragStartScreenPoint).sqrMagnitude < fuseDistance) {
+		while (Input.GetMouseButton(0) && (Input.mousePosition - dragStartScreenPoint).sqrMagnitude < fuseDistance) {
 			if (Time.time >= dragFailTime) {
 				m_DragFailed = true;
 				yield return false;

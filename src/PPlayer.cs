@@ -18,7 +18,7 @@ public class PPlayer : PData {
 	[ProtoMember(2)]
 	public Dictionary<int, int> _unitGrades = new Dictionary<int, int>();
 
-	[ProtoMember(3)]
+	[ProtoMember(3, IsRequired = true)]
 	public bool _man = true;
 
 	[ProtoMember(4)]

@@ -846,6 +846,7 @@ public class Production : MonoBehaviour {
 		{
 			PUnitStack unitStack = new PUnitStack();
 				unitStack.id 	= newUnitType;
+				unitStack.level	= PPlayer.getLevel(newUnitType);
 				unitStack.amount	= 1;
 			
 			barrack.units.Add(unitStack);
@@ -904,6 +905,7 @@ public class Production : MonoBehaviour {
 			{
 				PUnitStack newUnitStack = new PUnitStack();
 				newUnitStack.id 	= queueUnitStack.id;
+				newUnitStack.level 	= PPlayer.getLevel(queueUnitStack.id);
 				newUnitStack.amount 	= queueUnitStack.amount;
 				
 				barracks[i].units.Add(newUnitStack);
@@ -929,6 +931,7 @@ public class Production : MonoBehaviour {
 		{
 			PUnitStack newUnitStack = new PUnitStack();
 			newUnitStack.id	 	= ut.ID;
+			newUnitStack.level	= PPlayer.getLevel(ut.ID);
 			newUnitStack.amount	= amount;
 			
 			b.units.Add(newUnitStack);
@@ -1183,6 +1186,8 @@ public class Production : MonoBehaviour {
 		int level = l.queuedUpgrade.Value;
 		
 		PPlayer.setLevel(unitType, level);
+		foreach(PBarrack b in barracks)
+			b.units.FindAll(s => s.id == unitType).ForEach(s => s.level = level);
 		
 		l.queuedUpgrade = new KeyValuePair<ID, int>(ID.None, 0);
 		l.finishTimestamp = 0;

@@ -61,7 +61,7 @@ public class PvPSManager : BattleSManager {
         // low rating.
         if (victory && param.pvpEnemy != null) {
             for (int i = 0; i < PPlayer.pvpEnemies.Length; i++)
-                if (PPlayer.pvpEnemies[i] != null && PPlayer.pvpEnemies[i].udid == param.pvpEnemy.udid) {
+                if (PPlayer.pvpEnemies[i] == param.pvpEnemy) {
                     PPlayer.pvpEnemies[i].udid = string.Empty;
                     PPlayer.pvpEnemies[i].name = "Under attack";
                     PPlayer.pvpEnemies[i].elo = -256;
@@ -134,7 +134,7 @@ public class PvPSManager : BattleSManager {
                 }
             }
 
-        if (param.pvpEnemy == null) {
+        if (param.explore) {
             GUIManager.instance.ShowCombatMenu(false, true);
         }
         else {

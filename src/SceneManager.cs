@@ -32,14 +32,16 @@ public class SceneManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// An empty incoming id keeps the current one, while the ignore and win flags are always
-    /// overwritten.
+    /// An empty incoming id keeps the current one, while the ignore, win and explore flags and the
+    /// PvP opponent are always overwritten.
     /// </summary>
     public void SetParam(SceneParam newParam) {
         if (!string.IsNullOrEmpty(newParam.scenarioId))
             param.scenarioId = newParam.scenarioId;
         param.ignoreScenario = newParam.ignoreScenario;
         param.win = newParam.win;
+        param.explore = newParam.explore;
+        param.pvpEnemy = newParam.pvpEnemy;
     }
 
     protected virtual void ApplyScenario(PScenario scenario) { }

@@ -82,7 +82,7 @@ public class ArmyTests : Scene
 	}
 
 	[Fact]
-	public void TheLabResearchesAUnitGradeUpToItsOwnLevel()
+	public void TheLabResearchesAUnitGradeUpToItsOwnLevelAndTheArmyLandsAtIt()
 	{
 		StartGame();
 		Build(52);
@@ -105,6 +105,18 @@ public class ArmyTests : Scene
 		// Grade 3 needs a lab of level 2: the info window offers no upgrade.
 		Assert.False(Host.Press("GUIInfoWindow.Upgrade"));
 		Assert.Equal(ID.None, lab.queuedUpgrade.Key);
+
+		// The barrack's swordmen land at the grade researched.
+		Press("ScrollMenu.CloseButton");
+		ExploreTests.Tap(ExploreTests.Sail(3).map.battles[0].transform.position + Vector3.up);
+		Engine.Run(4f);
+		Press("GUIManager.StartCombat");
+		Press("CombatIconBarrack 0 button");
+		ExploreTests.Tap(new Vector3(7f, 0f, 0f));
+		Engine.Run(3f);
+		var army = Static.instance.uManager.units.OfType<Attacker>().Where(a => a.pData is PUnitStack).ToList();
+		Assert.NotEmpty(army);
+		Assert.All(army, a => Assert.Equal(2, a.level));
 	}
 
 	static KnownSpellIcon Known(int spellID)

@@ -31,6 +31,27 @@ public class ProfileTests : Scene
 	}
 
 	[Fact]
+	public void TheHeroPickedLeadsOnTheIslandsAfterARestart()
+	{
+		StartGame("DefaultProfile");
+		Press("GUIManager.PickRightHero");
+		Press("GUIManager.Confirm");
+		Engine.Run(1f);
+		Host.Type("Ada");
+		Engine.Run(1f);
+		Input.PressKey(KeyCode.Escape);
+		Engine.Step();
+		Press("PopupGUI.Confirm");
+
+		Restart();
+		Press("GUIManager.ShowMapMenu");
+		Press("Island 0 0");
+		Engine.Run(4f);
+		var island = (ExploreSManager)Static.instance.sManager;
+		Assert.Same(island.enchantress, island.hero);
+	}
+
+	[Fact]
 	public void AnUnreadableProfileStartsFromTheDefaultProfile()
 	{
 		Directory.CreateDirectory(Application.persistentDataPath);
