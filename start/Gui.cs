@@ -108,13 +108,15 @@ public static partial class Host
 				p.gameObject.SetActive(false);
 			}
 			// The slots of the labels that a part shows, in it: the town's resource bars and their
-			// particles' targets in the bars' root, the battle's loot bars, their targets and the
-			// defense's rates on its panel, the loot won on its final screen, a resource list in its grid.
+			// particles' targets in the bars' root, the battle's loot bars and their targets on its
+			// panel, the defense's rates with its wave, the loot won on its final screen, a resource
+			// list in its grid.
 			Action<Component, string, Transform> slots = (owner, name, place) => Array.ForEach(Field<Component[]>(owner, name), c => c.transform.parent.parent = place);
 			foreach(string bars in new[] { "cityResourceBars", "cityResourceParticleAttractors" })
 				slots(gui, bars, Top(gui, "resourceBarsRoot").transform);
-			foreach(string bars in new[] { "combatResourceBars", "combatResourceParticleAttractors", "tDefLootLabels" })
+			foreach(string bars in new[] { "combatResourceBars", "combatResourceParticleAttractors" })
 				slots(gui, bars, pages["Combat Menu"]);
+			slots(gui, "tDefLootLabels", Top(gui, "tDefRateGO").transform);
 			slots(gui, "trophiesLabels", pages["Combat Final"]);
 			slots(made[1], "missingResourcesLabels", Field<UIGrid>(made[1], "missingResourcesGrid").transform);
 			slots(made[5], "upgradePriceLabels", Field<UIGrid>(made[5], "upgradePriceGrid").transform);
