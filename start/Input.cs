@@ -233,30 +233,26 @@ public static partial class Host
 	// them, in the order of the GUI.
 	static void Labels(List<string> lines, HashSet<UILabel> printed)
 	{
-		var held = new List<KeyValuePair<string, List<string>>>();
+		TweenScale popup = PopupGUI.instance != null ? Field<TweenScale>(PopupGUI.instance, "popupScaleTweener") : null;
+		var pages = new HashSet<GameObject>(UnityEngine.Object.FindObjectsOfType<UIToggledObjects>().SelectMany(o => o.activate));
+		var held = new List<KeyValuePair<string, string>>();
 		foreach(UILabel label in GUIManager.instance.transform.parent.GetComponentsInChildren<UILabel>())
 		{
 			if(label.text == "" || !label.enabled || printed.Contains(label) || !Shown(label.gameObject))
 				continue;
 			string text = Quote(label);
-			string holder = Holder(label.transform, ref text);
-			int i = held.FindIndex(h => h.Key == holder);
-			if(i < 0)
-				held.Add(new KeyValuePair<string, List<string>>(holder, new List<string> { text }));
-			else
-				held[i].Value.Add(text);
+			string holder = Holder(label.transform, ref text, popup, pages);
+			held.Add(new KeyValuePair<string, string>(holder, text));
 		}
-		foreach(var h in held)
-			lines.Add("  text " + h.Key + "  " + string.Join(" ", h.Value));
+		foreach(var h in held.GroupBy(h => h.Key, h => h.Value))
+			lines.Add("  text " + h.Key + "  " + string.Join(" ", h));
 	}
 
 	// What holds a label on the screen: a resource bar, whose resource the text is led by; a
 	// floating element or a list's item, by the name that a button of it would have; a window; a
 	// popup; a page of the GUI; else the GUI's part.
-	static string Holder(Transform label, ref string text)
+	static string Holder(Transform label, ref string text, TweenScale popup, HashSet<GameObject> pages)
 	{
-		TweenScale popup = PopupGUI.instance != null ? Field<TweenScale>(PopupGUI.instance, "popupScaleTweener") : null;
-		var pages = new HashSet<GameObject>(UnityEngine.Object.FindObjectsOfType<UIToggledObjects>().SelectMany(o => o.activate));
 		for(Transform t = label.parent; t != null; t = t.parent)
 		{
 			ResourceBar bar = t.GetComponent<ResourceBar>();

@@ -110,9 +110,7 @@ public class ArmyTests : Scene
 		Press("ScrollMenu.CloseButton");
 		ExploreTests.Tap(ExploreTests.Sail(3).map.battles[0].transform.position + Vector3.up);
 		Engine.Run(4f);
-		Press("GUIManager.StartCombat");
-		Press("CombatIconBarrack 0 button");
-		ExploreTests.Tap(new Vector3(7f, 0f, 0f));
+		BattleTests.Deploy();
 		Engine.Run(3f);
 		var army = Static.instance.uManager.units.OfType<Attacker>().Where(a => a.pData is PUnitStack).ToList();
 		Assert.NotEmpty(army);
