@@ -22,7 +22,7 @@ public static partial class Host
 		new[] { "Rating", "ratingToggle", "ratingList", "ratingPanel", "ratingScroll", "pvpFoldHighlight", "defenseFoldHighlight", "pvpFoldButton", "defenseFoldButton" },
 		new[] { "Map", "mapMenuToggle", "mapNode", "navcoinLabel" },
 		new[] { "Combat Menu", "combatMenuToggle", "combatButtonPanelTweener", "combatEndButtonTweener", "combatBottomPanelTweener", "combatTasks", "resourceToggleSprite",
-			"manaLabel", "timerLabel", "barracksLabel", "tDefRateGO" },
+			"timerLabel", "tDefRateGO" },
 		new[] { "Combat Final", "combatFinalToggle", "combatFinalVictoryFold", "combatFinalDefeatedFold", "cUnitIcons" },
 	};
 
@@ -118,6 +118,12 @@ public static partial class Host
 				slots(gui, bars, pages["Combat Menu"]);
 			slots(gui, "tDefLootLabels", Top(gui, "tDefRateGO").transform);
 			slots(gui, "trophiesLabels", pages["Combat Final"]);
+			// The hall's reward: each icon's slot in its grid, with its count in it.
+			slots(gui, "pvpRewardIcons", Field<UIGrid>(gui, "pvpRewardGrid").transform);
+			UI2DSprite[] rewardIcons = Field<UI2DSprite[]>(gui, "pvpRewardIcons");
+			UILabel[] rewardCounts = Field<UILabel[]>(gui, "pvpRewardLabels");
+			for(int i = 0; i < rewardIcons.Length; i++)
+				rewardCounts[i].transform.parent.parent = rewardIcons[i].transform.parent;
 			slots(made[1], "missingResourcesLabels", Field<UIGrid>(made[1], "missingResourcesGrid").transform);
 			slots(made[5], "upgradePriceLabels", Field<UIGrid>(made[5], "upgradePriceGrid").transform);
 			// The battle's final screen opens with a clip.
@@ -136,8 +142,9 @@ public static partial class Host
 				Set(t, "clipName", "Tween");
 			// The battle's end button shows a defeat until the goals are met.
 			Top(gui, "interruptCombatButtonVictory").SetActive(false);
-			// The name popup's field, which sends its text to the popup's input check.
+			// The name popup's field, whose label shows its text, which it sends to the popup's input check.
 			UIInput field = Child(Top(made[1], "inputRequestGameObject").transform, "Name Field").AddComponent<UIInput>();
+			field.label = Field<UILabel>(made[1], "inputRequestLabel");
 			field.onSubmit.Add(new EventDelegate((MonoBehaviour)made[1], "ConfirmInput", field, "value"));
 			Button(Top(made[1], "inputRequestConfirmLabel")).onClick.Add(new EventDelegate(field, "Submit"));
 			// A window is a page of the scroll menu too: its widgets are in its panel, shown while its
@@ -154,6 +161,9 @@ public static partial class Host
 				}
 				fold.SetActive(false);
 			}
+			// The barrack's training panel, shown while its toggle is on.
+			var barrack = (GUIBarrackWindow)made[6];
+			barrack.trainingMenuToggle.gameObject.AddComponent<UIToggledObjects>().activate.Add(Field<UIPanel>(barrack, "trainingUnitsPanel").gameObject);
 			// The buttons of the handlers that no field stands for, in the part that shows them.
 			Transform hud = Child(gui.transform, "HUD").transform;
 			pages["resourceBarsRoot"] = Top(gui, "resourceBarsRoot").transform;
@@ -175,7 +185,7 @@ public static partial class Host
 				tween.from = tween.value = 0f;
 				tween.enabled = false;
 			}
-			foreach(string fade in new[] { "upgradeFoldAlphaTweener", "currentUpgradeFoldAlphaTweener" })
+			foreach(string fade in new[] { "upgradeFoldAlphaTweener", "currentUpgradeFoldAlphaTweener", "hintAlphaTweener" })
 				Field<TweenAlpha>(made[5], fade).from = 0f;
 			TweenScale popup = Field<TweenScale>(made[1], "popupScaleTweener");
 			foreach(TweenScale scale in new[] { Field<TweenScale>(gui, "combatEndButtonTweener"), popup })

@@ -21,10 +21,12 @@ public static class UICursor
 	}
 }
 
-/// <summary>A text field: the text typed into it, handed on to its onSubmit delegates.</summary>
+/// <summary>A text field: its label's text, the default until the player types, handed on to its onSubmit delegates.</summary>
 public class UIInput : MonoBehaviour
 {
-	public string value { get; set; } = "";
+	public UILabel label;
+
+	public string value { get { return label.text; } set { label.text = value; } }
 	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 
 	/// <summary>Sends the text, as the field does when the player presses Enter.</summary>

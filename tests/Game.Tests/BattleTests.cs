@@ -212,6 +212,9 @@ public class BattleTests : Scene
 		camp = Assert.IsType<ExploreSManager>(Static.instance.sManager).map.battles[0];
 		Attack();
 		Assert.False(Host.Press("CombatIconBarrack 0 button"));
+		Assert.DoesNotContain("\"Mana ", Look());
+		Press("GUIManager.StartCombat");
+		Assert.Contains("\"Mana 0\"", Look());
 	}
 
 	[Fact]

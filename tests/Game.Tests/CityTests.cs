@@ -304,6 +304,9 @@ public class CityTests : Scene
 		Engine.Run(0.2f);
 		Assert.Equal(2, store.level);
 		Assert.InRange(PPlayer.resources[ResourceType.Gem], gems - price - 1, gems - price + 1);
+		// Its progress bar fades out and goes.
+		Engine.Run(1.5f);
+		Assert.DoesNotContain("FloatingProgress", Look());
 
 		Production.SetResource(ResourceType.Gem, 0);
 		Production.SetResource(ResourceType.Wood, 100);

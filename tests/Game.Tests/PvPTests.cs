@@ -74,6 +74,7 @@ public class PvPTests : ServerScene
 		{
 			PPlayer.scenariosUnlock[Player.looseStamp] -= Player.deIslingTime;
 			Press("ScrollMenu.CloseButton");
+			Assert.DoesNotContain("text GUIManager", Look());
 			OpenHall();
 			// Reopened: the loss timer runs a period ahead again.
 			Until(() => PPlayer.scenariosUnlock[Player.looseStamp] > Production.currentTimestamp + Player.deIslingTime / 2);

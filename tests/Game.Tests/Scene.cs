@@ -147,6 +147,14 @@ public abstract class Scene : IDisposable
 		Press(item.GetType().Name + " " + t.GetComponent<GUIItemList>().list.IndexOf(item) + (button == null ? "" : " " + button));
 	}
 
+	/// <summary>Looks at the screen as the player does, and gives what look printed.</summary>
+	protected string Look()
+	{
+		Host.Command("look");
+		string text = log.ToString();
+		return text.Substring(text.LastIndexOf("Scene "));
+	}
+
 	/// <summary>A field of the game's, public or not, as the inspector shows it.</summary>
 	protected static T Field<T>(object owner, string name)
 	{

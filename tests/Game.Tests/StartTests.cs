@@ -90,20 +90,12 @@ public class StartTests : Scene
 	public void LookReadsTheGoldThatABuildingCostsAndItsTimeLeft()
 	{
 		StartGame();
-		Host.Command("look");
-		Assert.Contains("text cityResourceBars  Wood \"100\" Stone \"100\" Iron \"50\" Gold \"500\"", Screen());
+		Assert.Contains("text cityResourceBars  Wood \"100\" Stone \"100\" Iron \"50\" Gold \"500\"", Look());
 		CityTests.Buy(115);
 		Press("FloatingConstructionMenu.Confirm");
 		Engine.Run(1f);
-		Host.Command("look");
-		Assert.Contains("text cityResourceBars  Wood \"50\" Stone \"100\" Iron \"50\" Gold \"450\"", Screen());
-		Assert.Contains("text FloatingProgress Sawmill 1  \"59s\"", Screen());
-	}
-
-	// The last screen that look printed.
-	string Screen()
-	{
-		string text = log.ToString();
-		return text.Substring(text.LastIndexOf("Scene "));
+		string screen = Look();
+		Assert.Contains("text cityResourceBars  Wood \"50\" Stone \"100\" Iron \"50\" Gold \"450\"", screen);
+		Assert.Contains("text FloatingProgress Sawmill 1  \"59s\"", screen);
 	}
 }

@@ -32,10 +32,11 @@ public class TutorialTests : Scene
 		Press("GUIManager.PickRightHero");
 		Press("GUIManager.Confirm");
 		Engine.Run(1f);
-		Host.Type("gui_nameinput_default");
+		Press("UIInput.Submit");
 		Assert.Contains(TextGUI.instance.GetComponentsInChildren<UILabel>(), l => l.text == "gui_warning_nameinputerror");
 		Host.Type("Ada");
 		Assert.Equal("Ada", PPlayer.name);
+		Assert.DoesNotContain("gui_heropick", Look());
 		Assert.Equal(85, PItem.GetAll<PHeroCamp>()[0].hero.id);
 		Assert.Empty(CityBuilding.buildingList);
 
@@ -59,6 +60,7 @@ public class TutorialTests : Scene
 		Assert.Equal("tut_1 right", Said());
 		Assert.Equal(((MeleeData)Data.GetByID(3)).mainImage, Field<Sprite>(GUIManager.instance, "rightCharacter"));
 		Tap();
+		Assert.DoesNotContain("tut_1", Look());
 		// The army lands; once the orc is half beaten the camera shows it and the goblin walks.
 		Press("GUIManager.StartCombat");
 		Press("CombatIconBarrack 0 button");

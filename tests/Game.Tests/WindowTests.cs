@@ -22,4 +22,24 @@ public class WindowTests : Scene
 		Press("ScrollMenu.CloseButton");
 		Assert.False(GUIManager.inBarrack);
 	}
+
+	[Fact]
+	public void AnInfoWindowShowsOnlyWhatItsBuildingOrUnitHas()
+	{
+		StartGame();
+		TapBarrack();
+		Press(GUIBarrackWindow.instance.aUnitIcons.list[0], "infoButton");
+		Assert.Contains("\"Needs laboratory level 1\"", Look());
+		Press("ScrollMenu.CloseButton");
+		// The castle's window shows the buildings that its next level allows, and no hint.
+		CityTests.Tap(Production.castle.unit as CityBuilding);
+		Press("GUIManager.BuildingInteract");
+		string castle = Look();
+		Assert.Contains("BuildingIcon", castle);
+		Assert.DoesNotContain("Needs", castle);
+		Press("ScrollMenu.CloseButton");
+		CityTests.Tap(PItem.GetAll<PBarrack>()[0].unit as CityBuilding);
+		Press("GUIManager.BuildingInfo");
+		Assert.DoesNotContain("BuildingIcon", Look());
+	}
 }
