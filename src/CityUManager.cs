@@ -52,6 +52,17 @@ public class CityUManager : UnitManager {
         GUIManager.instance.ShowCityMenu();
     }
 
+    /// <summary>
+    /// A new player's town stays empty until the combat tutorial is over: its menu closes, and the
+    /// episode map opens as the way on to the first island, once the scroll menu has started closed.
+    /// </summary>
+    void Start() {
+        if (!Player.combatTutorialComplete) {
+            GUIManager.instance.HideCityMenu();
+            GUIManager.instance.ShowMapMenu();
+        }
+    }
+
     public override Unit AttachUnitScript(GameObject entObject, IUnitData entData) {
         Unit unit = entObject.GetComponent<Unit>();
 

@@ -44,7 +44,6 @@ public class ProfileTests : Scene
 		Press("PopupGUI.Confirm");
 
 		Restart();
-		Press("GUIManager.ShowMapMenu");
 		Press("Island 0 0");
 		Engine.Run(4f);
 		var island = (ExploreSManager)Static.instance.sManager;

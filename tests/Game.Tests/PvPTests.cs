@@ -130,6 +130,8 @@ public class PvPTests : ServerScene
 		OpenHall();
 		Until(() => GUIManager.inPVPMenu);
 		PvPUManager units = Attack(1);
+		// The castle that stands in the raid is its castle task's, not yet done.
+		Assert.Equal("0/1", Field<UILabel>(Field<GUIItemList>(GUIManager.instance, "combatTasksItem").list[2], "progressLabel").text);
 		// The opponent's store holds 30% of their 400 gold for their one gold mine.
 		var loot = units.units.OfType<LootableBuilding>().ToList();
 		Assert.Equal(120, loot.Single(b => b.data.getID() == 150).amount);

@@ -39,8 +39,9 @@ public class TutorialTests : Scene
 		Assert.Equal(85, PItem.GetAll<PHeroCamp>()[0].hero.id);
 		Assert.Empty(CityBuilding.buildingList);
 
-		// The map from the HUD leads to the first island, whose camp holds the tutorial's battle.
-		Press("GUIManager.ShowMapMenu");
+		// The empty town's menu is closed: its map is open, and leads to the first island, whose
+		// camp holds the tutorial's battle.
+		Assert.False(Host.Press("GUIManager.ShowShopMenu"));
 		Press("Island 0 0");
 		Engine.Run(4f);
 		Assert.Equal("ExploreTutorial", Application.loadedLevelName);
@@ -93,10 +94,11 @@ public class TutorialTests : Scene
 		Assert.Equal("DefenseScene", Application.loadedLevelName);
 		Assert.True(Player.TDAvaliable);
 
-		// Home again, the town stands, and its port offers the defense.
+		// Home again, the town stands with its menu, and its port offers the defense.
 		Press("GUIManager.CancelCombat");
 		Engine.Run(4f);
 		Assert.Equal("NewCity", Application.loadedLevelName);
+		Assert.True(GUIManager.inTown);
 		CityTests.Tap(CityTests.Building(55));
 		Press("GUIManager.PortalDefense");
 	}
