@@ -128,11 +128,7 @@ public abstract class Scene : IDisposable
 		for(int frame = 0; !Host.Press(button); frame++)
 		{
 			if(frame == 50)
-			{
-				Host.Look();
-				string text = current.log.ToString();
-				Assert.Fail("No button " + button + ", " + text.Substring(text.LastIndexOf("Scene ")));
-			}
+				Assert.Fail("No button " + button + ", " + current.Look());
 			Engine.Step();
 		}
 	}
