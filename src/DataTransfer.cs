@@ -48,12 +48,17 @@ public static class DataTransfer
 
 	/// <summary>
 	/// Tells whether the server accepts this client's version; false too when it cannot be reached.
+	/// A server that no longer accepts it has the update popup shown.
 	/// </summary>
 	public static IEnumerator CheckVersion(Action<bool> result)
 	{
 		WWW www = new WWW(serverUrl + "/version?v=" + version);
 		yield return www;
-		result(!Failed(www, "CheckVersion") && Answer(www).GetProperty("accepted").GetBoolean());
+		bool answered = !Failed(www, "CheckVersion");
+		bool accepted = answered && Answer(www).GetProperty("accepted").GetBoolean();
+		if (answered && !accepted)
+			PopupGUI.instance.ShowUpdateMenu(null, null);
+		result(accepted);
 	}
 
 	/// <summary>

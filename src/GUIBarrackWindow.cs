@@ -184,6 +184,8 @@ public class GUIBarrackWindow : Window
 		// Removed before adding so repeated Show calls keep a single subscription.
 		Production.onUnitPop -= UnitsChangedRefresh;
 		Production.onUnitPop += UnitsChangedRefresh;
+		Production.onTick -= RefreshRecruitsTotalWaitingLabel;
+		Production.onTick += RefreshRecruitsTotalWaitingLabel;
 		
 
 		GUIManager.scrollMenu.Show(false, true, false, true,  ShowPrevBarrack, ShowNextBarrack, Hide, null);
@@ -194,6 +196,7 @@ public class GUIBarrackWindow : Window
 		tUnitsScrollView.SetDragAmount(0,0,false); //Drag Scrollbar to its initial position (top left)
 		RefreshUnitsQueue();
 		RefreshLabels();
+		RefreshRecruitsTotalWaitingLabel();
 	}
 	
 	public override void Hide()
@@ -201,6 +204,7 @@ public class GUIBarrackWindow : Window
 		base.Hide();
         trainingMenuToggle.value = false;
 		Production.onUnitPop -= UnitsChangedRefresh;
+		Production.onTick -= RefreshRecruitsTotalWaitingLabel;
 	}
 	
 	void UnitsChangedRefresh(PBarrack barrack, CityMeleeData ut)

@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -66,13 +68,20 @@ public class ArmyTests : Scene
 		Assert.Empty(barrack.pData.queue);
 		Assert.Equal(swordmen + 1, barrack.pData.units[0].amount);
 
-		// Finishing the queue now costs gems.
+		// The training panel counts the queue's time down beside the gems that finishing it now
+		// costs, and that is what it costs.
 		Press(Icon(window.aUnitIcons, 31), "portraitSprite");
-		int gems = PPlayer.resources[ResourceType.Gem];
+		Func<Match> panel = () => Regex.Match(Look(), "text trainingUnitsPanel  \"(\\d+)s\" \"Finish now \\{re\\}(\\d+)\"");
+		Engine.Run(1f);
+		int left = int.Parse(panel().Groups[1].Value);
+		barrack.pData.finishTimestamp -= 5;
+		Engine.Run(1f);
+		Assert.InRange(int.Parse(panel().Groups[1].Value), 1, left - 5);
+		int gems = PPlayer.resources[ResourceType.Gem], price = int.Parse(panel().Groups[2].Value);
 		Press("GUIBarrackWindow.CompleteQueue");
 		Press("PopupGUI.Confirm");
 		Assert.Empty(barrack.pData.queue);
-		Assert.True(PPlayer.resources[ResourceType.Gem] < gems);
+		Assert.Equal(gems - price, PPlayer.resources[ResourceType.Gem]);
 
 		Press(Icon(window.aUnitIcons, 30), "dismissButton");
 		Engine.Run(1f);

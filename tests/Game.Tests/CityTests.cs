@@ -82,6 +82,38 @@ public class CityTests : Scene
 	}
 
 	[Fact]
+	public void AShopCardTurnsToItsBackAndAgainAndOpensOnItsFront()
+	{
+		StartGame();
+		Press("GUIManager.ShowShopMenu");
+		Press("Category Army");
+		Engine.Run(1f);
+		Press("BuildingCard 2 infoButton");
+		Engine.Run(0.5f);
+		// Its back: the description and building time, no price and no info button.
+		string back = Look();
+		Assert.Contains("BuildingCard 2 button  [shownSprite] [backSprite] \"52_name\" \"52_description\" \"1m\"\n", back);
+		Assert.DoesNotContain("BuildingCard 2 infoButton", back);
+		Press("BuildingCard 2 button");
+		Engine.Run(0.5f);
+		Assert.Contains("BuildingCard 2 infoButton", Look());
+
+		// A card left on its back shows its front when the shop or its category opens again.
+		Press("BuildingCard 2 infoButton");
+		Engine.Run(0.5f);
+		Press("ScrollMenu.CloseButton");
+		Press("GUIManager.ShowShopMenu");
+		Engine.Run(1f);
+		Assert.DoesNotContain("backSprite", Look());
+		Press("BuildingCard 2 infoButton");
+		Engine.Run(0.5f);
+		Press("Category Economy");
+		Press("Category Army");
+		Engine.Run(1f);
+		Assert.DoesNotContain("backSprite", Look());
+	}
+
+	[Fact]
 	public void UpgradesRaiseLevelsStoreCapacityAndStopAtTheCastlesCap()
 	{
 		StartGame();

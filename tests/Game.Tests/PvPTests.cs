@@ -172,6 +172,22 @@ public class PvPTests : ServerScene
 	}
 
 	[Fact]
+	public void AServerThatNoLongerTakesThisVersionAsksForAnUpdateAndOpensNothing()
+	{
+		StartGame();
+		StartServer(DataTransfer.version + 1);
+		CityTests.Tap((CityBuilding)Production.castle.unit);
+		Press("GUIManager.ShowRating");
+		Until(() => Field<GameObject>(PopupGUI.instance, "resourceShortageGameObject").activeInHierarchy);
+		Engine.Run(1f);
+		Assert.Contains("text resourceShortageGameObject  \"gui_update_title\" \"gui_update_description\"", Look());
+		Press("PopupGUI.Confirm");
+		Engine.Run(1f);
+		Assert.DoesNotContain("gui_update", Look());
+		Assert.False(GUIManager.inRatingMenu);
+	}
+
+	[Fact]
 	public void TheRatingTablePagesFromTheServerShowsThePlayersPlaceAndSpiesABase()
 	{
 		StartGame();
@@ -180,6 +196,7 @@ public class PvPTests : ServerScene
 		Press("GUIManager.ShowRating");
 		Until(() => log.ToString().Contains("CheckVersion: "));
 		Assert.False(GUIManager.inRatingMenu);
+		Assert.DoesNotContain("gui_update", Look());
 
 		StartServer();
 		SaveAs("rival", "Rival", 2000);

@@ -14,14 +14,15 @@ public abstract class ServerScene : Scene
 {
 	Process server;
 
-	/// <summary>Starts the game server's stand-in on 127.0.0.1 and points the game's setting at it.</summary>
-	protected void StartServer()
+	/// <summary>Starts the game server's stand-in on 127.0.0.1, accepting clients from that version
+	/// on, and points the game's setting at it.</summary>
+	protected void StartServer(int minVersion = DataTransfer.version)
 	{
 		var probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
-		server = Process.Start(new ProcessStartInfo("dotnet", "GameServer.dll " + port)
+		server = Process.Start(new ProcessStartInfo("dotnet", "GameServer.dll " + port + " " + minVersion)
 		{
 			WorkingDirectory = AppContext.BaseDirectory,
 			RedirectStandardOutput = true
