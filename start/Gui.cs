@@ -107,25 +107,19 @@ public static partial class Host
 					Top(gui, page[i]).transform.parent = p;
 				p.gameObject.SetActive(false);
 			}
-			// The slots of the labels that a part shows, in it: the town's resource bars and their
-			// particles' targets in the bars' root, the battle's loot bars and their targets on its
-			// panel, the defense's rates with its wave, the loot won on its final screen, a resource
-			// list in its grid.
+			// The slots of the labels that a page shows, in it (those that a field holds are in
+			// `inside`): the battle's loot bars and their targets on its panel, the loot won on its
+			// final screen, the missing resources in their grid.
 			Action<Component, string, Transform> slots = (owner, name, place) => Array.ForEach(Field<Component[]>(owner, name), c => c.transform.parent.parent = place);
-			foreach(string bars in new[] { "cityResourceBars", "cityResourceParticleAttractors" })
-				slots(gui, bars, Top(gui, "resourceBarsRoot").transform);
 			foreach(string bars in new[] { "combatResourceBars", "combatResourceParticleAttractors" })
 				slots(gui, bars, pages["Combat Menu"]);
-			slots(gui, "tDefLootLabels", Top(gui, "tDefRateGO").transform);
 			slots(gui, "trophiesLabels", pages["Combat Final"]);
-			// The hall's reward: each icon's slot in its grid, with its count in it.
-			slots(gui, "pvpRewardIcons", Field<UIGrid>(gui, "pvpRewardGrid").transform);
+			// The hall's reward: each count in its icon's slot.
 			UI2DSprite[] rewardIcons = Field<UI2DSprite[]>(gui, "pvpRewardIcons");
 			UILabel[] rewardCounts = Field<UILabel[]>(gui, "pvpRewardLabels");
 			for(int i = 0; i < rewardIcons.Length; i++)
 				rewardCounts[i].transform.parent.parent = rewardIcons[i].transform.parent;
 			slots(made[1], "missingResourcesLabels", Field<UIGrid>(made[1], "missingResourcesGrid").transform);
-			slots(made[5], "upgradePriceLabels", Field<UIGrid>(made[5], "upgradePriceGrid").transform);
 			// The battle's final screen opens with a clip.
 			Clips(pages["Combat Final"].gameObject, "GUIManager.combatFinal");
 			// The shop's category tabs.
