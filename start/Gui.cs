@@ -91,6 +91,10 @@ public static partial class Host
 			for(int i = 0; i < 22; i++)
 				Child<IslandIcon>(Field<Transform>(gui, "pvpMap"), "PvP Island " + i);
 			Field<Collider2D>(gui, "dialogCollider").name = "DialogBackground";
+			// The popups' fade, a collider over the whole screen that takes the touches behind a popup.
+			GameObject popupFade = Field<GameObject>(made[1], "fadeGameObject");
+			popupFade.name = "Popup Fade";
+			popupFade.AddComponent<BoxCollider2D>();
 			// The pages, each shown while its toggle is on: the HUD's modes, whose toggles are one
 			// group, and the scroll menu's pages another; turning one toggle of a group on turns the
 			// others off.

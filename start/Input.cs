@@ -75,9 +75,9 @@ public static partial class Host
 	public static void Tap(Vector3 screenPoint)
 	{
 		Input.SetMouse(screenPoint, true);
-		Engine.Step();
+		Step();
 		Input.SetMouse(screenPoint, false);
-		Engine.Step();
+		Step();
 	}
 
 	/// <summary>
@@ -97,10 +97,10 @@ public static partial class Host
 		for(int i = 0; i <= steps; i++)
 		{
 			Input.SetMouse(Vector3.Lerp(from, to, (float)i / steps), true);
-			Engine.Step();
+			Step();
 		}
 		Input.SetMouse(to, false);
-		Engine.Step();
+		Step();
 	}
 
 	/// <summary>
@@ -128,8 +128,24 @@ public static partial class Host
 	public static void Scroll(float amount)
 	{
 		Input.SetAxis("Mouse ScrollWheel", amount);
-		Engine.Step();
+		Step();
 		Input.SetAxis("Mouse ScrollWheel", 0f);
+	}
+
+	// A frame of the mouse: NGUI's camera finds the GUI object under it first, and while the
+	// popups' fade shows, the touch lands on it.
+	static void Step()
+	{
+		UICamera.hoveredObject = Cover();
+		Engine.Step();
+	}
+
+	// The popups' fade while it shows: it covers the screen, so only the popup in front of it
+	// takes touches.
+	static GameObject Cover()
+	{
+		GameObject fade = PopupGUI.instance != null ? Field<GameObject>(PopupGUI.instance, "fadeGameObject") : null;
+		return fade != null && Shown(fade) ? fade : null;
 	}
 
 	/// <summary>
@@ -311,8 +327,8 @@ public static partial class Host
 	}
 
 	/// <summary>
-	/// The buttons and items of the GUI that the player sees and can press, each under a name of its
-	/// own: a list item's by its class and its place in the list, a button by the handler that it
+	/// The buttons and items of the GUI that the player sees and can press, those of the popup alone
+	/// while its fade covers the rest, each under a name of its own: a list item's by its class and its place in the list, a button by the handler that it
 	/// calls, anything else by its object's name.
 	/// </summary>
 	static List<KeyValuePair<string, GameObject>> Pressables()
@@ -321,7 +337,8 @@ public static partial class Host
 		if(GUIManager.instance == null)
 			return found;
 		var seen = new Dictionary<string, int>();
-		foreach(Transform t in GUIManager.instance.transform.parent.GetComponentsInChildren<Transform>())
+		Transform front = Cover() != null ? Field<TweenScale>(PopupGUI.instance, "popupScaleTweener").transform : GUIManager.instance.transform.parent;
+		foreach(Transform t in front.GetComponentsInChildren<Transform>())
 		{
 			GameObject go = t.gameObject;
 			if(!Pressable(go) || !Shown(go))

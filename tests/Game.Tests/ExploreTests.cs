@@ -166,6 +166,7 @@ public class ExploreTests : Scene
 		Production.SetResource(ResourceType.Wood, 20);
 		Tap(trig);
 		Press("PopupGUI.Cancel");
+		Engine.Run(1f);
 		Assert.False(bridge.isBuilt);
 		Production.SetResource(ResourceType.Wood, 80);
 		Tap(trig);

@@ -72,6 +72,23 @@ public class StartTests : Scene
 	}
 
 	[Fact]
+	public void AShownPopupTakesThePressesAndTapsThatItCovers()
+	{
+		StartGame();
+		Vector3 castle = Camera.main.WorldToScreenPoint(((CityBuilding)Production.castle.unit).centerPosition);
+		Press("PopupGUI.ShowSettings");
+		Assert.False(Host.Press("GUIManager.ShowShopMenu"));
+		Assert.DoesNotContain("GUIManager.ShowShopMenu", Look());
+		Host.Tap(castle);
+		Assert.Null(GUIManager.instance.currentBuilding);
+
+		Press("PopupGUI.Cancel");
+		Engine.Run(1f);
+		Host.Tap(castle);
+		Assert.Same(Production.castle.unit, GUIManager.instance.currentBuilding);
+	}
+
+	[Fact]
 	public void SoundSettingsAreKeptForTheNextRun()
 	{
 		StartGame();
