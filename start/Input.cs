@@ -328,8 +328,9 @@ public static partial class Host
 
 	/// <summary>
 	/// The buttons and items of the GUI that the player sees and can press, those of the popup alone
-	/// while its fade covers the rest, each under a name of its own: a list item's by its class and its place in the list, a button by the handler that it
-	/// calls, anything else by its object's name.
+	/// while its fade covers the rest, each under a name of its own: a list item's by its class and
+	/// its place in the list, a button by the handler that it calls, anything else by its object's
+	/// name.
 	/// </summary>
 	static List<KeyValuePair<string, GameObject>> Pressables()
 	{
