@@ -30,9 +30,8 @@ public class Arrow : Bullet
 
 	protected override IEnumerator ImpactEffect()
 	{
-		// This yields a value rather than ending the coroutine, so with no target the broken
-		// sprite and fade below still run.
-		if(target == null) yield return false;
+		// With no target there is nothing to stick to, so the broken sprite and fade are skipped.
+		if(target == null) yield break;
 		spriteRenderer.sprite = brokenArrowSprite;
 		
 		StartCoroutine(FollowTarget());

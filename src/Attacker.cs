@@ -124,9 +124,9 @@ public class Attacker : Mover {
         if (this == null) return;
 
         // Goes over inner nodes only; a wall on the way that is farther than attack range from the
-        // target becomes the new target.
+        // target, or any wall on the way with no target, becomes the new target.
         for (int i = p.path.Count - 2, j = 1; j < i; j++) {
-            if (p.path[j].unit as Wall && Vector3.Distance(p.path[j].unit.transform.position, targetTrans.position) > data.attackRange) {
+            if (p.path[j].unit as Wall && (target == null || Vector3.Distance(p.path[j].unit.transform.position, targetTrans.position) > data.attackRange)) {
                 SetTarget(p.path[j].unit as DamageDealer);
                 break;
             }

@@ -209,9 +209,7 @@ public class Boat : MonoBehaviour
         Vector3 workCenter = gridGraph.center;
         workCenter[otherId] = transform.position[otherId] + bounds.center[otherId];
         
-        // Width is used for both axes, so on a non-square grid the strip length along z follows
-        // the grid's width.
-        Vector3 size = new Vector3(gridGraph.Width * gridGraph.nodeSize, 1, gridGraph.Width * gridGraph.nodeSize);
+        Vector3 size = new Vector3(gridGraph.Width * gridGraph.nodeSize, 1, gridGraph.Depth * gridGraph.nodeSize);
         size[otherId] = bounds.size[otherId];
 
         Bounds bnd = new Bounds(workCenter, size);

@@ -135,7 +135,7 @@ public class Bullet : SpawnableProp
 	}
 	
 	protected void Update3DRotation(){
-		Quaternion targetRotation = Quaternion.LookRotation(destination, Vector3.up);
+		Quaternion targetRotation = Quaternion.LookRotation(destination - transform.position, Vector3.up);
 		transform.rotation = Quaternion.Lerp(transform.rotation, targetRotation, Time.deltaTime * 5.0f);
 	}
 	

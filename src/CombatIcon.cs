@@ -159,7 +159,8 @@ public class CombatIcon : GUIItem
     {
         highlight.gameObject.SetActive(false);
 
-        selectedCombatIcon = null;
+        if (selectedCombatIcon == this)
+            selectedCombatIcon = null;
         // Removing a handler that is not subscribed does nothing, so Deselect is safe to repeat.
         Spawner.onBarracksSpawn -= Done;
     }

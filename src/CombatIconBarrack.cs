@@ -78,7 +78,8 @@ public class CombatIconBarrack : GUIItem
 	
     public void Deselect()
     {
-        selectedCombatIcon = null;
+        if (selectedCombatIcon == this)
+            selectedCombatIcon = null;
         Spawner.onBarracksSpawn -= Done;
     }
 

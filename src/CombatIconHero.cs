@@ -35,10 +35,11 @@ public class CombatIconHero : GUIItem
 
 	private void OnDisable ()
 	{
-		// Reset on disable so the next battle starts with a full bar and no hero.
+		// Reset on disable so the next battle starts with a full bar, no hero and no selection.
 		healthbar.value = 1;
 		dd = false;
 		hero = null;
+		Deselect();
 	}
 	
 	public void SetCombatButton (int index, Sprite iconSprite, SpawnType st, int amount = 0, PHero hero = null)
@@ -106,7 +107,8 @@ public class CombatIconHero : GUIItem
 	
     public void Deselect()
     {
-        selectedCombatIcon = null;
+        if (selectedCombatIcon == this)
+            selectedCombatIcon = null;
         Spawner.onBarracksSpawn -= Done;
     }
 	

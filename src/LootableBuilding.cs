@@ -31,8 +31,8 @@ public class LootableBuilding : BattleBuilding
         // at half HP leaves 50; a blow past 0 HP pays no more than is left.
         float part = (float)Mathf.Max(HP, 0) / (float)data.maxHP[idx];
         int lootPiece = Mathf.CeilToInt(amount - part * baseAmount);
-        // Pieces of 1 or less are held back and paid later with a larger piece.
-        if (lootPiece > 1)
+        // Pieces of 1 or less are held back and paid later with a larger piece, or with the last blow.
+        if (lootPiece > 1 || (dead && lootPiece > 0))
         {
             amount -= lootPiece;
 

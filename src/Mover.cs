@@ -100,8 +100,9 @@ public class Mover : DamageDealer
         //плавное перемещение
         Vector3 newPoint = Vector3.MoveTowards(trans.position, point, Time.deltaTime * data.moveSpeed * 3f);
         float dist = Vector2.Distance(new Vector2(point.x, point.z), new Vector2(trans.position.x, trans.position.z));
-        //высчитываем высопту юнита, в данном случае фиксированная
-        newPoint.y = Mathf.Sin (dist) * 1.5f;
+        float full = Vector2.Distance(new Vector2(point.x, point.z), new Vector2(startPoint.x, startPoint.z));
+        //высчитываем высоту юнита по дуге от точки старта до точки прыжка, с высшей точкой 1.5
+        newPoint.y = Mathf.Sin (Mathf.PI * dist / full) * 1.5f;
         trans.position = newPoint;
     }
     /// <summary>

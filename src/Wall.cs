@@ -25,10 +25,9 @@ public class Wall : BattleBuilding
         }
         set {
             _wallOrient = (int)value;
-            // Out-of-range values fall back to 4 * idx, which the index below then offsets by 4 *
-            // idx again.
-            if ((_wallOrient < 0) || (_wallOrient >= data.sprites.Count))
-                _wallOrient = 4 * idx;
+            // Values out of the level's group fall back to 0, the group's first sprite.
+            if ((_wallOrient < 0) || (_wallOrient + 4 * idx >= data.sprites.Count))
+                _wallOrient = 0;
             var sr = transform.GetChild(0).GetComponent<SpriteRenderer>();
             // Sprites come in groups of four per level idx; the neighbour bits select within the
             // group.

@@ -118,6 +118,21 @@ public class BattleTests : Scene
 	}
 
 	[Fact]
+	public void TheArcherHerosArrowsCarryHerArtsDamage()
+	{
+		Enter();
+		PHero hero = PItem.GetAll<PHeroCamp>()[0].hero;
+		hero.id = 85;
+		hero.bag.art = new[] { new PArt { id = 60, level = 1 } };
+		Deploy();
+		Transform projectiles = PoolManager.Pools["Projectiles"].transform;
+		Bullet arrow = null;
+		Until(() => (arrow = projectiles.GetComponentsInChildren<Bullet>().FirstOrDefault(b => Field<Unit>(b, "from") && Field<Unit>(b, "from").pData == hero)) != null);
+		// Her level's 15 and the boots' 4.
+		Assert.Equal(19, Field<int>(arrow, "damage"));
+	}
+
+	[Fact]
 	public void TheArmyBeatsTheCampItsBuildingsFallAndItsLootManaAndExperienceArePaid()
 	{
 		Enter();
@@ -133,8 +148,8 @@ public class BattleTests : Scene
 		Assert.Empty(units.GetEnemies(UnitTeam.Attackers));
 		Assert.Contains(combat.Cast<Transform>(), t => t.name == "Ruins 3");
 		Assert.Contains(combat.Cast<Transform>(), t => t.name == "Ruins 2");
-		// The store's 100 gold is paid as it is damaged, never more; a last piece of 1 is held back.
-		Assert.InRange(units.resourcesLoot[ResourceType.Gold], 99, 100);
+		// The store's 100 gold is paid as it is damaged, never more, the last piece with its fall.
+		Assert.Equal(100, units.resourcesLoot[ResourceType.Gold]);
 		Assert.Equal(gold + units.resourcesLoot[ResourceType.Gold], PPlayer.resources[ResourceType.Gold]);
 		// Each building gives 3 mana and each soldier 1, walls nothing; the last kill ends the
 		// battle instead.
