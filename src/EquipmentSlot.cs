@@ -42,6 +42,7 @@ public class EquipmentSlot : InventorySlot
 			else 
 			{
 				// The localized requirement string takes the level as argument {0}.
+				inactiveLabel.enabled = true;
 				inactiveLabel.localize.key = "gui_hero_slotreq";
 				inactiveLabel.Localize ();
 				inactiveLabel.text = string.Format (inactiveLabel.text, level);
@@ -49,7 +50,10 @@ public class EquipmentSlot : InventorySlot
 		}
 
 		else 
+		{
 			label.enabled = false;
+			inactiveLabel.enabled = false;
+		}
 	}
 
 	/// <summary>

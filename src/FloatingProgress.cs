@@ -75,9 +75,9 @@ public class FloatingProgress : FloatingElement {
         if (getProgressFunc == null || building == null || building.pData == null)
             return;
         float progress = getProgressFunc(building.pData);
-        // The lower clamp of 0.01 keeps a sliver of the bar visible at the start, and it also
-        // covers a zero finish time, where the ratio is not finite.
-        slider.value = Mathf.Clamp(progress / finishTime, 0.01f, 1);
+        // The lower value of 0.01 keeps a sliver of the bar visible at the start, also where a zero
+        // finish time would give 0 over 0; past the start a zero finish time gives a full bar.
+        slider.value = progress > 0 ? Mathf.Clamp(progress / finishTime, 0.01f, 1) : 0.01f;
         label.text = GUIManager.BuildTimeLeftLabel(progress, finishTime);
     }
 

@@ -188,6 +188,7 @@ public class GUIArtshopWindow : Window
 	void CancelDrag()
 	{
 		InventorySlot fromInfo = currentDrag as InventorySlot;
+		currentDrag = null;
 		UICursor.Set(null);
 		if(fromInfo)
 		{

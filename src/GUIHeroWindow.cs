@@ -267,6 +267,7 @@ public class GUIHeroWindow : Window
 	void CancelDrag()
 	{
 		InventorySlot t = currentDrag as InventorySlot;
+		currentDrag = null;
 		UICursor.Set(null);
 		if(t)
 			t.Show();

@@ -3523,9 +3523,9 @@ public class GUIManager : MonoBehaviour
         else
         {
             // Jumps to the 50-place page holding the player. Integer division floors before
-            // CeilToInt. Example: place 137 gives 137/50 = 2, so the range is 101..151 and the
+            // CeilToInt. Example: place 137 gives 136/50 = 2, so the range is 101..151 and the
             // target fraction is 36/50 = 0.72.
-            ratingRangeMin = ratingRange * Mathf.CeilToInt(myPlace / ratingRange) + 1;
+            ratingRangeMin = ratingRange * Mathf.CeilToInt((myPlace - 1) / ratingRange) + 1;
             ratingRangeMax = ratingRangeMin + ratingRange;
             ds = Mathf.Min(ratingRangeMax, ratingCount) - ratingRangeMin;
             dc = myPlace - ratingRangeMin;
@@ -3655,7 +3655,7 @@ public class GUIManager : MonoBehaviour
 
     public void HideCombatFinalMenu()
     {
-        mapMenuToggle.value = true;
+        combatFinalToggle.value = false;
     }
 
     private void RefreshCombatFinalLabels()

@@ -40,7 +40,7 @@ public class HeroCamp : CityBuilding {
     }
 
     public void InitialPopulate() {
-        if (pData == null) return;
+        if (pData == null || pData.hero == null) return;
         Populate(pData.hero.id);
     }
 

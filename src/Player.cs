@@ -366,7 +366,7 @@ public class Player : MonoBehaviour {
 				continue;//actual ground
 			// The gem amount grows with territory count and one per three-slot band: slots 0,1,2
 			// give 1,2,3; slot 9 alone gives 4.
-			prevID = 1 + Mathf.Max(prevID - 1, i/3);
+			prevID = 1 + Mathf.Max(prevID, i/3);
 			if (i >= 20) rewGem += 1;
 			else rewGold += (int)(3*(1f + Mathf.Sqrt(i)*i));
 		}

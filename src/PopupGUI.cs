@@ -692,15 +692,16 @@ public class PopupGUI : MonoBehaviour
 			return;
 		}
 
-		if (onConfirm != null)
-		{
-			// The handler runs before it is cleared, so a handler that opens a new popup and sets
-			// onConfirm has that new value wiped.
-			onConfirm();
-			onConfirm = null;
-		}
-
+		// Both handlers are cleared and the popup hidden before the handler runs, so a popup that
+		// the handler opens keeps its own handlers and stays shown.
+		EventHandler handler = onConfirm;
+		onConfirm = onCancel = null;
 		HidePopup();
+
+		if (handler != null)
+		{
+			handler();
+		}
 	}
 
 	public void Cancel()
@@ -710,14 +711,14 @@ public class PopupGUI : MonoBehaviour
 			return;
 		}
 
-		if (onCancel != null)
-		{
-			onCancel();
-			// onConfirm stays set after a cancel and may fire later if a popup that sets no
-			// handlers is then confirmed.
-			onCancel = null;
-		}
-
+		// As in Confirm: neither handler outlives this popup, and one that the handler opens stays.
+		EventHandler handler = onCancel;
+		onConfirm = onCancel = null;
 		HidePopup();
+
+		if (handler != null)
+		{
+			handler();
+		}
 	}
 }

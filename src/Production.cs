@@ -190,6 +190,7 @@ public class Production : MonoBehaviour {
 		instance = null;
 		onTick = null;
 		onUnitPop = null;
+		onResourceChange -= RefreshResourceAmount;
 	}
 
 	IEnumerator Start()
@@ -726,7 +727,8 @@ public class Production : MonoBehaviour {
 	
 	public static int GetBarrackCapacity(PBarrack b)
 	{
-		return (b.data as BarrackData).capacity[b.level-1];
+		// A barrack still under construction (level 0) holds no one yet.
+		return b.level > 0 ? (b.data as BarrackData).capacity[b.level-1] : 0;
 	}
 	
 #region BARRACKS
@@ -1434,7 +1436,7 @@ public class Production : MonoBehaviour {
 		onTick += b.UpgradeBuildingScan;
 
 		// i.e. if the building is being built for the first time
-		if(b.level <= 1) 
+		if(b.level == 0) 
 		{
 			((CityBuilding) b.unit).OnConstructionStarted();
 		} 
@@ -1815,7 +1817,7 @@ public class Production : MonoBehaviour {
 		
 		foreach(PHeroCamp hc in heroCamps)
 		{
-			if(hc.hero.respawnTimestamp > 0)
+			if(hc.hero != null && hc.hero.respawnTimestamp > 0)
 			{
 				UpdateHeroRespawnProgress(hc);
 				onTick -= hc.QueueScan;

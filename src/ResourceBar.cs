@@ -128,6 +128,8 @@ public class ResourceBar : MonoBehaviour
 	public void SetLimit(int maxValue)
 	{
 		this.maxValue = maxValue;
+		// The running tween's bar target follows the new maximum, or the tween would never reach it.
+		progressTargetValue = Mathf.Clamp01((float)targetValue / maxValue);
 
 		Refresh();
 	}

@@ -47,7 +47,7 @@ public abstract class Tweener : UnityEngine.MonoBehaviour
         this.direction = true;
 
         tweenFunc = this.TweenForward;
-        if (this.done)
+        if (this.done && this.gameObject.activeInHierarchy)
             this.StartCoroutine(this.TweenRoutine());
     }
 
@@ -255,9 +255,9 @@ public class Unit : MonoBehaviour
         }
         set
         {
-            // Clamped to 0..max, and an unchanged level returns early so the visual is not copied
-            // again.
-            value = Mathf.Clamp(value, 0, data.getMaxLevel());
+            // Clamped to 1..max as spawn clamps it, since level 0 has no visual, and an unchanged
+            // level returns early so the visual is not copied again.
+            value = Mathf.Clamp(value, 1, data.getMaxLevel());
             if (value == level)
                 return;
 
@@ -579,7 +579,8 @@ public class HighlightArea : MonoBehaviour
         // try to extend plane while going only ondiagonal
         while (x + planeSize - 1 < highlight.GetLength(0) - 1 && y + planeSize - 1 < highlight.GetLength(1) - 1)
         {
-            for (int j = y; j < y + planeSize; j++)
+            // The new column takes the corner cell too, so the row below need not.
+            for (int j = y; j <= y + planeSize; j++)
             {
                 if (!highlight[x + planeSize, j] || done[x + planeSize, j])
                 {

@@ -83,6 +83,15 @@ public class ArmyTests : Scene
 		Assert.Empty(barrack.pData.queue);
 		Assert.Equal(gems - price, PPlayer.resources[ResourceType.Gem]);
 
+		// Too little gold: the hire popup offers gems; cancelled, it runs no handler of the popup
+		// confirmed before, and the unit picked stays picked.
+		Production.SetResource(ResourceType.Gold, 0);
+		Press(Icon(window.aUnitIcons, 30), "portraitSprite");
+		Engine.Run(1f);
+		Press("PopupGUI.Cancel");
+		Assert.NotNull(Field<CityMeleeData>(window, "pendingUnit"));
+		Engine.Run(1f);
+
 		Press(Icon(window.aUnitIcons, 30), "dismissButton");
 		Engine.Run(1f);
 		Press("PopupGUI.UnitRangePlus");
@@ -204,6 +213,13 @@ public class ArmyTests : Scene
 		slots[1].gameObject.SendMessage("OnDragStart");
 		slots[3].gameObject.SendMessage("OnDrop");
 		Assert.Same(boots, camp.hero.bag.art[1]);
+		// A drag that ends off the slots leaves nothing to drop: a drop from an empty place moves
+		// nothing.
+		slots[1].gameObject.SendMessage("OnDragStart");
+		slots[1].gameObject.SendMessage("OnDragEnd");
+		inventory[2].gameObject.SendMessage("OnDrop");
+		Assert.Same(boots, camp.hero.bag.art[1]);
+		Assert.Null(PPlayer.bag.art[2]);
 	}
 
 	[Fact]
@@ -218,5 +234,11 @@ public class ArmyTests : Scene
 		Host.Drag("InventorySlot 0", "InventorySlot 4");
 		Assert.Same(boots, PPlayer.bag.art[4]);
 		Assert.Null(PPlayer.bag.art[0]);
+
+		// A drag let go off the places moves nothing, nor does a later drag from an empty place.
+		Host.Drag("InventorySlot 4", "ScrollMenu.CloseButton");
+		Host.Drag("InventorySlot 0", "InventorySlot 7");
+		Assert.Same(boots, PPlayer.bag.art[4]);
+		Assert.Null(PPlayer.bag.art[7]);
 	}
 }

@@ -229,9 +229,13 @@ public class BattleTests : Scene
 		Until(() => barrack.units[0].amount == 0, 60f);
 		Press("GUIManager.CombatFinalContinue");
 		Engine.Run(4f);
+		// The battle's final screen is closed on the island and at home, and no map opens.
+		Assert.False(GUIManager.inCombatFinal);
+		Assert.False(GUIManager.inMap);
 		Press("GUIManager.OnGoHomeButton");
 		Engine.Run(4f);
 		Assert.Equal("NewCity", Application.loadedLevelName);
+		Assert.False(GUIManager.inMap);
 		Press("GUIManager.PortalButton");
 		Press("GUIManager.BuildingInteract");
 		ExploreTests.Click(ExploreTests.Island(0, 1));

@@ -82,6 +82,30 @@ public class CityTests : Scene
 	}
 
 	[Fact]
+	public void ABarrackStillBeingBuiltHoldsNoOneAtTheNextStart()
+	{
+		StartGame();
+		// A second barrack needs a castle of level 3, which needs the second episode done.
+		PPlayer.episodeProgress[0] = 3;
+		for(int level = 2; level <= 3; level++)
+		{
+			foreach(ResourceType r in new[] { ResourceType.Wood, ResourceType.Stone, ResourceType.Iron, ResourceType.Gold })
+				Production.SetResource(r, Production.resourceLimits[r]);
+			Upgrade(Production.castle.unit as CityBuilding);
+			Finish(Production.castle);
+			Assert.Equal(level, Production.castle.level);
+		}
+		Buy(43);
+		Press("FloatingConstructionMenu.Confirm");
+		Engine.Run(0.2f);
+		Assert.Equal(0, PItem.GetAll<PBarrack>()[1].level);
+		DataLoader.SaveProfile();
+		Restart();
+		Assert.Equal(0, PItem.GetAll<PBarrack>()[1].level);
+		Assert.Equal(0, Production.GetBarrackCapacity(PItem.GetAll<PBarrack>()[1]));
+	}
+
+	[Fact]
 	public void AShopCardTurnsToItsBackAndAgainAndOpensOnItsFront()
 	{
 		StartGame();

@@ -28,6 +28,13 @@ public class ProfileTests : Scene
 		Assert.Equal(new Vector3(1f, 0f, 2f), scenario.playerPos);
 		Assert.Equal(new[] { true }, scenario.looted);
 		Assert.Equal(PItem.GetAll<PBuilding>().Count, CityBuilding.buildingList.Count);
+
+		// A hero camp with no hero starts as well.
+		PItem.GetAll<PHeroCamp>()[0].hero = null;
+		DataLoader.SaveProfile();
+		Restart();
+		Assert.Null(PItem.GetAll<PHeroCamp>()[0].hero);
+		Assert.True(GUIManager.inTown);
 	}
 
 	[Fact]

@@ -90,6 +90,16 @@ public class PvPTests : ServerScene
 		Assert.Equal(gems + 1, PPlayer.resources[ResourceType.Gem]);
 		// Once: then nothing until the next day.
 		Assert.False(Host.Press("GUIManager.collectPVPReward"));
+
+		// Territories in slots 0, 1 and 2 pay a gem each.
+		PPlayer.pvpEnemies[1] = new PvpInfo { name = "Under attack", elo = -256 };
+		PPlayer.pvpEnemies[2] = new PvpInfo { name = "Under attack", elo = -256 };
+		PPlayer.scenariosUnlock[Player.landBonusStamp] = Production.currentTimestamp - 1;
+		Press("ScrollMenu.CloseButton");
+		OpenHall();
+		Engine.Run(1.5f);
+		Press("GUIManager.collectPVPReward");
+		Assert.Equal(gems + 1 + 3, PPlayer.resources[ResourceType.Gem]);
 	}
 
 	/// <summary>Attacks the opponent of that PvP island and waits for the opponent's base.</summary>
@@ -131,6 +141,11 @@ public class PvPTests : ServerScene
 		OpenHall();
 		Until(() => GUIManager.inPVPMenu);
 		PvPUManager units = Attack(1);
+		// The highlight of the blocked ground takes only the cells that border open ground.
+		bool[,] highlight = Field<bool[,]>(HighlightArea.instance, "highlight"), done = Field<bool[,]>(HighlightArea.instance, "done");
+		for(int i = 0; i < done.GetLength(0); i++)
+			for(int j = 0; j < done.GetLength(1); j++)
+				Assert.False(done[i, j] && !highlight[i, j], "cell " + i + " " + j);
 		// The castle that stands in the raid is its castle task's, not yet done.
 		Assert.Equal("0/1", Field<UILabel>(Field<GUIItemList>(GUIManager.instance, "combatTasksItem").list[2], "progressLabel").text);
 		// The opponent's store holds 30% of their 400 gold for their one gold mine.
