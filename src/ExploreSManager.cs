@@ -72,12 +72,13 @@ public class ExploreSManager : SceneManager {
     }
 
     /// <summary>
-    /// Adds a new HeroMover on every call; it does not remove a previous one or set the sidekick.
+    /// Replaces the previous HeroMover with a new one; it does not set the sidekick.
     /// </summary>
     public void reInitHero() {
         hero = PPlayer.man ? champion : enchantress;
         mainHeroMarker.parent = hero.transform;
         mainHeroMarker.localPosition = Vector3.zero;
+        Destroy(mover);
         mover = mainCamera.gameObject.AddComponent<HeroMover>();
         mover.hero = hero;
     }
@@ -125,9 +126,11 @@ public class ExploreSManager : SceneManager {
         map.init(pScenario.seed, new Vector2(pScenario.genEp, pScenario.genStep));
         Static.instance.InitNav();
 
-        hero.transform.position = pScenario.playerPos;
-        if (hero.sidekick != null)
-            hero.sidekick.transform.position = pScenario.sidekickPos;
+        if (hero != null) {
+            hero.transform.position = pScenario.playerPos;
+            if (hero.sidekick != null)
+                hero.sidekick.transform.position = pScenario.sidekickPos;
+        }
 
         if (Static.instance.sScenario != null)
             Static.instance.sScenario.currentStep = pScenario.sceneStep;
@@ -268,7 +271,7 @@ public class ExploreSManager : SceneManager {
 
     public void ShowScene() {
         mover.enabled = true;
-        transform.parent = transform.root;
+        transform.parent = null;
         gameObject.SetActive(true);
     }
 

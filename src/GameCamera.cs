@@ -349,7 +349,7 @@ public class GameCamera : MonoBehaviour {
 		while (Input.GetMouseButton(0) && (Input.mousePosition - dragStartScreenPoint).sqrMagnitude < fuseDistance) {
 			if (Time.time >= dragFailTime) {
 				m_DragFailed = true;
-				yield return false;
+				yield break;
 			}
 			yield return null;
 		}

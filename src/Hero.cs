@@ -56,6 +56,9 @@ public class Hero : Mover {
     /// </summary>
     void OnDisable()
     {
+        // The loops end here, so their flags are cleared and the next move order starts them again.
+        moved = false;
+        constructingPath = false;
         StopAllCoroutines();
     }
 
@@ -87,10 +90,9 @@ public class Hero : Mover {
         // A running rebuild loop already reads movePoint every half second, so a restart is only
         // forced when an instant rebuild is asked for.
         if (!constructingPath || instantPathConstruct) {
-            // Stopping by name only works for coroutines started by name; this call starts it from
-            // an IEnumerator.
+            // Started by name, so that stopping it by name ends the loop that runs.
             StopCoroutine("ConstructPathRoutine");
-            StartCoroutine(ConstructPathRoutine(cutShort));
+            StartCoroutine("ConstructPathRoutine", cutShort);
         }
     }
 

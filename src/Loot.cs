@@ -97,7 +97,9 @@ public class Loot : MonoBehaviour
 		hero.CheckAnimDirection(GetBounds().center);
 		hero.changeAnim(Mover.anim.hit);
 		
-		StartCoroutine(castRoutine(hero));
+		// Run by the scene manager: looting may hide this object, which would end a routine of its
+		// own before the hero is returned to stay.
+		Static.instance.sManager.StartCoroutine(castRoutine(hero));
 	}
 	
 	private IEnumerator castRoutine(Hero mover)

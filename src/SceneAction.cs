@@ -23,7 +23,7 @@ public class SceneAction : SceneBasic {
 		if (action == CinematicAction.actorOn) {
 			actor.SetActive(true);
 		}
-		else if (action == CinematicAction.walk) {
+		else if (action == CinematicAction.walk && (parent == null || id == parent.currentStep)) {
 			Attacker att = actor.GetComponent<Attacker>();
 			Hero hero = actor.GetComponent<Hero>();
 			Dragon drago = actor.GetComponent<Dragon>();
@@ -149,7 +149,7 @@ public class SceneAction : SceneBasic {
 		if (action == CinematicAction.actorOn || action == CinematicAction.hide) {
 			// Используется в соседних триггерах, таких как: действие из свитка
 			// выполнялось сразу же, а не ждало выполнения предыдущего шага
-			if (target != null && id == parent.currentStep) {
+			if (target != null && (parent == null || id == parent.currentStep)) {
 				if (action == CinematicAction.hide && target.transform.parent == actor.transform) {
 					target.transform.parent = actor.transform.parent;
 				}

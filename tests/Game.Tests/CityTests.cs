@@ -220,6 +220,32 @@ public class CityTests : Scene
 		Assert.Equal(new Vector3(-2f, 0f, -2f), PItem.GetAll<PStore>()[0].pos);
 	}
 
+	[Fact]
+	public void APressHeldStillAndLetGoLeavesTheNextPanWhole()
+	{
+		StartGame();
+		Engine.Run(1f);
+		Transform camera = Camera.main.transform;
+		Vector3 at = new Vector3(900f, 150f, 0f), to = new Vector3(820f, 190f, 0f);
+		Vector3 start = camera.position;
+		Host.Drag(at, to);
+		float pan = (camera.position - start).magnitude;
+		Assert.True(pan > 1f, pan.ToString());
+		// A press held still turns into a click; let go for a frame, the next pan is a whole one.
+		foreach(int held in new[] { 10, 11 })
+		{
+			Input.SetMouse(to, true);
+			for(int i = 0; i < held; i++)
+				Engine.Step();
+			Input.SetMouse(to, false);
+			Engine.Step();
+			start = camera.position;
+			Host.Drag(to, at);
+			Assert.True((camera.position - start).magnitude > pan * 0.9f, held + " " + (camera.position - start).magnitude + " " + pan);
+			Host.Drag(at, to);
+		}
+	}
+
 	static Vector3[] Places(CityWall[] walls)
 	{
 		return walls.Select(w => w.transform.parent.position).ToArray();

@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using Pathfinding;
 using UnityEngine;
 using Xunit;
 
@@ -74,6 +77,18 @@ public class ExploreTests : Scene
 		ExploreSManager island = Sail(6);
 		Hero hero = island.hero;
 		Tap(new Vector3(4f, 0f, -4f));
+		// Two more taps on the way: still one loop plans the hero's way, every half second.
+		Vector3 screen = Camera.main.WorldToScreenPoint(new Vector3(4f, 0f, -4f));
+		Host.Tap(screen);
+		Host.Tap(screen);
+		var queue = Field<List<Path>>(AstarPath.active, "queue");
+		int plans = 0;
+		for(int i = 0; i < 20; i++)
+		{
+			Engine.Step();
+			plans += queue.Count(p => Field<OnPathDelegate>(p, "callback").Target == hero);
+		}
+		Assert.InRange(plans, 1, 3);
 		Engine.Run(5f);
 		Assert.True((hero.transform.position - new Vector3(4f, 0f, -4f)).magnitude < 0.5f, hero.transform.position.ToString());
 		Assert.True((hero.sidekick.transform.position - hero.transform.position).magnitude < 3f);
@@ -102,6 +117,8 @@ public class ExploreTests : Scene
 		Assert.True(wood.isLooted);
 		Assert.Equal(stock + 25, PPlayer.resources[ResourceType.Wood]);
 		Assert.False(wood.gameObject.activeSelf);
+		// The chest hidden, its opener stands again.
+		Assert.Equal(Mover.anim.stay, Field<Mover.anim>(island.champion, "curAnimation"));
 		Tap(key.transform.position + Vector3.up * 0.5f);
 		Engine.Run(6f);
 		Assert.True(key.isLooted);
@@ -180,6 +197,61 @@ public class ExploreTests : Scene
 		Tap(new Vector3(16f, 0f, 0f));
 		Engine.Run(10f);
 		Assert.True((island.hero.transform.position - new Vector3(16f, 0f, 0f)).magnitude < 0.5f, island.hero.transform.position.ToString());
+	}
+
+	[Fact]
+	public void AHeroHiddenWhileWalkingWalksAgainOnceShown()
+	{
+		StartGame();
+		ExploreSManager island = Sail(6);
+		Hero hero = island.hero;
+		Tap(new Vector3(4f, 0f, -4f));
+		Engine.Run(0.5f);
+		// A scenario that does not stop the units hides the walking hero and shows it again.
+		SceneScenario scene = Host.Scenario("isl",
+			new SceneAction { id = 0, actor = hero.gameObject, action = CinematicAction.hide },
+			new SceneAction { id = 1, actor = hero.gameObject, action = CinematicAction.actorOn });
+		scene.nonStop = true;
+		scene.loadScene();
+		Engine.Run(1f);
+		Assert.True(hero.gameObject.activeSelf);
+		Tap(new Vector3(4f, 0f, -4f));
+		Engine.Run(5f);
+		Assert.True((hero.transform.position - new Vector3(4f, 0f, -4f)).magnitude < 0.5f, hero.transform.position.ToString());
+	}
+
+	[Fact]
+	public void AnIslandWhoseSceneHoldsNoHeroesIsStillRestoredFromItsSave()
+	{
+		StartGame();
+		var build = (System.Action)System.Delegate.CreateDelegate(typeof(System.Action), typeof(Host).GetMethod("BuildExplore", BindingFlags.NonPublic | BindingFlags.Static));
+		Engine.RegisterScene("ExploreNextGen", () =>
+		{
+			build();
+			ExploreSManager scene = Object.FindObjectsOfType<ExploreSManager>()[0];
+			scene.champion = scene.enchantress = null;
+		});
+		PPlayer.savedScenarios["Explore_0_1"] = new PExploreScenario { seed = 8, looted = { true } };
+		ExploreSManager island = Sail();
+		Assert.Null(island.hero);
+		Assert.True(island.map.loot[0].isLooted);
+		Assert.False(island.map.loot[1].isLooted);
+	}
+
+	[Fact]
+	public void TheHeroReinitedKeepsOneMoverAndTheSceneShownAgainLeavesThePersistentObject()
+	{
+		StartGame();
+		ExploreSManager island = Sail(6);
+		island.reInitHero();
+		island.reInitHero();
+		Engine.Step();
+		Assert.Single(Camera.main.gameObject.GetComponentsInChildren<HeroMover>());
+		island.HideScene();
+		Assert.Same(Static.instance.transform, island.transform.parent);
+		island.ShowScene();
+		Assert.Null(island.transform.parent);
+		Assert.True(island.gameObject.activeSelf);
 	}
 
 	/// <summary>Taps the camp, wins its battle with the army and continues.</summary>

@@ -162,6 +162,34 @@ public class TutorialTests : Scene
 	}
 
 	[Fact]
+	public void AResumedScenarioPlacesTheWalkerOfAnEarlierStepAndAStandaloneStepShowsItsTarget()
+	{
+		StartGame();
+		ExploreSManager island = ExploreTests.Sail(6);
+		Hero hero = island.hero;
+		GameObject place = new GameObject("Place");
+		place.transform.position = new Vector3(2f, 0f, -2f);
+		// Resumed at its second step, the scenario replays the first one's walk: the hero is
+		// placed where it ends.
+		SceneScenario scene = Host.Scenario("isl",
+			new SceneAction { id = 0, actor = hero.gameObject, target = place, action = CinematicAction.walk, performOnLoad = true },
+			new SceneTalk { id = 1 });
+		scene.currentStep = 1;
+		scene.loadScene();
+		Assert.Equal(place.transform.position, hero.transform.position);
+		Engine.Run(1f);
+		Assert.Equal(place.transform.position, hero.transform.position);
+
+		// A step of no scenario, as a hint plays, shows the actor and its target.
+		GameObject actor = new GameObject("Actor"), target = new GameObject("Target");
+		actor.SetActive(false);
+		target.SetActive(false);
+		new SceneAction { id = -1, actor = actor, target = target, action = CinematicAction.actorOn, subFinal = true, triggers = new List<ScenarioTrigger>() }.play();
+		Assert.True(actor.activeSelf);
+		Assert.True(target.activeSelf);
+	}
+
+	[Fact]
 	public void TheGemBankShowsFiveOffersAndAddsGemsOnlyWhenTheStoreAnswersPaid()
 	{
 		StartGame();
