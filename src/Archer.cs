@@ -22,7 +22,7 @@ public class Archer : Attacker {
         }
 
         // Damage is given to the projectile, which deals it on arrival instead of straight away.
-        Bullet.Spawn(data.bulletPrefab.transform, transform.position, target, data.damage[idx] + mod[0], this);
+        Bullet.Spawn(data.bulletPrefab.transform, transform.position, target, data.damage[idx] + mod[MOD_DMG], this);
     }
 
     public override void CheckPath(Vector3 position) {

@@ -290,7 +290,7 @@ public class Attacker : Mover {
         // The target may have died while the animation played.
         if (!(bool) target) return;
         
-        target.TakeDamage(data.damage[idx] + mod[0] , this);
+        target.TakeDamage(data.damage[idx] + mod[MOD_DMG] , this);
     }
 
     public override void OnDeath() {

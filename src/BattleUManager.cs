@@ -275,11 +275,11 @@ public class BattleUManager : UnitManager {
             if (art != null) {
                 switch ((ID)art.id) {
                     case (ID.ArtBotinka): {
-                            unit.mod[0] += ((ArtData) Data.GetByID(art.id)).value[art.level];
+                            unit.mod[DamageDealer.MOD_DMG] += ((ArtData) Data.GetByID(art.id)).value[art.level];
                             break;
                         }
                     case (ID.ArtShield): {
-                            unit.mod[1] += ((ArtData) Data.GetByID(art.id)).value[art.level];
+                            unit.mod[DamageDealer.MOD_HP] += ((ArtData) Data.GetByID(art.id)).value[art.level];
                             break;
                         }
                     // Winged boots add no stat here.

@@ -44,7 +44,7 @@ public class BoatWave : Boat
                     
                     // Each unit is given a resource type and amount by its data ID: ID 4 gives 1
                     // stone, IDs 3 and 97 give 2 gold, every other ID gives 1 gold.
-                    if (stack.Key.ID == 4)
+                    if (stack.Key.ID == (int)ID.Troll)
                     {
                         (spawnEnt as Attacker).resourceType = ResourceType.Stone;
  (spawnEnt as Attacker).amount = 1;
@@ -53,7 +53,7 @@ public class BoatWave : Boat
                     {
                         (spawnEnt as Attacker).resourceType = ResourceType.Gold;
 
-                        if (stack.Key.ID == 3 || stack.Key.ID == 97)
+                        if (stack.Key.ID == (int)ID.Orc || stack.Key.ID == (int)ID.Shaman)
                         {
                             (spawnEnt as Attacker).amount = 2;
                         }

@@ -54,7 +54,7 @@ public class DefenseUManager : BattleUManager
                 generator.tiles.Add(ent.transform.parent.gameObject);
             }
             // Hack for disable collider.
-            if (pData.data.getID() == 55 && ent is DamageDealer)
+            if (pData.data.getID() == (int)ID.BuildingPortal && ent is DamageDealer)
             {
                 (ent as DamageDealer).team = UnitTeam.Furniture;
             }

@@ -31,7 +31,7 @@ public class VampUManager : BattleUManager
         {
             ent.transform.parent.position = (pData as PUniqueUnit).pos;
             // Hack for disable collider.
-            if (pData.data.getID() == 55 && ent is DamageDealer)
+            if (pData.data.getID() == (int)ID.BuildingPortal && ent is DamageDealer)
             {
                 (ent as DamageDealer).team = UnitTeam.Furniture;
             }
