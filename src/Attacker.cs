@@ -288,7 +288,7 @@ public class Attacker : Mover {
         }
 
         // The target may have died while the animation played.
-        if (!(bool) target) return;
+        if (!target) return;
         
         target.TakeDamage(data.damage[idx] + mod[MOD_DMG] , this);
     }

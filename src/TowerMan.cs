@@ -91,8 +91,7 @@ public class TowerMan : Mover {
     /// </summary>
     public override void OnDeath() {
         if (GameCamera.ScreenContainsPoint(transform.position)) {
-            string prefName = "Ghost";
-            PoolManager.Pools["Combat"].Spawn(prefName, transform.position, Quaternion.identity);
+            PoolManager.Pools["Combat"].Spawn("Ghost", transform.position, Quaternion.identity);
         }
     }
 

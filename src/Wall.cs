@@ -31,8 +31,7 @@ public class Wall : BattleBuilding
             var sr = transform.GetChild(0).GetComponent<SpriteRenderer>();
             // Sprites come in groups of four per level idx; the neighbour bits select within the
             // group.
-            var testSprite = data.sprites[_wallOrient + 4 * idx];
-            sr.sprite = testSprite;
+            sr.sprite = data.sprites[_wallOrient + 4 * idx];
         }
     }
 
