@@ -45,7 +45,7 @@ public class CombatIcon : GUIItem
 			this.iconSprite.sprite2D = iconSprite;
 
 			
-			float width;
+			float ratio;
 			switch(st)
 			{
 			case SpawnType.Hero:
@@ -54,10 +54,10 @@ public class CombatIcon : GUIItem
                     originalY, this.iconSprite.transform.localPosition.z);
 				// Heroes keep the original width and scale height by height/width, e.g. 100 wide
 				// on a 2:1 tall sprite gives 200.
-				width = iconSprite.rect.height / iconSprite.rect.width;
+				ratio = iconSprite.rect.height / iconSprite.rect.width;
 				
 				this.iconSprite.width = originalWidth;
-				this.iconSprite.height = (int)(this.iconSprite.width * width);
+				this.iconSprite.height = (int)(this.iconSprite.width * ratio);
 				
 				break;
 				
@@ -65,10 +65,10 @@ public class CombatIcon : GUIItem
 
 				// Spells sit one unit lower and one unit larger on each side.
 				this.iconSprite.transform.localPosition = new Vector3 (this.iconSprite.transform.localPosition.x, originalY-1, this.iconSprite.transform.localPosition.z);
-				width = iconSprite.rect.width / iconSprite.rect.height;
+				ratio = iconSprite.rect.width / iconSprite.rect.height;
 				
 				this.iconSprite.height = originalHeight + 1;
-				this.iconSprite.width = (int)(this.iconSprite.height * width)+1;
+				this.iconSprite.width = (int)(this.iconSprite.height * ratio)+1;
 				
 				break;
 				
@@ -76,10 +76,10 @@ public class CombatIcon : GUIItem
 
                 this.iconSprite.transform.localPosition = new Vector3(this.iconSprite.transform.localPosition.x,
                        originalY, this.iconSprite.transform.localPosition.z);
-				width = iconSprite.rect.width / iconSprite.rect.height;
+				ratio = iconSprite.rect.width / iconSprite.rect.height;
 				
 				this.iconSprite.height = originalHeight;
-				this.iconSprite.width = (int)(this.iconSprite.height * width);
+				this.iconSprite.width = (int)(this.iconSprite.height * ratio);
 				
 				break;
 			}

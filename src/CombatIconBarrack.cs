@@ -32,15 +32,15 @@ public class CombatIconBarrack : GUIItem
 			this.iconSprite.sprite2D = iconSprite;
 
 			
-			float width;
+			float ratio;
 
             this.iconSprite.transform.localPosition = new Vector3(this.iconSprite.transform.localPosition.x,
                     originalY, this.iconSprite.transform.localPosition.z);
             // Height is fixed to the original; width follows the sprite's aspect ratio.
-            width = iconSprite.rect.width / iconSprite.rect.height;
+            ratio = iconSprite.rect.width / iconSprite.rect.height;
 
             this.iconSprite.height = originalHeight;
-            this.iconSprite.width = (int)(this.iconSprite.height * width);
+            this.iconSprite.width = (int)(this.iconSprite.height * ratio);
 			
 			
 		}

@@ -21,7 +21,7 @@ public class CombatIconHero : GUIItem
     private float originalY;
 
 	private PHero hero;
-	private bool dd;
+	private bool heroFound;
 	
 	public static CombatIconHero selectedCombatIcon;
     public bool done;
@@ -37,7 +37,7 @@ public class CombatIconHero : GUIItem
 	{
 		// Reset on disable so the next battle starts with a full bar, no hero and no selection.
 		healthbar.value = 1;
-		dd = false;
+		heroFound = false;
 		hero = null;
 		Deselect();
 	}
@@ -53,10 +53,10 @@ public class CombatIconHero : GUIItem
 
             this.iconSprite.transform.localPosition = new Vector3(this.iconSprite.transform.localPosition.x,
                     originalY, this.iconSprite.transform.localPosition.z);
-            float width = iconSprite.rect.height / iconSprite.rect.width;
+            float ratio = iconSprite.rect.height / iconSprite.rect.width;
 
             this.iconSprite.width = originalWidth;
-            this.iconSprite.height = (int)(this.iconSprite.width * width);
+            this.iconSprite.height = (int)(this.iconSprite.width * ratio);
 		}
 		// With a label shown the health bar is hidden; otherwise the bar replaces the label.
 		if (amount > 0 || st == SpawnType.Magic)
@@ -122,15 +122,15 @@ public class CombatIconHero : GUIItem
 
 		if (unit == null)
 		{
-			// dd marks that the hero was once found, so its disappearance reads as dead (bar 0)
+			// heroFound marks that the hero was once found, so its disappearance reads as dead (bar 0)
 			// rather than not yet spawned.
-			if (dd)
+			if (heroFound)
 			  healthbar.value = 0;
 
 			return;
 		}
 		
-		dd = true;
+		heroFound = true;
 		MeleeData data = (hero.data as CityUnitData).data as MeleeData;
 		// maxHP is indexed by level minus one; level 1 uses entry 0.
 		healthbar.value = unit.HP / ((float)data.maxHP[hero.level - 1]);

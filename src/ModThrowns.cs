@@ -37,10 +37,10 @@ public class ModThrowns : MonoBehaviour
 		
 		for(int i = 0, count = enemies.Count; i < count; i++)
 		{
-			// Despite the name this is a plain distance, compared against dist in world units.
-			float sqrDist = Vector3.Distance( transform.position, enemies[i].transform.position );
+			// A plain distance, compared against dist in world units.
+			float distance = Vector3.Distance( transform.position, enemies[i].transform.position );
 			
-			if(sqrDist <= dist)
+			if(distance <= dist)
 			{
 				enemies[i].TakeDamage(damage, owner);
 			}
