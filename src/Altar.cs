@@ -76,11 +76,11 @@ public class Altar : MonoBehaviour
 	private void OnTap(Vector3 point)
     {
 		// The cast starts only once the hero is within 1.5 units of the altar.
-		DistanceTrigger nd = gameObject.AddComponent<DistanceTrigger>();
+		DistanceTrigger trigger = gameObject.AddComponent<DistanceTrigger>();
 		Hero hero = ((ExploreSManager)Static.instance.sManager).enchantress;
-		nd.distance = 1.5f;
-		nd.walker = hero.transform;
-		nd.walkerInRadius = doUse;
+		trigger.distance = 1.5f;
+		trigger.walker = hero.transform;
+		trigger.walkerInRadius = doUse;
 		hero.MoveToPoint(transform.position, true, false, true);
 	}
 	

@@ -6,7 +6,7 @@ using UnityEngine;
 /// Battle unit manager that tracks losses, loot, mana and hero experience.
 /// </summary>
 public class BattleUManager : UnitManager {
-    public delegate void AllDieHandler(bool flag);
+    public delegate void AllDieHandler(bool enemiesDied);
 
     public delegate void ManaEventHandler(int count);
 
@@ -67,8 +67,8 @@ public class BattleUManager : UnitManager {
     public void Init() {
         // Adds a zero entry for each resource the player holds; a second call would fail on
         // duplicate keys.
-        foreach (var recource in PPlayer.resources)
-            resourcesLoot.Add(recource.Key, 0);
+        foreach (var resource in PPlayer.resources)
+            resourcesLoot.Add(resource.Key, 0);
 
         if (Production.mageTower != null)
             spellSpawnCount = new int[Production.mageTower.availableSpells.Length];

@@ -116,13 +116,13 @@ public class Boat : MonoBehaviour
                     if (uManager.barrackPopulation >= uManager.maxBarrackPopulation) break;
 
                     Unit unit = uManager.spawn(uData.data.ID, stack.level);
-                    Attacker attck = unit as Attacker;
+                    Attacker attacker = unit as Attacker;
                                         
-                    attck.pData = stack;
-                    attck.resourceType = uData.resourceType;
-                    attck.defendPoint = transform.position + bounds.center;
-                    attck.searchRadius = 9;
-                    attck.team = UnitTeam.Attackers;
+                    attacker.pData = stack;
+                    attacker.resourceType = uData.resourceType;
+                    attacker.defendPoint = transform.position + bounds.center;
+                    attacker.searchRadius = 9;
+                    attacker.team = UnitTeam.Attackers;
 
                     unit.transform.parent = transform;
                     unit.transform.localPosition = bounds.center + new Vector3(UnityEngine.Random.Range(-bounds.extents.x, bounds.extents.x) * 0.65f, 0, UnityEngine.Random.Range(-bounds.extents.z, bounds.extents.z) * 0.65f);
@@ -141,13 +141,13 @@ public class Boat : MonoBehaviour
             CityUnitData uData = Data.GetByID(hero.id) as CityUnitData;
 
             Unit unit = uManager.spawn(uData.data.ID, hero.level);
-            Attacker attck = unit as Attacker;
+            Attacker attacker = unit as Attacker;
 
-            attck.pData = hero;
-            uManager.AttachArt(attck);
-            attck.defendPoint = transform.position + bounds.center;
-            attck.searchRadius = 9;
-            attck.team = UnitTeam.Attackers;
+            attacker.pData = hero;
+            uManager.AttachArt(attacker);
+            attacker.defendPoint = transform.position + bounds.center;
+            attacker.searchRadius = 9;
+            attacker.team = UnitTeam.Attackers;
 
             unit.transform.parent = transform;
             unit.transform.localPosition = bounds.center + new Vector3(-0.25f, 0, -0.25f);

@@ -32,25 +32,25 @@ public class PvPSManager : BattleSManager {
     public override void BattleFinal(bool victory) {
         PvPUManager uMan = Static.instance.uManager as PvPUManager;
         var swag = new SwagInfo();
-        var carsInfo = new List<PUnitStack>();
+        var losses = new List<PUnitStack>();
         // Reports losses per unit id together with the player's current level for that unit.
         foreach (var p in uMan.victims) {
             var info = new PUnitStack();
-            carsInfo.Add(info);
+            losses.Add(info);
 
             info.id = p.Key;
             info.amount = p.Value;
             info.level = PPlayer.getLevel(p.Key);
         }
-        swag.casulates = carsInfo;
+        swag.casulates = losses;
         swag.stars = stars;
         // Uses the first profile from the enemy record and assumes at least one exists.
         PPlayer enemyProfile = PItem.GetAll<PPlayer>(uMan.enemyProfile)[0];
         var loot = new Dictionary<ResourceType, float>();
-        foreach (var loo in uMan.resourcesLoot) {
+        foreach (var looted in uMan.resourcesLoot) {
             // Loot share compared with 30% of the enemy's stock; for example 60 looted of 1000
             // gives 60/300 = 0.2. Zero stock reports 0.
-            loot[loo.Key] = enemyProfile._resources[loo.Key] != 0 ? (loo.Value / (enemyProfile._resources[loo.Key] * 0.30f)) : 0;
+            loot[looted.Key] = enemyProfile._resources[looted.Key] != 0 ? (looted.Value / (enemyProfile._resources[looted.Key] * 0.30f)) : 0;
         }
         swag.resources = loot;
         Static.instance.StartCoroutine(DataTransfer.EndGame(swag.stars, swag));

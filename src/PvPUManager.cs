@@ -61,14 +61,14 @@ public class PvPUManager : BattleUManager
 			{
 				// Spawned non-damage units give null here, so both casts below are checked before
 				// use.
-				DamageDealer dease = spawn(pData) as DamageDealer;
-				if (dease)
+				DamageDealer dd = spawn(pData) as DamageDealer;
+				if (dd)
 				{
 					// Every enemy building is a defender, overriding the Furniture team spawn may
 					// have set.
-					dease.team = UnitTeam.Defenders;
+					dd.team = UnitTeam.Defenders;
 				}
-				LootableBuilding building = dease as LootableBuilding;
+				LootableBuilding building = dd as LootableBuilding;
 				if (building)
 				{
 					PMine mine = pData as PMine;

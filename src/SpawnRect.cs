@@ -12,7 +12,7 @@ public class SpawnRect : MonoBehaviour
     /// </summary>
     public static BarracksSpawn onBarracksSpawn;
 
-    private int SelectedBarracs;
+    private int selectedBarracks;
     public GameObject BoatArmy;
     public GameObject BoatHero;
 
@@ -30,7 +30,7 @@ public class SpawnRect : MonoBehaviour
 	
 	public void SetSpawnProp(int index)
     {
-        SelectedBarracs = index;
+        selectedBarracks = index;
     }
 
     private void OnDestroy()

@@ -141,11 +141,11 @@ public class Tower : BattleBuilding
     public void createBullet(Unit from)
     {
         // A ranged shooter supplies its own projectile; otherwise the tower's prefab is used.
-        GameObject bull = from.data is RangerData ? (from.data as RangerData).bulletPrefab : data.bulletPrefab;
+        GameObject bulletPrefab = from.data is RangerData ? (from.data as RangerData).bulletPrefab : data.bulletPrefab;
 
-        if (bull.GetComponent<Bullet>() != null) {
-            Bullet.Spawn(bull.transform, from.transform.position, target, data.damage[idx], this);
-        } else if (bull.GetComponent<MagicBullet>() != null) {
+        if (bulletPrefab.GetComponent<Bullet>() != null) {
+            Bullet.Spawn(bulletPrefab.transform, from.transform.position, target, data.damage[idx], this);
+        } else if (bulletPrefab.GetComponent<MagicBullet>() != null) {
             UnitTeam targetTeam = UnitTeam.Defenders;
             // Magic bullets hit the opposite team; furniture-team shooters fire none.
             if (team == UnitTeam.Defenders) {
@@ -153,8 +153,8 @@ public class Tower : BattleBuilding
             } else if (team == UnitTeam.Furniture) {
                 return;
             }
-            GameObject bullGO = Instantiate(bull) as GameObject;
-            MagicBullet bullet = bullGO.GetComponent<MagicBullet>();
+            GameObject bulletObject = Instantiate(bulletPrefab) as GameObject;
+            MagicBullet bullet = bulletObject.GetComponent<MagicBullet>();
             bullet.targetTeam = targetTeam;
             bullet.range = data.attackRange;
             bullet.value = data.damage[idx];
