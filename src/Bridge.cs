@@ -75,11 +75,11 @@ public class Bridge : MonoBehaviour
 		partIn.transform.position = enterPoint.position;
 		yield return new WaitForSeconds(0.25f);
 		
-		GameObject workerObject = Instantiate(((MeleeData)Data.GetByID(109)).prefab[0]) as GameObject;
+		GameObject workerObject = Instantiate(((MeleeData)Data.GetByID((int)ID.PeasantBuilder)).prefab[0]) as GameObject;
 		Attacker worker = workerObject.AddComponent<Attacker>();
 		// The worker is Furniture and disabled so the battle logic ignores it.
 		worker.team = UnitTeam.Furniture;
-		((Unit)worker).data = Data.GetByID(109) as UnitData;
+		((Unit)worker).data = Data.GetByID((int)ID.PeasantBuilder) as UnitData;
 		worker.Serialize();
 		worker.enabled = false;
 		worker.transform.position = enterPoint.position;
