@@ -31,8 +31,8 @@ public class BorderClouds : MonoBehaviour {
 	/// The tapped altar is counted as already on, since its state may not have changed yet when the
 	/// event fires.
 	/// </summary>
-	public void check(int dummy){
-		ignore = dummy;
+	public void check(int altarID){
+		ignore = altarID;
 		check ();
 		ignore = -1;
 	}

@@ -17,11 +17,11 @@ public class SceneBasic {
 	/// Building callbacks fire for any building; only the matching one unsubscribes the handler,
 	/// clears the highlight and plays the step.
 	/// </summary>
-	public virtual void play(PBuilding dummy) {
+	public virtual void play(PBuilding building) {
 		if (triggers != null) {
 			foreach (ScenarioTrigger trigger in triggers) {
 				if (trigger.type == TriggerType.buildingBuild &&
-					(int)trigger.buildingID == dummy.data.getID()) {
+					(int)trigger.buildingID == building.data.getID()) {
 					Production.onBuildingUpgradeDone -= play;
 					GUIManager.BuildingToggleHighlight(ID.None);
 					play();
