@@ -80,12 +80,12 @@ public class Loot : MonoBehaviour
 		}
 		else
 		{
-			DistanceTrigger nd = gameObject.AddComponent<DistanceTrigger>();
+			DistanceTrigger trigger = gameObject.AddComponent<DistanceTrigger>();
 			Hero hero = ((ExploreSManager)Static.instance.sManager).champion;
 			// The stop distance scales with the footprint; e.g. a 1x1 area gives about 1.41.
-			nd.distance = stopBounds.magnitude;
-			nd.walker = hero.transform;
-			nd.walkerInRadius = doUse;
+			trigger.distance = stopBounds.magnitude;
+			trigger.walker = hero.transform;
+			trigger.walkerInRadius = doUse;
 			hero.MoveToPoint(transform.position, true, false, true);
 		}
 	}

@@ -69,19 +69,19 @@ public class SceneAction : SceneBasic {
 			actor.transform.position = target.transform.position;
 		}
 		else if (action == CinematicAction.attack) {
-			Mover hero = actor.GetComponent<Mover>();
+			Mover unit = actor.GetComponent<Mover>();
 			CinematicAnim cAnim = actor.GetComponent<CinematicAnim>();
-			if (hero != null) {
+			if (unit != null) {
 				if (target != null) {
-					hero.CheckAnimDirection(target.transform.position);
+					unit.CheckAnimDirection(target.transform.position);
 				}
-				hero.changeAnim(Mover.anim.hit);
-				if (hero is Attacker) {
-					((Attacker)hero).isAttacking = true;
-					if (hero is Archer && target != null && target.GetComponent<DamageDealer>()) {
+				unit.changeAnim(Mover.anim.hit);
+				if (unit is Attacker) {
+					((Attacker)unit).isAttacking = true;
+					if (unit is Archer && target != null && target.GetComponent<DamageDealer>()) {
 						// Translating melee attack into ranged one. Stop that, guys.
 						DamageDealer uTarget = target.GetComponent<DamageDealer>();
-						((Attacker)hero).SetTarget(uTarget);
+						((Attacker)unit).SetTarget(uTarget);
 						uTarget.onHpChanged = null;
 					}
 				}
@@ -91,33 +91,33 @@ public class SceneAction : SceneBasic {
 			}
 		}
 		else if (action == CinematicAction.face) {
-			Mover hero = actor.GetComponent<Mover>();
-			if (hero != null && target != null) {
-				hero.changeAnim(Mover.anim.stay);
-				hero.CheckAnimDirection(target.transform.position);
+			Mover unit = actor.GetComponent<Mover>();
+			if (unit != null && target != null) {
+				unit.changeAnim(Mover.anim.stay);
+				unit.CheckAnimDirection(target.transform.position);
 			}
 		}
 		else if (action == CinematicAction.hide || (action == CinematicAction.die && parent != null && id != parent.currentStep)) {
 			actor.SetActive(false);
 		}
 		else if (action == CinematicAction.die) {
-			Unit uAction = actor.GetComponent<Unit>();
+			Unit unit = actor.GetComponent<Unit>();
 			if (Static.instance.uManager is BattleUManager) {
-				(Static.instance.uManager as BattleUManager).kill(uAction);
+				(Static.instance.uManager as BattleUManager).kill(unit);
 			}
 			else {
 				actor.SetActive(false);
-				if (uAction == null) {
+				if (unit == null) {
 					BridgeBlock block = actor.GetComponent<BridgeBlock>();
 					if (block != null) {
 						PoolManager.Pools["Combat"].Spawn("Big Building Explosion (no collision)", this.actor.transform.position, Hash.coneUpRotation);
 					}
 				}
-				if (uAction is Attacker) {
-					PoolManager.Pools["Combat"].Spawn("Ghost", uAction.transform.position, Quaternion.identity);
+				if (unit is Attacker) {
+					PoolManager.Pools["Combat"].Spawn("Ghost", unit.transform.position, Quaternion.identity);
 				}
-				else if (uAction is BattleBuilding || uAction is ExploreBuilding) {
-					PoolManager.Pools["Combat"].Spawn("Small Building Explosion", uAction.transform.position, Hash.coneUpRotation);
+				else if (unit is BattleBuilding || unit is ExploreBuilding) {
+					PoolManager.Pools["Combat"].Spawn("Small Building Explosion", unit.transform.position, Hash.coneUpRotation);
 				}
 			}
 		}

@@ -229,13 +229,13 @@ public class SceneScenario : MonoBehaviour {
 				step.triggers[i].target.GetComponent<DamageDealer>().onHpChanged += trigger.tryTrigger;
 			}
 			else if (step.triggers[i].type == TriggerType.objectUse) {
-				Loot trigger = step.triggers[i].target.GetComponent<Loot>();
-				if (trigger != null) {
-					if (trigger.isLooted) {
+				Loot loot = step.triggers[i].target.GetComponent<Loot>();
+				if (loot != null) {
+					if (loot.isLooted) {
 						step.play();
 					}
 					else {
-						trigger.tapped += step.play;
+						loot.tapped += step.play;
 					}
 				}
 				else {
