@@ -71,18 +71,18 @@ t.localPosition = new Vector3(t.localPosition.x, t.localPosition.y, -10);
 		float w =10;
 		float h = 8;
 		List<int> zRand = new List<int>();
-		int tmp;
+		int z;
 		for(int i=0; i<renderers.Count; i++){
 			do{
 				// The upper bound is exclusive, so z is 200–499. Values must be unique so sort
 				// orders never tie; more than 300 clouds would loop forever here.
-				tmp = Random.Range(200, 500);
-			}while(zRand.Contains(tmp));
-			zRand.Add(tmp);
+				z = Random.Range(200, 500);
+			}while(zRand.Contains(z));
+			zRand.Add(z);
 			// A larger z gives a lower sort order and a smaller scale, e.g. z 250 gives order
 			// -2500 and scale 1.2.
-			renderers[i].sortingOrder = (int)-10*(Mathf.RoundToInt(tmp));
-			renderers[i].transform.localScale = new Vector3(300f/tmp, 300f/tmp, 300f/tmp);
+			renderers[i].sortingOrder = -10*z;
+			renderers[i].transform.localScale = new Vector3(300f/z, 300f/z, 300f/z);
 			renderers[i].transform.localRotation = Quaternion.identity;
 			renderers[i].transform.localPosition = new Vector3(Random.Range(-w, w), Random.Range(-h, h), 0);
 		}
