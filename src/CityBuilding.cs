@@ -194,7 +194,7 @@ public class CityBuilding : UniqueUnit {
     protected void ShowScaffold() {
         // Scaffold prefab comes from data entry 95; each call creates a new one and overwrites the
         // reference, so calling twice leaves an orphan.
-        PrefabData pfData = Data.GetByID(95) as PrefabData;
+        PrefabData pfData = Data.GetByID((int)ID.Scaffold) as PrefabData;
         GameObject go = Instantiate(pfData.prefab) as GameObject;
         scaffold = go.GetComponent<Scaffold>();
         scaffold.size = data.data.size;
@@ -214,7 +214,7 @@ public class CityBuilding : UniqueUnit {
         // One worker is spawned per unit of footprint size; for size 3 that is three workers.
         for (int i = 0; i < data.data.size; i++) {
             // Spawns unit type 109, which must be a CityMover or the cast below fails.
-            Unit u = Static.instance.uManager.spawn(109, 0, false, true);
+            Unit u = Static.instance.uManager.spawn((int)ID.PeasantBuilder, 0, false, true);
 
             UnitComponent uc = u.GetComponent<UnitComponent>();
             if (uc) {

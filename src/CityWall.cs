@@ -46,7 +46,7 @@ public class CityWall : CityBuilding {
 
         // Building id 118 is the wall; each one marks the grid nodes under its collider as its
         // own.
-        var walls = PItem.GetAll<PBuilding>().FindAll(b => b.id == 118);
+        var walls = PItem.GetAll<PBuilding>().FindAll(b => b.id == (int)ID.CityWall);
          
         foreach (PBuilding w in walls) {
             CityWall uc = w.unit as CityWall;
@@ -58,7 +58,7 @@ public class CityWall : CityBuilding {
         // Bindings must be rebuilt before neighbor checks, which read node.unit.
         RefreshBindings();
        
-        var walls = PItem.GetAll<PBuilding>().FindAll(b => b.id == 118);
+        var walls = PItem.GetAll<PBuilding>().FindAll(b => b.id == (int)ID.CityWall);
 
         foreach (PBuilding w in walls) {
             CityWall uc = w.unit as CityWall;

@@ -211,7 +211,7 @@ public class FloatingGUI : MonoBehaviour {
             // The listed building IDs and Barracks raise the icon above taller models.
             if (b is Barrack || b.data.ID == 114 || b.data.ID == 116 || b.data.ID == 120)
                 ntfn.SetTarget(b.transform, b.offsetToCenter + Vector3.up * 1.5f);
-            else if (b.data.ID == 51)
+            else if (b.data.ID == (int)ID.Building_T1_Castle)
                 ntfn.SetTarget(b.transform, b.offsetToCenter + Vector3.up * 2f);
             else if (b is Lab)
                 ntfn.SetTarget(b.transform, b.offsetToCenter + Vector3.up * 0.8f);
@@ -265,7 +265,7 @@ public class FloatingGUI : MonoBehaviour {
         if (mb is CityBuilding) {
             CityBuilding cb = mb as CityBuilding;
             // Building ID 55 starts portal defense instead of the normal interact flow.
-            if (cb.data.getID() == 55)
+            if (cb.data.getID() == (int)ID.BuildingPortal)
                 GUIManager.instance.PortalDefense();
             else {
                 GUIManager.instance.SelectBuilding(mb as CityBuilding, true);

@@ -394,7 +394,7 @@ public class GUIInfoWindow : Window
 			flag2 = (this.maxedOut || !flag3);
 			if (!flag3 && !flag && !this.maxedOut)
 			{
-				if (pBuilding.data.getID() == 51)
+				if (pBuilding.data.getID() == (int)ID.Building_T1_Castle)
 				{
 					// The keep's requirement is shown as an episode number derived from its level:
 					// levels 4 and 5 both give 3.
@@ -904,7 +904,7 @@ public class GUIInfoWindow : Window
 			{
 				// Upgrading the building with id 52 or 34 also waits on its running lab or mage
 				// tower job, so that time is added on top of any builder task.
-				if (this.unit.id == 52 && Production.labIsBusy)
+				if (this.unit.id == (int)ID.BuildingLab && Production.labIsBusy)
 				{
 					time += Production.GetUnitUpgradeTime(Production.labs);
 				}
@@ -971,7 +971,7 @@ public class GUIInfoWindow : Window
 			}
 			if (this.unit != null)
 			{
-				if (this.unit.id == 52 && Production.labIsBusy)
+				if (this.unit.id == (int)ID.BuildingLab && Production.labIsBusy)
 				{
 					Production.CompleteUnitUpgrade();
 				}
@@ -1065,7 +1065,7 @@ public class GUIInfoWindow : Window
 	{
 		// id 51 is handled before the running-upgrade check, so the keep always opens in Castle
 		// mode.
-		if (u.id == 51)
+		if (u.id == (int)ID.Building_T1_Castle)
 		{
 			this.cityUnitData = (u.data as CityUnitData);
 			this.mode = GUIInfoWindow.GUIInfoWindowMode.Castle;

@@ -1148,7 +1148,7 @@ public class Production : MonoBehaviour {
 	public static float GetUnitUpgradeTime(PLab l) // 0th scan
 	{
 		return l == null ? 0 
-			: (int) l.queuedUpgrade.Key == 0 ? 0
+			: l.queuedUpgrade.Key == ID.None ? 0
 			: (float) (l.finishTimestamp - currentTimestamp);
 	}
 	
@@ -1215,7 +1215,7 @@ public class Production : MonoBehaviour {
 	public static void UpdateLabProgress()
 	{
 		// If is working on an upgrade:
-		if((int) labs.queuedUpgrade.Key != 0) // is not equal to Key.none
+		if(labs.queuedUpgrade.Key != ID.None) // is not equal to Key.none
 		{
 			FloatingGUI.instance.RefreshProductionProgress(labs);
 			FloatingGUI.instance.HideBuildingNotification(labs);
@@ -1256,7 +1256,7 @@ public class Production : MonoBehaviour {
 	public static float GetSpellUpgradeTime(PMageTower m) // 0th scan
 	{
 		return m == null ? 0 
-			: (int) m.queuedUpgrade.Key == 0 ? 0
+			: m.queuedUpgrade.Key == ID.None ? 0
 			: (float) (m.finishTimestamp - currentTimestamp);
 	}
 
@@ -1331,7 +1331,7 @@ public class Production : MonoBehaviour {
 	public static void UpdateMageTowerProgress()
 	{
 		// If is working on an upgrade:
-		if((int) mageTower.queuedUpgrade.Key != 0) // Is not equal to Key.none
+		if(mageTower.queuedUpgrade.Key != ID.None) // Is not equal to Key.none
 		{
 			FloatingGUI.instance.RefreshProductionProgress(mageTower);
 			FloatingGUI.instance.HideBuildingNotification(mageTower);
@@ -1378,7 +1378,7 @@ public class Production : MonoBehaviour {
 		building != null &&
 		building.level < 	cuData.maxLevel &&
 		cuData.levelReq[building.level] <= castleLevel &&
-		cuData.ID != 55 &&
+		cuData.ID != (int) ID.BuildingPortal &&
 		(cuData.ID != (int) ID.Building_T1_Castle || building.level < ((Player.unlockedEpisode + 1) * 2));
 	}
 	
@@ -1863,11 +1863,11 @@ public class Production : MonoBehaviour {
 
 		// check for building notifications, skipping alredy managed buildings
 		List<PBuilding> buildings = PItem.GetAll<PBuilding>().FindAll(b => System.Array.IndexOf(exclude, b.GetType()) < 0 &&
-		                                                               b.data.getID() != 118);
+		                                                               b.data.getID() != (int) ID.CityWall);
 
 		for(int i=0;i<buildings.Count;i++)
 		{
-			if(buildings[i].data.getID() == 55 && Player.TDAvaliable)
+			if(buildings[i].data.getID() == (int) ID.BuildingPortal && Player.TDAvaliable)
 			{
 				FloatingGUI.instance.ShowBuildingNotification(buildings[i]);
 			} else

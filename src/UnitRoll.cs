@@ -54,11 +54,11 @@ public class UnitRoll : MonoBehaviour {
 		foreach(Attacker a in list){
 			// Data is loaded on demand because IDs decide the loot below.
 			if(a.data == null) a.Deserialize ();
-			if(a.data.ID == 1 || a.data.ID == 2 || a.data.ID == 3 || a.data.ID == 97){
+			if(a.data.ID == (int)ID.GoblinMelee || a.data.ID == (int)ID.GoblinRanged || a.data.ID == (int)ID.Orc || a.data.ID == (int)ID.Shaman){
 				a.resourceType = ResourceType.Gold;
-				if(a.data.ID == 3 || a.data.ID == 97)a.amount = 10; else a.amount = 5;
+				if(a.data.ID == (int)ID.Orc || a.data.ID == (int)ID.Shaman)a.amount = 10; else a.amount = 5;
 			}
-			else if(a.data.ID == 4){
+			else if(a.data.ID == (int)ID.Troll){
 				a.resourceType = ResourceType.Stone;
 				a.amount = 5;
 			}
@@ -91,11 +91,11 @@ public class UnitRoll : MonoBehaviour {
 		checkFloating (list);
 		foreach(Attacker a in list){
 			if(a.data == null) a.Deserialize ();
-			if(a.data.ID == 1 || a.data.ID == 2 || a.data.ID == 3 || a.data.ID == 97){
+			if(a.data.ID == (int)ID.GoblinMelee || a.data.ID == (int)ID.GoblinRanged || a.data.ID == (int)ID.Orc || a.data.ID == (int)ID.Shaman){
 				a.resourceType = ResourceType.Gold;
-				if(a.data.ID == 3 || a.data.ID == 97)a.amount = 10; else a.amount = 5;
+				if(a.data.ID == (int)ID.Orc || a.data.ID == (int)ID.Shaman)a.amount = 10; else a.amount = 5;
 			}
-			else if(a.data.ID == 4){
+			else if(a.data.ID == (int)ID.Troll){
 				a.resourceType = ResourceType.Stone;
 				a.amount = 5;
 			}
