@@ -358,69 +358,68 @@ public class GUIInfoWindow : Window
 		this.icons[Mathf.Min((int)this.mode, this.icons.Length - 1)].sprite2D = ((!(meleeData != null)) ? this.cityUnitData.activIcon : meleeData.mainImage);
 		if (this.mode == GUIInfoWindow.GUIInfoWindowMode.Building || this.mode == GUIInfoWindow.GUIInfoWindowMode.Castle)
 		{
-			UI2DSprite uI2DSprite = this.icons[3];
+			UI2DSprite buildingIcon = this.icons[3];
 			// The height is set from the sprite's aspect ratio at a fixed width. Example: extents
 			// 40 by 80 give a ratio of 0.5, so a width of 200 becomes a height of 100.
-			float num = uI2DSprite.sprite2D.bounds.extents.y / uI2DSprite.sprite2D.bounds.extents.x;
-			uI2DSprite.height = (int)((float)uI2DSprite.width * num);
+			float aspectRatio = buildingIcon.sprite2D.bounds.extents.y / buildingIcon.sprite2D.bounds.extents.x;
+			buildingIcon.height = (int)((float)buildingIcon.width * aspectRatio);
 		}
 		if (this.mode == GUIInfoWindow.GUIInfoWindowMode.Castle)
 		{
 			this.RefreshCastleLabels();
 		}
-		bool flag = false;
-		bool flag2 = true;
-		bool flag3 = false;
-		string empty = string.Empty;
+		bool upgrading = false;
+		bool noUpgradeButton = true;
+		bool requirementMet = false;
+		string hint = string.Empty;
 		if (this.mode == GUIInfoWindow.GUIInfoWindowMode.Unit)
 		{
 			CityMeleeData cityMeleeData = this.cityUnitData as CityMeleeData;
-			// flag marks an upgrade of this item already running, flag3 that the requirement is
-			// met, and flag2 that no upgrade button should be shown.
-			flag = (Production.labs != null && Production.labIsBusy && this.cityUnitData.ID == (int)Production.labs.queuedUpgrade.Key);
-			bool flag4 = Player.checkProgress(cityMeleeData.appear);
-			flag3 = (flag4 && Production.labs != null && cityMeleeData.levelReq[this.nextLevel] <= Production.labs.level);
-			flag2 = (this.maxedOut || !flag4 || !flag3);
-			if (!flag3 && flag4 && !this.maxedOut)
+			// upgrading marks an upgrade of this item already running, requirementMet that the
+			// requirement is met, and noUpgradeButton that no upgrade button should be shown.
+			upgrading = (Production.labs != null && Production.labIsBusy && this.cityUnitData.ID == (int)Production.labs.queuedUpgrade.Key);
+			bool unlocked = Player.checkProgress(cityMeleeData.appear);
+			requirementMet = (unlocked && Production.labs != null && cityMeleeData.levelReq[this.nextLevel] <= Production.labs.level);
+			noUpgradeButton = (this.maxedOut || !unlocked || !requirementMet);
+			if (!requirementMet && unlocked && !this.maxedOut)
 			{
-				empty = string.Format(Localization.Get("gui_info_hint_labreq"), cityMeleeData.levelReq[this.nextLevel]);
+				hint = string.Format(Localization.Get("gui_info_hint_labreq"), cityMeleeData.levelReq[this.nextLevel]);
 			}
 		}
 		else if (this.mode == GUIInfoWindow.GUIInfoWindowMode.Building || this.mode == GUIInfoWindow.GUIInfoWindowMode.Castle)
 		{
 			PBuilding pBuilding = this.unit as PBuilding;
-			flag = Production.BuildingIsCurrentlyUpgrading(pBuilding);
-			flag3 = Production.BuildingUpgradeIsAvailable(pBuilding);
-			flag2 = (this.maxedOut || !flag3);
-			if (!flag3 && !flag && !this.maxedOut)
+			upgrading = Production.BuildingIsCurrentlyUpgrading(pBuilding);
+			requirementMet = Production.BuildingUpgradeIsAvailable(pBuilding);
+			noUpgradeButton = (this.maxedOut || !requirementMet);
+			if (!requirementMet && !upgrading && !this.maxedOut)
 			{
 				if (pBuilding.data.getID() == (int)ID.Building_T1_Castle)
 				{
 					// The keep's requirement is shown as an episode number derived from its level:
 					// levels 4 and 5 both give 3.
-					empty = string.Format(Localization.Get("gui_info_hint_episodereq"), pBuilding.level / 2 + 1);
+					hint = string.Format(Localization.Get("gui_info_hint_episodereq"), pBuilding.level / 2 + 1);
 				}
 				else
 				{
-					empty = string.Format(Localization.Get("gui_info_hint_castlereq"), (pBuilding.data as CityBuildingData).levelReq[this.nextLevel]);
+					hint = string.Format(Localization.Get("gui_info_hint_castlereq"), (pBuilding.data as CityBuildingData).levelReq[this.nextLevel]);
 				}
 			}
 		}
 		else if (this.mode == GUIInfoWindow.GUIInfoWindowMode.Spell)
 		{
 			CitySpellData citySpellData = this.cityUnitData as CitySpellData;
-			bool flag5 = Player.SpellIsAvailable(citySpellData);
-			flag3 = (flag5 && citySpellData.levelReq[this.nextLevel] <= Production.mageTower.level);
-			flag = (Production.mageTower != null && Production.mageTowerIsBusy && this.cityUnitData.ID == (int)Production.mageTower.queuedUpgrade.Key);
-			flag2 = (this.maxedOut || !flag3);
-			if (!flag3 && !flag && !this.maxedOut)
+			bool spellAvailable = Player.SpellIsAvailable(citySpellData);
+			requirementMet = (spellAvailable && citySpellData.levelReq[this.nextLevel] <= Production.mageTower.level);
+			upgrading = (Production.mageTower != null && Production.mageTowerIsBusy && this.cityUnitData.ID == (int)Production.mageTower.queuedUpgrade.Key);
+			noUpgradeButton = (this.maxedOut || !requirementMet);
+			if (!requirementMet && !upgrading && !this.maxedOut)
 			{
 				// If the spell is not available yet, the hint shows the requirement of the first
 				// level instead of the next one.
-				empty = string.Format(Localization.Get("gui_info_hint_magetowerreq"), citySpellData.levelReq[(!flag5) ? 0 : this.nextLevel]);
+				hint = string.Format(Localization.Get("gui_info_hint_magetowerreq"), citySpellData.levelReq[(!spellAvailable) ? 0 : this.nextLevel]);
 			}
 		}
-		int num2 = this.nextLevel;
 		// With several buildings selected, the price is the sum of every selected building whose
 		// upgrade is available, indexed by each building's own level, not by nextLevel.
 		if (GUIManager.instance.currentBuildings.Count > 1)
@@ -438,17 +437,17 @@ public class GUIInfoWindow : Window
 		}
 		else
 		{
-			this.pendingPrice = Production.ResourceDictionaryToArray(this.cityUnitData.price[num2]);
+			this.pendingPrice = Production.ResourceDictionaryToArray(this.cityUnitData.price[this.nextLevel]);
 		}
-		if (flag2)
+		if (noUpgradeButton)
 		{
-			if (string.IsNullOrEmpty(empty))
+			if (string.IsNullOrEmpty(hint))
 			{
 				this.SetBottomPanel(false, false, false, false);
 			}
 			else
 			{
-				this.hintLabel.text = empty;
+				this.hintLabel.text = hint;
 				this.SetBottomPanel(true, false, false, true);
 			}
 		}
@@ -456,13 +455,13 @@ public class GUIInfoWindow : Window
 		{
 			// The upgrade fold and the current-upgrade fold are mutually exclusive; a running
 			// upgrade shows the remaining time instead of a price.
-			this.SetBottomPanel(true, !flag, flag, false);
-			if (!flag)
+			this.SetBottomPanel(true, !upgrading, upgrading, false);
+			if (!upgrading)
 			{
 				GUIManager.BuildResourceList(this.pendingPrice, this.upgradePriceIcons, this.upgradePriceLabels, this.upgradePriceGrid);
 				// buildingTime is multiplied by 60 before it is formatted, so it is stored in
 				// larger units than the time label expects.
-				this.upgradeTimeLabel.text = GUIManager.BuildRequiredTimeLabel(this.cityUnitData.buildingTime[num2] * 60);
+				this.upgradeTimeLabel.text = GUIManager.BuildRequiredTimeLabel(this.cityUnitData.buildingTime[this.nextLevel] * 60);
 			}
 		}
 	}
