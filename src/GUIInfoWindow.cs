@@ -476,7 +476,7 @@ public class GUIInfoWindow : Window
 
 	private void RefreshCastleLabels()
 	{
-		int num = 0;
+		int count = 0;
 		this.nextBuildingsIcons.RefreshList(0);
 		List<CityBuildingData> all = Item.GetAll<CityBuildingData>();
 		int castleLevel = Production.castleLevel;
@@ -487,11 +487,11 @@ public class GUIInfoWindow : Window
 			// entry at castleLevel + 1.
 			if (all[i].copyRequire[castleLevel] < all[i].copyRequire[castleLevel + 1])
 			{
-				num++;
+				count++;
 				// The list grows one entry at a time so that each new entry can be filled right
 				// after it is created.
-				this.nextBuildingsIcons.RefreshList(num);
-				(this.nextBuildingsIcons.list[num - 1] as BuildingIcon).Set(num, all[i].activIcon, all[i].copyRequire[castleLevel + 1] - all[i].copyRequire[castleLevel]);
+				this.nextBuildingsIcons.RefreshList(count);
+				(this.nextBuildingsIcons.list[count - 1] as BuildingIcon).Set(count, all[i].activIcon, all[i].copyRequire[castleLevel + 1] - all[i].copyRequire[castleLevel]);
 			}
 		}
 	}
@@ -543,38 +543,38 @@ public class GUIInfoWindow : Window
 		MeleeData meleeData = cityMeleeData.data as MeleeData;
 		this.name = ((ID)this.cityUnitData.data.ID).ToString();
 		this.description = this.name + "Description";
-		bool flag = true;
-		bool flag2 = true;
-		bool flag3 = true;
-		int num = ((!flag) ? 0 : 1) + ((!flag2) ? 0 : 1) + ((!flag3) ? 0 : 1);
-		this.statsList.RefreshList(num);
-		int num2 = 0;
-		if (flag)
+		bool showHp = true;
+		bool showDmg = true;
+		bool showPrice = true;
+		int listSize = ((!showHp) ? 0 : 1) + ((!showDmg) ? 0 : 1) + ((!showPrice) ? 0 : 1);
+		this.statsList.RefreshList(listSize);
+		int idx = 0;
+		if (showHp)
 		{
-			int num3 = meleeData.maxHP[this.level];
-			int num4 = (!this.maxedOut) ? meleeData.maxHP[this.nextLevel] : num3;
-			int num5 = meleeData.maxHP[this.lastLevel];
-			(this.statsList.list[num2] as StatProgress).Set(this.statsIcons[5], "gui_unitinfo_defense", num3, num4, num5, "{0} [5EC5EA]+ {1}[-]", true);
-			num2++;
+			int cur = meleeData.maxHP[this.level];
+			int next = (!this.maxedOut) ? meleeData.maxHP[this.nextLevel] : cur;
+			int last = meleeData.maxHP[this.lastLevel];
+			(this.statsList.list[idx] as StatProgress).Set(this.statsIcons[5], "gui_unitinfo_defense", cur, next, last, "{0} [5EC5EA]+ {1}[-]", true);
+			idx++;
 		}
-		if (flag2)
+		if (showDmg)
 		{
 			// Attack is shown as damage per unit of attackSpeed, rounded. Example: 30 damage at
 			// speed 1.5 shows 20.
-			int num3 = Mathf.RoundToInt((float)meleeData.damage[this.level] / meleeData.attackSpeed);
-			int num4 = (!this.maxedOut) ? Mathf.RoundToInt((float)meleeData.damage[this.nextLevel] / meleeData.attackSpeed) : num3;
-			int num5 = Mathf.RoundToInt((float)meleeData.damage[this.lastLevel] / meleeData.attackSpeed);
+			int cur = Mathf.RoundToInt((float)meleeData.damage[this.level] / meleeData.attackSpeed);
+			int next = (!this.maxedOut) ? Mathf.RoundToInt((float)meleeData.damage[this.nextLevel] / meleeData.attackSpeed) : cur;
+			int last = Mathf.RoundToInt((float)meleeData.damage[this.lastLevel] / meleeData.attackSpeed);
 			int imageID = (!(meleeData as RangerData != null)) ? 4 : 7;
-			(this.statsList.list[num2] as StatProgress).Set(this.statsIcons[imageID], "gui_unitinfo_attack", num3, num4, num5, "{0} [5EC5EA]+ {1}[-]", true);
-			num2++;
+			(this.statsList.list[idx] as StatProgress).Set(this.statsIcons[imageID], "gui_unitinfo_attack", cur, next, last, "{0} [5EC5EA]+ {1}[-]", true);
+			idx++;
 		}
-		if (flag3)
+		if (showPrice)
 		{
-			int num3 = cityMeleeData.hirePrice[this.level];
-			int num4 = (!this.maxedOut) ? cityMeleeData.hirePrice[this.nextLevel] : num3;
-			int num5 = cityMeleeData.hirePrice[this.lastLevel];
-			(this.statsList.list[num2] as StatProgress).Set(this.statsIcons[3], "gui_unitinfo_price", num3, num4, num5, "{0} [5EC5EA]+ {1}[-]", true);
-			num2++;
+			int cur = cityMeleeData.hirePrice[this.level];
+			int next = (!this.maxedOut) ? cityMeleeData.hirePrice[this.nextLevel] : cur;
+			int last = cityMeleeData.hirePrice[this.lastLevel];
+			(this.statsList.list[idx] as StatProgress).Set(this.statsIcons[3], "gui_unitinfo_price", cur, next, last, "{0} [5EC5EA]+ {1}[-]", true);
+			idx++;
 		}
 		this.iconInfoLabel.Localize();
 		this.iconInfoLabel.text = string.Format(this.iconInfoLabel.text, new object[]
@@ -599,27 +599,27 @@ public class GUIInfoWindow : Window
 		SpellData spell = citySpellData.spell;
 		this.name = ((ID)spell.ID).ToString();
 		this.description = this.name + "Description";
-		bool flag = spell.ID == 14 || spell.ID == 16;
-		bool flag2 = spell.ID == 13;
-		int num = (!flag) ? 0 : 1;
-		num += ((!flag2) ? 0 : 1);
-		this.statsList.RefreshList(num);
-		int num2 = 0;
-		if (flag)
+		bool showDamage = spell.ID == 14 || spell.ID == 16;
+		bool showHeal = spell.ID == 13;
+		int listSize = (!showDamage) ? 0 : 1;
+		listSize += ((!showHeal) ? 0 : 1);
+		this.statsList.RefreshList(listSize);
+		int idx = 0;
+		if (showDamage)
 		{
-			int num3 = (spell as SpellRangedData).bulletValue[this.level] * (spell as SpellRangedData).bulletCount[this.level];
-			int num4 = (!this.maxedOut) ? ((spell as SpellRangedData).bulletValue[this.nextLevel] * (spell as SpellRangedData).bulletCount[this.nextLevel]) : num3;
-			int num5 = (spell as SpellRangedData).bulletValue[this.lastLevel] * (spell as SpellRangedData).bulletCount[this.lastLevel];
-			(this.statsList.list[num2] as StatProgress).Set(this.statsIcons[8], "gui_info_damage", num3, num4, num5, "{0} [5EC5EA]+ {1}[-]", true);
-			num2++;
+			int cur = (spell as SpellRangedData).bulletValue[this.level] * (spell as SpellRangedData).bulletCount[this.level];
+			int next = (!this.maxedOut) ? ((spell as SpellRangedData).bulletValue[this.nextLevel] * (spell as SpellRangedData).bulletCount[this.nextLevel]) : cur;
+			int last = (spell as SpellRangedData).bulletValue[this.lastLevel] * (spell as SpellRangedData).bulletCount[this.lastLevel];
+			(this.statsList.list[idx] as StatProgress).Set(this.statsIcons[8], "gui_info_damage", cur, next, last, "{0} [5EC5EA]+ {1}[-]", true);
+			idx++;
 		}
-		if (flag2)
+		if (showHeal)
 		{
-			int num3 = (spell as SpellRangedData).bulletValue[this.level] * (spell as SpellRangedData).bulletCount[this.level];
-			int num4 = (!this.maxedOut) ? ((spell as SpellRangedData).bulletValue[this.nextLevel] * (spell as SpellRangedData).bulletCount[this.nextLevel]) : num3;
-			int num5 = (spell as SpellRangedData).bulletValue[this.lastLevel] * (spell as SpellRangedData).bulletCount[this.lastLevel];
-			(this.statsList.list[num2] as StatProgress).Set(this.statsIcons[5], "gui_info_heal", num3, num4, num5, "{0} [5EC5EA]+ {1}[-]", true);
-			num2++;
+			int cur = (spell as SpellRangedData).bulletValue[this.level] * (spell as SpellRangedData).bulletCount[this.level];
+			int next = (!this.maxedOut) ? ((spell as SpellRangedData).bulletValue[this.nextLevel] * (spell as SpellRangedData).bulletCount[this.nextLevel]) : cur;
+			int last = (spell as SpellRangedData).bulletValue[this.lastLevel] * (spell as SpellRangedData).bulletCount[this.lastLevel];
+			(this.statsList.list[idx] as StatProgress).Set(this.statsIcons[5], "gui_info_heal", cur, next, last, "{0} [5EC5EA]+ {1}[-]", true);
+			idx++;
 		}
 		this.iconInfoLabel.Localize();
 		this.iconInfoLabel.text = string.Format(this.iconInfoLabel.text, new object[]
@@ -638,29 +638,29 @@ public class GUIInfoWindow : Window
 	{
 		MeleeData meleeData = this.cityUnitData.data as MeleeData;
 		this.description = this.name + "Description";
-		bool flag = true;
-		bool flag2 = true;
-		int num = ((!flag) ? 0 : 1) + ((!flag2) ? 0 : 1);
-		this.statsList.RefreshList(num);
-		int num2 = 0;
-		if (flag)
+		bool showHp = true;
+		bool showDmg = true;
+		int listSize = ((!showHp) ? 0 : 1) + ((!showDmg) ? 0 : 1);
+		this.statsList.RefreshList(listSize);
+		int idx = 0;
+		if (showHp)
 		{
-			int num3 = meleeData.maxHP[this.level];
-			int num4 = (!this.maxedOut) ? meleeData.maxHP[this.nextLevel] : num3;
-			int num5 = meleeData.maxHP[this.lastLevel];
-			(this.statsList.list[num2] as StatProgress).Set(this.statsIcons[5], "gui_unitinfo_defense", num3, num4, num5, "{0} [5EC5EA]+ {1}[-]", true);
-			num2++;
+			int cur = meleeData.maxHP[this.level];
+			int next = (!this.maxedOut) ? meleeData.maxHP[this.nextLevel] : cur;
+			int last = meleeData.maxHP[this.lastLevel];
+			(this.statsList.list[idx] as StatProgress).Set(this.statsIcons[5], "gui_unitinfo_defense", cur, next, last, "{0} [5EC5EA]+ {1}[-]", true);
+			idx++;
 		}
-		if (flag2)
+		if (showDmg)
 		{
 			// Heroes round up where troops round to nearest, so 25 damage at speed 2 shows 13 here
 			// and also 13 for troops, but 24.4 rounded would differ.
-			int num3 = Mathf.CeilToInt((float)meleeData.damage[this.level] / meleeData.attackSpeed);
-			int num4 = (!this.maxedOut) ? Mathf.CeilToInt((float)meleeData.damage[this.nextLevel] / meleeData.attackSpeed) : num3;
-			int num5 = Mathf.CeilToInt((float)meleeData.damage[this.lastLevel] / meleeData.attackSpeed);
+			int cur = Mathf.CeilToInt((float)meleeData.damage[this.level] / meleeData.attackSpeed);
+			int next = (!this.maxedOut) ? Mathf.CeilToInt((float)meleeData.damage[this.nextLevel] / meleeData.attackSpeed) : cur;
+			int last = Mathf.CeilToInt((float)meleeData.damage[this.lastLevel] / meleeData.attackSpeed);
 			int imageID = (!(meleeData as RangerData != null)) ? 4 : 7;
-			(this.statsList.list[num2] as StatProgress).Set(this.statsIcons[imageID], "gui_unitinfo_attack", num3, num4, num5, "{0} [5EC5EA]+ {1}[-]", true);
-			num2++;
+			(this.statsList.list[idx] as StatProgress).Set(this.statsIcons[imageID], "gui_unitinfo_attack", cur, next, last, "{0} [5EC5EA]+ {1}[-]", true);
+			idx++;
 		}
 		this.descriptionList.RefreshList(4);
 		(this.descriptionList.list[0] as StatAdvanced).Set("gui_unitinfo_movementspeed", meleeData.moveSpeed.ToString());
@@ -679,63 +679,63 @@ public class GUIInfoWindow : Window
 		TowerData towerData = cityBuildingData.data as TowerData;
 		this.description = this.name + "_description";
 		this.name += "_name";
-		bool flag = data != null;
-		bool flag2 = towerData != null;
-		bool flag3 = storageData != null;
-		bool flag4 = mineData != null;
-		bool flag5 = barrackData != null;
-		bool flag6 = this.mode == GUIInfoWindow.GUIInfoWindowMode.Castle;
-		int num = ((!flag) ? 0 : 1) + ((!flag2) ? 0 : 1) + ((!flag3) ? 0 : 1) + ((!flag4) ? 0 : 1) + ((!flag5) ? 0 : 1) + ((!flag6) ? 0 : 1);
-		this.statsList.RefreshList(num);
-		int num2 = 0;
-		if (flag)
+		bool showHp = data != null;
+		bool showDmg = towerData != null;
+		bool showStorage = storageData != null;
+		bool showMineRate = mineData != null;
+		bool showBarrackCapacity = barrackData != null;
+		bool showLevel = this.mode == GUIInfoWindow.GUIInfoWindowMode.Castle;
+		int listSize = ((!showHp) ? 0 : 1) + ((!showDmg) ? 0 : 1) + ((!showStorage) ? 0 : 1) + ((!showMineRate) ? 0 : 1) + ((!showBarrackCapacity) ? 0 : 1) + ((!showLevel) ? 0 : 1);
+		this.statsList.RefreshList(listSize);
+		int idx = 0;
+		if (showHp)
 		{
-			int num3 = data.maxHP[this.level];
-			int num4 = (!this.maxedOut) ? data.maxHP[this.nextLevel] : num3;
-			int num5 = data.maxHP[this.lastLevel];
-			(this.statsList.list[num2] as StatProgress).Set(this.statsIcons[5], "gui_unitinfo_defense", num3, num4, num5, "{0} [5EC5EA]+ {1}[-]", true);
-			num2++;
+			int cur = data.maxHP[this.level];
+			int next = (!this.maxedOut) ? data.maxHP[this.nextLevel] : cur;
+			int last = data.maxHP[this.lastLevel];
+			(this.statsList.list[idx] as StatProgress).Set(this.statsIcons[5], "gui_unitinfo_defense", cur, next, last, "{0} [5EC5EA]+ {1}[-]", true);
+			idx++;
 		}
-		if (flag2)
+		if (showDmg)
 		{
-			int num3 = Mathf.RoundToInt((float)towerData.damage[this.level] / towerData.attackSpeed);
-			int num4 = (!this.maxedOut) ? Mathf.RoundToInt((float)towerData.damage[this.nextLevel] / towerData.attackSpeed) : num3;
-			int num5 = Mathf.RoundToInt((float)towerData.damage[this.lastLevel] / towerData.attackSpeed);
+			int cur = Mathf.RoundToInt((float)towerData.damage[this.level] / towerData.attackSpeed);
+			int next = (!this.maxedOut) ? Mathf.RoundToInt((float)towerData.damage[this.nextLevel] / towerData.attackSpeed) : cur;
+			int last = Mathf.RoundToInt((float)towerData.damage[this.lastLevel] / towerData.attackSpeed);
 			int imageID = 7;
-			(this.statsList.list[num2] as StatProgress).Set(this.statsIcons[imageID], "gui_unitinfo_attack", num3, num4, num5, "{0} [5EC5EA]+ {1}[-]", true);
-			num2++;
+			(this.statsList.list[idx] as StatProgress).Set(this.statsIcons[imageID], "gui_unitinfo_attack", cur, next, last, "{0} [5EC5EA]+ {1}[-]", true);
+			idx++;
 		}
-		if (flag3)
+		if (showStorage)
 		{
-			int num3 = storageData.capacity[this.level];
-			int num4 = (!this.maxedOut) ? storageData.capacity[this.nextLevel] : num3;
-			int num5 = storageData.capacity[this.lastLevel];
-			(this.statsList.list[num2] as StatProgress).Set(this.statsIcons[(int)(storageData.resorceType - 1)], "gui_info_capacity", num3, num4, num5, "{0} [5EC5EA]+ {1}[-]", true);
-			num2++;
+			int cur = storageData.capacity[this.level];
+			int next = (!this.maxedOut) ? storageData.capacity[this.nextLevel] : cur;
+			int last = storageData.capacity[this.lastLevel];
+			(this.statsList.list[idx] as StatProgress).Set(this.statsIcons[(int)(storageData.resorceType - 1)], "gui_info_capacity", cur, next, last, "{0} [5EC5EA]+ {1}[-]", true);
+			idx++;
 		}
-		if (flag4)
+		if (showMineRate)
 		{
-			int num3 = mineData.resourceRate[this.level];
-			int num4 = (!this.maxedOut) ? mineData.resourceRate[this.nextLevel] : num3;
-			int num5 = mineData.resourceRate[this.lastLevel];
-			(this.statsList.list[num2] as StatProgress).Set(this.statsIcons[(int)(mineData.resorceType - 1)], "gui_info_productionrate", num3, num4, num5, "{0} [5EC5EA]+ {1}[-]", true);
-			num2++;
+			int cur = mineData.resourceRate[this.level];
+			int next = (!this.maxedOut) ? mineData.resourceRate[this.nextLevel] : cur;
+			int last = mineData.resourceRate[this.lastLevel];
+			(this.statsList.list[idx] as StatProgress).Set(this.statsIcons[(int)(mineData.resorceType - 1)], "gui_info_productionrate", cur, next, last, "{0} [5EC5EA]+ {1}[-]", true);
+			idx++;
 		}
-		if (flag5)
+		if (showBarrackCapacity)
 		{
-			int num3 = barrackData.capacity[this.level];
-			int num4 = (!this.maxedOut) ? barrackData.capacity[this.nextLevel] : num3;
-			int num5 = barrackData.capacity[this.lastLevel];
-			(this.statsList.list[num2] as StatProgress).Set(this.statsIcons[9], "gui_info_capacity", num3, num4, num5, "{0} [5EC5EA]+ {1}[-]", true);
-			num2++;
+			int cur = barrackData.capacity[this.level];
+			int next = (!this.maxedOut) ? barrackData.capacity[this.nextLevel] : cur;
+			int last = barrackData.capacity[this.lastLevel];
+			(this.statsList.list[idx] as StatProgress).Set(this.statsIcons[9], "gui_info_capacity", cur, next, last, "{0} [5EC5EA]+ {1}[-]", true);
+			idx++;
 		}
-		if (flag6)
+		if (showLevel)
 		{
-			int num3 = this.level + 1;
-			int num4 = num3;
-			int num5 = this.lastLevel + 1;
-			(this.statsList.list[num2] as StatProgress).Set(this.statsIcons[13], "gui_info_level", num3, num4, num5, "{0} [5EC5EA]+ {1}[-]", true);
-			num2++;
+			int cur = this.level + 1;
+			int next = cur;
+			int last = this.lastLevel + 1;
+			(this.statsList.list[idx] as StatProgress).Set(this.statsIcons[13], "gui_info_level", cur, next, last, "{0} [5EC5EA]+ {1}[-]", true);
+			idx++;
 		}
 		if (this.mode == GUIInfoWindow.GUIInfoWindowMode.Castle)
 		{
@@ -748,44 +748,44 @@ public class GUIInfoWindow : Window
 	public void ShowNextUnit()
 	{
 		List<CityMeleeData> all = Item.GetAll<CityMeleeData>();
-		int num = all.FindIndex((CityMeleeData u) => u == this.cityUnitData) + 1;
-		this.Show(all[(num >= all.Count) ? 0 : num]);
+		int idx = all.FindIndex((CityMeleeData u) => u == this.cityUnitData) + 1;
+		this.Show(all[(idx >= all.Count) ? 0 : idx]);
 	}
 
 	public void ShowPrevUnit()
 	{
 		List<CityMeleeData> all = Item.GetAll<CityMeleeData>();
-		int num = all.FindIndex((CityMeleeData u) => u == this.cityUnitData) - 1;
-		this.Show(all[(num >= 0) ? num : (all.Count - 1)]);
+		int idx = all.FindIndex((CityMeleeData u) => u == this.cityUnitData) - 1;
+		this.Show(all[(idx >= 0) ? idx : (all.Count - 1)]);
 	}
 
 	public void ShowNextHero()
 	{
 		List<PHeroCamp> all = PItem.GetAll<PHeroCamp>();
-		int num = all.FindIndex((PHeroCamp u) => u.hero == this.unit) + 1;
+		int idx = all.FindIndex((PHeroCamp u) => u.hero == this.unit) + 1;
 		// mode is not forced here, so SetUnit decides the mode from the hero's data.
-		this.Show(all[(num >= all.Count) ? 0 : num].hero, false, GUIInfoWindow.GUIInfoWindowMode.Unit);
+		this.Show(all[(idx >= all.Count) ? 0 : idx].hero, false, GUIInfoWindow.GUIInfoWindowMode.Unit);
 	}
 
 	public void ShowPrevHero()
 	{
 		List<PHeroCamp> all = PItem.GetAll<PHeroCamp>();
-		int num = all.FindIndex((PHeroCamp u) => u.hero == this.unit) - 1;
-		this.Show(all[(num >= 0) ? num : (all.Count - 1)].hero, false, GUIInfoWindow.GUIInfoWindowMode.Unit);
+		int idx = all.FindIndex((PHeroCamp u) => u.hero == this.unit) - 1;
+		this.Show(all[(idx >= 0) ? idx : (all.Count - 1)].hero, false, GUIInfoWindow.GUIInfoWindowMode.Unit);
 	}
 
 	public void ShowNextSpell()
 	{
 		List<CitySpellData> all = Item.GetAll<CitySpellData>();
-		int num = all.FindIndex((CitySpellData u) => u == this.cityUnitData) + 1;
-		this.Show(all[(num >= all.Count) ? 0 : num]);
+		int idx = all.FindIndex((CitySpellData u) => u == this.cityUnitData) + 1;
+		this.Show(all[(idx >= all.Count) ? 0 : idx]);
 	}
 
 	public void ShowPrevSpell()
 	{
 		List<CitySpellData> all = Item.GetAll<CitySpellData>();
-		int num = all.FindIndex((CitySpellData u) => u == this.cityUnitData) - 1;
-		this.Show(all[(num >= 0) ? num : (all.Count - 1)]);
+		int idx = all.FindIndex((CitySpellData u) => u == this.cityUnitData) - 1;
+		this.Show(all[(idx >= 0) ? idx : (all.Count - 1)]);
 	}
 
 	public void AlphaTweenerCallback(TweenAlpha tweener)
@@ -798,23 +798,23 @@ public class GUIInfoWindow : Window
 
 	public void RefreshWaitingTimeLabel()
 	{
-		float num = 0f;
+		float time = 0f;
 		switch (this.mode)
 		{
 		case GUIInfoWindow.GUIInfoWindowMode.Unit:
-			num = Production.GetUnitUpgradeTime(Production.labs);
+			time = Production.GetUnitUpgradeTime(Production.labs);
 			break;
 		case GUIInfoWindow.GUIInfoWindowMode.Building:
 		case GUIInfoWindow.GUIInfoWindowMode.Castle:
-			num = Production.GetBuildingUpgradeTime(this.unit as PBuilding);
+			time = Production.GetBuildingUpgradeTime(this.unit as PBuilding);
 			break;
 		case GUIInfoWindow.GUIInfoWindowMode.Spell:
-			num = Production.GetSpellUpgradeTime(Production.mageTower);
+			time = Production.GetSpellUpgradeTime(Production.mageTower);
 			break;
 		}
-		this.waitingTimeLabel.text = GUIManager.BuildTimeLeftLabel(0f, num);
+		this.waitingTimeLabel.text = GUIManager.BuildTimeLeftLabel(0f, time);
 		this.completeUpgradeButtonLabel.Localize();
-		this.completeUpgradeButtonLabel.text = string.Format(this.completeUpgradeButtonLabel.text, "{re}", Production.GetTimeGemPrice(num));
+		this.completeUpgradeButtonLabel.text = string.Format(this.completeUpgradeButtonLabel.text, "{re}", Production.GetTimeGemPrice(time));
 	}
 
 	public void Upgrade()
