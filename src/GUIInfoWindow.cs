@@ -115,7 +115,7 @@ public class GUIInfoWindow : Window
 
 	public Window.EventHandler returnFunc;
 
-	private string name;
+	private string nameKey;
 
 	private string description;
 
@@ -183,15 +183,15 @@ public class GUIInfoWindow : Window
 		{
 			this.mode = GUIInfoWindow.GUIInfoWindowMode.Hero;
 		}
-		else if ((UnityEngine.Object)(this.cityUnitData as CityMeleeData) != (UnityEngine.Object)null)
+		else if ((this.cityUnitData as CityMeleeData) != null)
 		{
 			this.mode = GUIInfoWindow.GUIInfoWindowMode.Unit;
 		}
-		else if ((UnityEngine.Object)(this.cityUnitData as CitySpellData) != (UnityEngine.Object)null)
+		else if ((this.cityUnitData as CitySpellData) != null)
 		{
 			this.mode = GUIInfoWindow.GUIInfoWindowMode.Spell;
 		}
-		else if ((UnityEngine.Object)(this.cityUnitData as CityBuildingData) != (UnityEngine.Object)null)
+		else if ((this.cityUnitData as CityBuildingData) != null)
 		{
 			this.mode = GUIInfoWindow.GUIInfoWindowMode.Building;
 		}
@@ -293,7 +293,7 @@ public class GUIInfoWindow : Window
 			this.RefreshArtifactLabels();
 			return;
 		}
-		this.name = ((ID)this.cityUnitData.ID).ToString();
+		this.nameKey = ((ID)this.cityUnitData.ID).ToString();
 		this.description = ((ID)this.cityUnitData.ID).ToString();
 		// Without a concrete unit the level comes from the player record, which this code treats
 		// as one-based, so 1 is subtracted to get a zero-based array index.
@@ -335,11 +335,11 @@ public class GUIInfoWindow : Window
 		GUIManager.scrollMenu.titleLabel.Localize();
 		if (this.mode == GUIInfoWindow.GUIInfoWindowMode.Castle)
 		{
-			GUIManager.scrollMenu.titleLabel.text = Localization.Get(this.name);
+			GUIManager.scrollMenu.titleLabel.text = Localization.Get(this.nameKey);
 		}
 		else
 		{
-			GUIManager.scrollMenu.titleLabel.text = string.Format(GUIManager.scrollMenu.titleLabel.text, Localization.Get(this.name), this.level + 1);
+			GUIManager.scrollMenu.titleLabel.text = string.Format(GUIManager.scrollMenu.titleLabel.text, Localization.Get(this.nameKey), this.level + 1);
 		}
 		NGUITools.SetActive(this.advancedButton, this.mode == GUIInfoWindow.GUIInfoWindowMode.Unit || this.mode == GUIInfoWindow.GUIInfoWindowMode.Spell || this.mode == GUIInfoWindow.GUIInfoWindowMode.Hero);
 		NGUITools.SetActive(this.iconInfoLabel.transform.parent.gameObject, this.mode == GUIInfoWindow.GUIInfoWindowMode.Unit || this.mode == GUIInfoWindow.GUIInfoWindowMode.Spell);
@@ -541,8 +541,8 @@ public class GUIInfoWindow : Window
 	{
 		CityMeleeData cityMeleeData = this.cityUnitData as CityMeleeData;
 		MeleeData meleeData = cityMeleeData.data as MeleeData;
-		this.name = ((ID)this.cityUnitData.data.ID).ToString();
-		this.description = this.name + "Description";
+		this.nameKey = ((ID)this.cityUnitData.data.ID).ToString();
+		this.description = this.nameKey + "Description";
 		bool showHp = true;
 		bool showDmg = true;
 		bool showPrice = true;
@@ -597,8 +597,8 @@ public class GUIInfoWindow : Window
 	{
 		CitySpellData citySpellData = this.cityUnitData as CitySpellData;
 		SpellData spell = citySpellData.spell;
-		this.name = ((ID)spell.ID).ToString();
-		this.description = this.name + "Description";
+		this.nameKey = ((ID)spell.ID).ToString();
+		this.description = this.nameKey + "Description";
 		bool showDamage = spell.ID == 14 || spell.ID == 16;
 		bool showHeal = spell.ID == 13;
 		int listSize = (!showDamage) ? 0 : 1;
@@ -637,7 +637,7 @@ public class GUIInfoWindow : Window
 	private void HeroInfo()
 	{
 		MeleeData meleeData = this.cityUnitData.data as MeleeData;
-		this.description = this.name + "Description";
+		this.description = this.nameKey + "Description";
 		bool showHp = true;
 		bool showDmg = true;
 		int listSize = ((!showHp) ? 0 : 1) + ((!showDmg) ? 0 : 1);
@@ -677,8 +677,8 @@ public class GUIInfoWindow : Window
 		MineData mineData = cityBuildingData as MineData;
 		BarrackData barrackData = cityBuildingData as BarrackData;
 		TowerData towerData = cityBuildingData.data as TowerData;
-		this.description = this.name + "_description";
-		this.name += "_name";
+		this.description = this.nameKey + "_description";
+		this.nameKey += "_name";
 		bool showHp = data != null;
 		bool showDmg = towerData != null;
 		bool showStorage = storageData != null;
