@@ -49,8 +49,8 @@ public class CityWall : CityBuilding {
         var walls = PItem.GetAll<PBuilding>().FindAll(b => b.id == (int)ID.CityWall);
          
         foreach (PBuilding w in walls) {
-            CityWall uc = w.unit as CityWall;
-            Utils.ApplyNavArea(uc.transform.parent.collider.bounds, uc);
+            CityWall wall = w.unit as CityWall;
+            Utils.ApplyNavArea(wall.transform.parent.collider.bounds, wall);
         }
     }
 
@@ -61,8 +61,8 @@ public class CityWall : CityBuilding {
         var walls = PItem.GetAll<PBuilding>().FindAll(b => b.id == (int)ID.CityWall);
 
         foreach (PBuilding w in walls) {
-            CityWall uc = w.unit as CityWall;
-            uc.ChangeNeighbors();
+            CityWall wall = w.unit as CityWall;
+            wall.ChangeNeighbors();
         }
     }
 

@@ -226,9 +226,9 @@ public class FloatingGUI : MonoBehaviour {
             return;
         }
         if (b is Mine) {
-            Mine m2 = b as Mine;
-            ntfn.SetNotification(GUIManager.resourcesIcons[m2.type], m2);
-            ntfn.ToggleColorInstant(Production.ResourceIsOverloaded(m2.type));
+            Mine mine = b as Mine;
+            ntfn.SetNotification(GUIManager.resourcesIcons[mine.type], mine);
+            ntfn.ToggleColorInstant(Production.ResourceIsOverloaded(mine.type));
             ntfn.onPress = new FloatingNotification.EventHandler(UseViaNotification);
         } else {
             string[] iconNames = b.data.interactIconTag.Split(',');

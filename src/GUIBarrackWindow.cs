@@ -80,8 +80,8 @@ public class GUIBarrackWindow : Window
 	{
 		foreach(GUIItem item in list.list)
 		{
-			UnitIcon uii = item as UnitIcon;
-			if(uii.ut == ut) uii.Pump();
+			UnitIcon unitIcon = item as UnitIcon;
+			if(unitIcon.ut == ut) unitIcon.Pump();
 		}
 	}
 	

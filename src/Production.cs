@@ -1581,7 +1581,7 @@ public class Production : MonoBehaviour {
 	
 	public static PBuilding GetCurrentBuilderTask()
 	{
-		return (PBuilding) PItem.GetAll<PBuilding>().Find(BuildingIsCurrentlyUpgrading);
+		return PItem.GetAll<PBuilding>().Find(BuildingIsCurrentlyUpgrading);
 	}
 	
 #endregion
