@@ -46,11 +46,11 @@ public class CityWall : CityBuilding {
 
         // Building id 118 is the wall; each one marks the grid nodes under its collider as its
         // own.
-        var walls = PItem.GetAll<PBuilding>().FindAll(b => b.id == 118);
+        var walls = PItem.GetAll<PBuilding>().FindAll(b => b.id == (int)ID.CityWall);
          
         foreach (PBuilding w in walls) {
-            CityWall uc = w.unit as CityWall;
-            Utils.ApplyNavArea(uc.transform.parent.collider.bounds, uc);
+            CityWall wall = w.unit as CityWall;
+            Utils.ApplyNavArea(wall.transform.parent.collider.bounds, wall);
         }
     }
 
@@ -58,11 +58,11 @@ public class CityWall : CityBuilding {
         // Bindings must be rebuilt before neighbor checks, which read node.unit.
         RefreshBindings();
        
-        var walls = PItem.GetAll<PBuilding>().FindAll(b => b.id == 118);
+        var walls = PItem.GetAll<PBuilding>().FindAll(b => b.id == (int)ID.CityWall);
 
         foreach (PBuilding w in walls) {
-            CityWall uc = w.unit as CityWall;
-            uc.ChangeNeighbors();
+            CityWall wall = w.unit as CityWall;
+            wall.ChangeNeighbors();
         }
     }
 
