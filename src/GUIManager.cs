@@ -1512,15 +1512,15 @@ public class GUIManager : MonoBehaviour
         {
             SetBuildingSelectionMenu(GUIBarrackWindow.instance.Show, true);
         }
-        else if (currentBuilding.data.ID == 52) // lab
+        else if (currentBuilding.data.ID == (int)ID.BuildingLab) // lab
         {
             SetBuildingSelectionMenu(GUILabWindow.instance.Show, true);
         }
-        else if (currentBuilding.data.ID == 55) // port
+        else if (currentBuilding.data.ID == (int)ID.BuildingPortal) // port
         {
             SetBuildingSelectionMenu(ShowMapMenu, true);
         }
-        else if (currentBuilding.data.ID == 51) // castle
+        else if (currentBuilding.data.ID == (int)ID.Building_T1_Castle) // castle
         {
             SetBuildingSelectionMenu(ShowCastleMenu, true);
         }
@@ -1528,7 +1528,7 @@ public class GUIManager : MonoBehaviour
         {
             SetBuildingSelectionMenu(ShowMageTowerMenu, true);
         }
-        else if (currentBuilding.data.ID == 44)
+        else if (currentBuilding.data.ID == (int)ID.BuildingHeroCamp)
         {
             SetBuildingSelectionMenu(ShowHeroInfo, true);
         }
@@ -1571,7 +1571,7 @@ public class GUIManager : MonoBehaviour
 
         // Only id 118 supports rows. A single selection with a same-id neighbour offers row
         // selection, and a group of two or more offers rotation.
-        if (currentBuilding.data.ID == 118)
+        if (currentBuilding.data.ID == (int)ID.CityWall)
         {
             // ROW
             if (currentBuildings.Count < 2)
@@ -1590,16 +1590,16 @@ public class GUIManager : MonoBehaviour
         SetInteractionIcon(infoButton, canUpgrade ? upgradeSprite : infoSprite);
         // Info is hidden for ids 55 and 51 and for level 0.
         NGUITools.SetActive(buildingInfoButton.gameObject,
-            currentBuilding.pData != null && currentBuilding.data.ID != 55 && currentBuilding.data.ID != 51 && currentBuilding.pData.level != 0);
+            currentBuilding.pData != null && currentBuilding.data.ID != (int)ID.BuildingPortal && currentBuilding.data.ID != (int)ID.Building_T1_Castle && currentBuilding.pData.level != 0);
         NGUITools.SetActive(buildingCancelButton.gameObject, upgradeInProgress);
         // The interact button needs a handler, and either id 55 or a level above 0.
         NGUITools.SetActive(buildingInteractButton.gameObject,
-            onBuildingInteract != null && (currentBuilding.data.ID == 55 || (currentBuilding.pData != null && currentBuilding.pData.level != 0)));
+            onBuildingInteract != null && (currentBuilding.data.ID == (int)ID.BuildingPortal || (currentBuilding.pData != null && currentBuilding.pData.level != 0)));
         // Defense needs the defense tutorial entry to be present and complete.
         NGUITools.SetActive(portalDefenseButton.gameObject,
-            (currentBuilding.data.ID == 55) && PPlayer.tutorialComplete.ContainsKey(TutorialLines.defTutor) && PPlayer.tutorialComplete[TutorialLines.defTutor]);
+            (currentBuilding.data.ID == (int)ID.BuildingPortal) && PPlayer.tutorialComplete.ContainsKey(TutorialLines.defTutor) && PPlayer.tutorialComplete[TutorialLines.defTutor]);
         NGUITools.SetActive(portalPVPButton.gameObject, currentBuilding.data.ID == 127);
-        NGUITools.SetActive(ratingButton.gameObject, currentBuilding.data.ID == 51);
+        NGUITools.SetActive(ratingButton.gameObject, currentBuilding.data.ID == (int)ID.Building_T1_Castle);
 
         if ((currentBuilding as Mine))
         {
@@ -2297,7 +2297,7 @@ public class GUIManager : MonoBehaviour
 		
     public void PortalButton()
     {
-        var pb = PItem.GetAll<PBuilding>().Find(b => b.id == 55);
+        var pb = PItem.GetAll<PBuilding>().Find(b => b.id == (int)ID.BuildingPortal);
         var cb = pb.unit as CityBuilding;
         Static.instance.MainCamera.Show(cb.centerPosition - Vector3.up * 4f * GameCamera.zoom);
         SelectBuilding(cb, true);
@@ -2849,10 +2849,10 @@ public class GUIManager : MonoBehaviour
 
         var gg = AstarPath.active.astarData.gridGraph;
         ApplyTownUnitsToGrid();
-        var lTop = RowDigSearch(new Vector3(1, 0, 0), 118, gg);
-        var lBottom = RowDigSearch(new Vector3(-1, 0, 0), 118, gg);
-        var lLeft = RowDigSearch(new Vector3(0, 0, 1), 118, gg);
-        var lRight = RowDigSearch(new Vector3(0, 0, -1), 118, gg);
+        var lTop = RowDigSearch(new Vector3(1, 0, 0), (int)ID.CityWall, gg);
+        var lBottom = RowDigSearch(new Vector3(-1, 0, 0), (int)ID.CityWall, gg);
+        var lLeft = RowDigSearch(new Vector3(0, 0, 1), (int)ID.CityWall, gg);
+        var lRight = RowDigSearch(new Vector3(0, 0, -1), (int)ID.CityWall, gg);
 
         // Counts same-id runs in each of the four directions and places the new piece just past
         // the end opposite the longest run. Example: 3 at +x and 1 at −x places it 2 cells toward
@@ -4819,7 +4819,7 @@ public class GUIManager : MonoBehaviour
         Static.instance.MainCamera.clickableObject = null;
 
         // ID.None unlocks the GUI and clears the highlight, and the tap hooks with it.
-        if (id == 0)
+        if (id == ID.None)
         {
             CityBuilding.buildingList.ForEach(x => x.tutorialProgress = null);
             instance.ToggleGUI(true, null);
