@@ -1105,8 +1105,8 @@ public class GUIManager : MonoBehaviour
         }
 
         // Example: 3725 s gives 1 h 2 min. The seconds are dropped above one hour.
-        var hours = Mathf.FloorToInt(((float)(timeLeft / 3600)));
-        var minutes1 = Mathf.FloorToInt(((float)((timeLeft - hours * 3600) / 60)));
+        var hours = Mathf.FloorToInt(timeLeft / 3600);
+        var minutes1 = Mathf.FloorToInt((timeLeft - hours * 3600) / 60);
         return string.Format(Localization.Get("timeformat_hm"), hours, minutes1);
     }
 
@@ -1138,7 +1138,7 @@ public class GUIManager : MonoBehaviour
 
         if (timeCeil < 3600)
         {
-            var minutes = Mathf.FloorToInt(((float)(timeCeil / 60)));
+            var minutes = Mathf.FloorToInt(timeCeil / 60);
             var seconds = timeCeil - minutes * 60;
 
             if (seconds == 0)
@@ -1149,8 +1149,8 @@ public class GUIManager : MonoBehaviour
             return string.Format(Localization.Get("timeformat_ms"), minutes, seconds);
         }
 
-        var hours = Mathf.FloorToInt(((float)(timeCeil / 3600)));
-        var minutes1 = Mathf.FloorToInt(((float)((timeCeil - hours * 3600) / 60)));
+        var hours = Mathf.FloorToInt(timeCeil / 3600);
+        var minutes1 = Mathf.FloorToInt((timeCeil - hours * 3600) / 60);
 
         if (minutes1 == 0)
         {
@@ -1728,7 +1728,7 @@ public class GUIManager : MonoBehaviour
 
         gc.onClick = AutoDeselect;
         var ray = gc.GetComponent<Camera>().ScreenPointToRay(Input.mousePosition);
-        var hits = Physics.RaycastAll(ray, 500, (int)(LayersManager.clickableMask | LayersManager.groundMask));
+        var hits = Physics.RaycastAll(ray, 500, LayersManager.clickableMask | LayersManager.groundMask);
 
         // Island (ground) hits win. The drag target is the current building's island, and every
         // member's position is recorded so it can be restored.
@@ -3251,9 +3251,8 @@ public class GUIManager : MonoBehaviour
                 // Rewards beyond the icon count are not shown, but i still counts them.
                 if (i < pvpRewardIcons.Length)
                 {
-                    var res = (ResourceType)pair.Key;
                     NGUITools.SetActive(pvpRewardIcons[i].cachedTransform.parent.gameObject, true);
-                    pvpRewardIcons[i].sprite2D = resourceSprite[(int)res - 1];
+                    pvpRewardIcons[i].sprite2D = resourceSprite[(int)pair.Key - 1];
                     pvpRewardLabels[i].text = pair.Value.ToString();
                 }
 
@@ -3988,7 +3987,7 @@ public class GUIManager : MonoBehaviour
         for (int i = 0; i < combatResourceBars.Length; i++)
         {
             // Bar i shows ResourceType i+1, read from the loot dictionary.
-            var ta = (int)uManager.resourcesLoot[(ResourceType)(i + 1)];
+            var ta = uManager.resourcesLoot[(ResourceType)(i + 1)];
             // Bars show only when expanded and non-zero.
             combatResourceBars[i].gameObject.SetActive(ta != 0 && resourceToggle);
 
@@ -4162,7 +4161,7 @@ public class GUIManager : MonoBehaviour
 
         while (true)
         {
-            var timeLeft = Mathf.Max((float)BattleSManager.combatTimeLeft, 0);
+            var timeLeft = Mathf.Max(BattleSManager.combatTimeLeft, 0);
 
             // From 15 seconds left the timer is emphasised.
             if (timeLeft <= 15)
