@@ -1009,18 +1009,18 @@ public class GUIManager : MonoBehaviour
         // Other languages only separate 1 from everything else.
         if (Localization.language == Localization.knownLanguages[1]) // Russian
         {
-            int firstDigit = amount % 10;
+            int lastDigit = amount % 10;
             int twoDigits = amount % 100;
 
             if (twoDigits == 11 || twoDigits == 12 || twoDigits == 13 || twoDigits == 14)
             {
                 key = "gui_resourcegems_normal";
             }
-            else if (firstDigit == 1)
+            else if (lastDigit == 1)
             {
                 key = "gui_resourcegems_single";
             }
-            else if (firstDigit == 2 || firstDigit == 3 || firstDigit == 4)
+            else if (lastDigit == 2 || lastDigit == 3 || lastDigit == 4)
             {
                 key = "gui_resourcegems_odd_rus";
             }
@@ -1106,8 +1106,8 @@ public class GUIManager : MonoBehaviour
 
         // Example: 3725 s gives 1 h 2 min. The seconds are dropped above one hour.
         var hours = Mathf.FloorToInt(timeLeft / 3600);
-        var minutes1 = Mathf.FloorToInt((timeLeft - hours * 3600) / 60);
-        return string.Format(Localization.Get("timeformat_hm"), hours, minutes1);
+        var minutesPastHour = Mathf.FloorToInt((timeLeft - hours * 3600) / 60);
+        return string.Format(Localization.Get("timeformat_hm"), hours, minutesPastHour);
     }
 
     public static string BuildCombatTimeLeftLabel(float timeLeft)
@@ -1150,14 +1150,14 @@ public class GUIManager : MonoBehaviour
         }
 
         var hours = Mathf.FloorToInt(timeCeil / 3600);
-        var minutes1 = Mathf.FloorToInt((timeCeil - hours * 3600) / 60);
+        var minutesPastHour = Mathf.FloorToInt((timeCeil - hours * 3600) / 60);
 
-        if (minutes1 == 0)
+        if (minutesPastHour == 0)
         {
             return string.Format(Localization.Get("timeformat_h"), hours);
         }
 
-        return string.Format(Localization.Get("timeformat_hm"), hours, minutes1);
+        return string.Format(Localization.Get("timeformat_hm"), hours, minutesPastHour);
     }
 
     /// <summary>
