@@ -3857,36 +3857,36 @@ public class GUIManager : MonoBehaviour
         manaLabel.Localize();
         manaLabel.text = string.Format(manaLabel.text, am);
         (Static.instance.uManager as BattleUManager).onManaChanged = UpdateMana;
-        var i1 = 0;
+        var iconIndex = 0;
 
         if (Production.mageTower != null)
         {
             // Slots unlocked at the current tower level. The level is clamped into the table, so
             // level 1 reads numSlots[0] and levels past the end read the last entry.
-            var md = (Production.mageTower.data as MageTowerData).numSlots[Mathf.Clamp(Production.mageTower.level - 1, 0, (Production.mageTower.data as MageTowerData).numSlots.Count - 1)];
+            var unlockedSlots = (Production.mageTower.data as MageTowerData).numSlots[Mathf.Clamp(Production.mageTower.level - 1, 0, (Production.mageTower.data as MageTowerData).numSlots.Count - 1)];
 
             for (int i = 0; i < amountSpells; i++)
             {
                 // Index at or above the unlocked count is locked. An unlocked slot whose spell id
                 // is 0 is empty.
-                var isLockedSpell = md <= i;
+                var isLockedSpell = unlockedSlots <= i;
                 var isNoAvailableSpell = !isLockedSpell && !(Production.mageTower.availableSpells[i] > 0);
                 if (!isLockedSpell && !isNoAvailableSpell)
                 {
                     var csd = Item.GetAll<CitySpellData>().Find(s => s.ID == Production.mageTower.availableSpells[i]);
                     // Cost grows with each cast in that slot. Example: manaReq 10, delta 5, cast
                     // twice already gives 20.
-                    var spawnCount = csd.spell.manaReq + (Static.instance.uManager as BattleUManager).spellSpawnCount[i] * csd.spell.delta;
+                    var manaCost = csd.spell.manaReq + (Static.instance.uManager as BattleUManager).spellSpawnCount[i] * csd.spell.delta;
                     var castType = csd.ID == 24 ? SpawnType.Bridge : SpawnType.Magic;								// Darkfog processing
-                    (spellIcons[i1] as CombatIcon).SetCombatButton(Production.mageTower.availableSpells[i], csd.activIcon, castType, spawnCount);
-                    (spellIcons[i1] as CombatIcon).SetLabelColor(am >= spawnCount ? Color.white : Color.red);
+                    (spellIcons[iconIndex] as CombatIcon).SetCombatButton(Production.mageTower.availableSpells[i], csd.activIcon, castType, manaCost);
+                    (spellIcons[iconIndex] as CombatIcon).SetLabelColor(am >= manaCost ? Color.white : Color.red);
                 }
                 else
                 {
-                    (spellIcons[i1] as CombatIcon).SetCombatButton(isNoAvailableSpell, isLockedSpell);
+                    (spellIcons[iconIndex] as CombatIcon).SetCombatButton(isNoAvailableSpell, isLockedSpell);
                 }
 
-                i1++;
+                iconIndex++;
             }
         }
 
@@ -3920,10 +3920,10 @@ public class GUIManager : MonoBehaviour
         }
 
         HideExploreMenu();
-        StartCoroutine(f1());
+        StartCoroutine(RepositionSpellIconsRoutine());
     }
 
-    private IEnumerator f1()
+    private IEnumerator RepositionSpellIconsRoutine()
     {
         // The grid is repositioned after end of frame and again one frame later, once the new
         // icons have settled.
@@ -3942,7 +3942,7 @@ public class GUIManager : MonoBehaviour
 
         manaLabel.Localize();
         manaLabel.text = string.Format(manaLabel.text, amount);
-        var i1 = 0;
+        var iconIndex = 0;
         var amountSpells = Player.spellSlots;
 
         if (amountSpells % 2 == 1)
@@ -3950,26 +3950,26 @@ public class GUIManager : MonoBehaviour
             amountSpells++;
         }
 
-        var md = (Production.mageTower.data as MageTowerData).numSlots[Mathf.Clamp(Production.mageTower.level - 1, 0, (Production.mageTower.data as MageTowerData).numSlots.Count - 1)];
+        var unlockedSlots = (Production.mageTower.data as MageTowerData).numSlots[Mathf.Clamp(Production.mageTower.level - 1, 0, (Production.mageTower.data as MageTowerData).numSlots.Count - 1)];
 
         for (int i = 0; i < amountSpells; i++)
         {
-            var isLockedSpell = md <= i;
+            var isLockedSpell = unlockedSlots <= i;
             var isNoAvailableSpell = !isLockedSpell && !(Production.mageTower.availableSpells[i] > 0);
             if (!isLockedSpell && !isNoAvailableSpell)
             {
                 var csd = Item.GetAll<CitySpellData>().Find(s => s.ID == Production.mageTower.availableSpells[i]);
-                var spawnCount = csd.spell.manaReq + (Static.instance.uManager as BattleUManager).spellSpawnCount[i] * csd.spell.delta;
+                var manaCost = csd.spell.manaReq + (Static.instance.uManager as BattleUManager).spellSpawnCount[i] * csd.spell.delta;
                 var castType = csd.ID == 24 ? SpawnType.Bridge : SpawnType.Magic;							 
-                (spellIcons[i1] as CombatIcon).SetCombatButton(Production.mageTower.availableSpells[i], csd.activIcon, castType, spawnCount);
-                (spellIcons[i1] as CombatIcon).SetLabelColor(amount >= spawnCount ? Color.white : Color.red);
+                (spellIcons[iconIndex] as CombatIcon).SetCombatButton(Production.mageTower.availableSpells[i], csd.activIcon, castType, manaCost);
+                (spellIcons[iconIndex] as CombatIcon).SetLabelColor(amount >= manaCost ? Color.white : Color.red);
             }
             else
             {
-                (spellIcons[i1] as CombatIcon).SetCombatButton(isNoAvailableSpell, isLockedSpell);
+                (spellIcons[iconIndex] as CombatIcon).SetCombatButton(isNoAvailableSpell, isLockedSpell);
             }
 
-            i1++;
+            iconIndex++;
         }
     }
 
@@ -4231,10 +4231,10 @@ public class GUIManager : MonoBehaviour
             var item = AddCombatTask();
             item.Set(sManager.doToWin[i].name, true, null, "{0}/{1}");
 
-            for (int i1 = 0; i1 < sManager.doToWin[i].conditions.Count; i1++)
+            for (int j = 0; j < sManager.doToWin[i].conditions.Count; j++)
             {
                 item = AddCombatTask();
-                item.Set(sManager.doToWin[i].conditions[i1].name, false, sManager.doToWin[i].conditions[i1].progress, "{0}/{1}");
+                item.Set(sManager.doToWin[i].conditions[j].name, false, sManager.doToWin[i].conditions[j].progress, "{0}/{1}");
             }
         }
 
@@ -4259,11 +4259,11 @@ public class GUIManager : MonoBehaviour
             var item = combatTasksItem[i + pShiftL] as CombatTaskGUIItem;
             item.UpdateProgress(null, sManager.doToWin[i].status == 1, sManager.doToWin[i].status == 2);
 
-            for (int i1 = 0; i1 < sManager.doToWin[i].conditions.Count; i1++)
+            for (int j = 0; j < sManager.doToWin[i].conditions.Count; j++)
             {
                 pShiftL++;
                 item = combatTasksItem[i + pShiftL] as CombatTaskGUIItem;
-                item.UpdateProgress(sManager.doToWin[i].conditions[i1].progress, sManager.doToWin[i].conditions[i1].status == 1, sManager.doToWin[i].conditions[i1].status == 2);
+                item.UpdateProgress(sManager.doToWin[i].conditions[j].progress, sManager.doToWin[i].conditions[j].status == 1, sManager.doToWin[i].conditions[j].status == 2);
             }
         }
     }
