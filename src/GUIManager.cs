@@ -2273,7 +2273,7 @@ public class GUIManager : MonoBehaviour
     private int RowDigSearch(Vector3 offset, int id, GridGraph gridGraph, List<PBuilding> outputList = null)
     {
         var finalBounds = GetIslandBounds(currentBuilding.transform.parent);
-        var num = 0;
+        var count = 0;
 
         while (true)
         {
@@ -2286,11 +2286,11 @@ public class GUIManager : MonoBehaviour
                     outputList.Add(g[0].unit.pData as PBuilding);
                 }
 
-                num++;
+                count++;
             }
             else
             {
-                return num;
+                return count;
             }
         }
     }
@@ -2408,11 +2408,11 @@ public class GUIManager : MonoBehaviour
         var currentEIndex = Player.unlockedEpisode;
         // Shows every episode up to the unlocked one plus one more, capped at the total. Example:
         // unlockedEpisode 2 with 10 episodes gives 4 maps.
-        var num = Mathf.Min(Static.instance.story.episodes.Count, currentEIndex + 2);
+        var mapCount = Mathf.Min(Static.instance.story.episodes.Count, currentEIndex + 2);
 
         // Maps are rebuilt only when the count changes. Child i is always episode i, which the
         // loop below relies on.
-        if (mapNode.childCount != num)
+        if (mapNode.childCount != mapCount)
         {
             // DestroyImmediate is required here. A deferred Destroy would not lower childCount
             // inside the loop.
@@ -2423,7 +2423,7 @@ public class GUIManager : MonoBehaviour
 
             var cellW = mapNode.GetComponent<UIGrid>().cellWidth;
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < mapCount; i++)
             {
                 if (!PPlayer.episodeProgress.ContainsKey(i))
                 {
@@ -2439,7 +2439,7 @@ public class GUIManager : MonoBehaviour
             }
         }
 
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < mapCount; i++)
         {
             if (!PPlayer.episodeProgress.ContainsKey(i))
             {
@@ -2547,14 +2547,14 @@ public class GUIManager : MonoBehaviour
         foreach (var pair in PPlayer.resources)
         {
             // Bar index is the enum value minus one. Types past the bar array are skipped.
-            var type = (int)pair.Key - 1;
+            var barIndex = (int)pair.Key - 1;
 
-            if (type >= cityResourceBars.Length)
+            if (barIndex >= cityResourceBars.Length)
             {
                 continue;
             }
 			else{
-            	cityResourceBars[type].InstantSet(pair.Value);  
+            	cityResourceBars[barIndex].InstantSet(pair.Value);  
 			}
         }
     }
@@ -2563,16 +2563,16 @@ public class GUIManager : MonoBehaviour
     {
         foreach (var pair in PPlayer.resources)
         {
-            var type = (int)pair.Key - 1;
+            var barIndex = (int)pair.Key - 1;
 
-            if (type >= cityResourceBars.Length)
+            if (barIndex >= cityResourceBars.Length)
             {
                 continue;
             }
 			else{
-            	cityResourceBars[type].NewValue(pair.Value);
+            	cityResourceBars[barIndex].NewValue(pair.Value);
 				// resourceLimits must have a key for every type that has a bar.
-				cityResourceBars[type].SetLimit(Production.resourceLimits[pair.Key]);
+				cityResourceBars[barIndex].SetLimit(Production.resourceLimits[pair.Key]);
 			}
         }
     }
