@@ -1009,18 +1009,18 @@ public class GUIManager : MonoBehaviour
         // Other languages only separate 1 from everything else.
         if (Localization.language == Localization.knownLanguages[1]) // Russian
         {
-            int firstDigit = amount % 10;
+            int lastDigit = amount % 10;
             int twoDigits = amount % 100;
 
             if (twoDigits == 11 || twoDigits == 12 || twoDigits == 13 || twoDigits == 14)
             {
                 key = "gui_resourcegems_normal";
             }
-            else if (firstDigit == 1)
+            else if (lastDigit == 1)
             {
                 key = "gui_resourcegems_single";
             }
-            else if (firstDigit == 2 || firstDigit == 3 || firstDigit == 4)
+            else if (lastDigit == 2 || lastDigit == 3 || lastDigit == 4)
             {
                 key = "gui_resourcegems_odd_rus";
             }
@@ -1105,9 +1105,9 @@ public class GUIManager : MonoBehaviour
         }
 
         // Example: 3725 s gives 1 h 2 min. The seconds are dropped above one hour.
-        var hours = Mathf.FloorToInt(((float)(timeLeft / 3600)));
-        var minutes1 = Mathf.FloorToInt(((float)((timeLeft - hours * 3600) / 60)));
-        return string.Format(Localization.Get("timeformat_hm"), hours, minutes1);
+        var hours = Mathf.FloorToInt(timeLeft / 3600);
+        var minutesPastHour = Mathf.FloorToInt((timeLeft - hours * 3600) / 60);
+        return string.Format(Localization.Get("timeformat_hm"), hours, minutesPastHour);
     }
 
     public static string BuildCombatTimeLeftLabel(float timeLeft)
@@ -1138,7 +1138,7 @@ public class GUIManager : MonoBehaviour
 
         if (timeCeil < 3600)
         {
-            var minutes = Mathf.FloorToInt(((float)(timeCeil / 60)));
+            var minutes = Mathf.FloorToInt(timeCeil / 60);
             var seconds = timeCeil - minutes * 60;
 
             if (seconds == 0)
@@ -1149,15 +1149,15 @@ public class GUIManager : MonoBehaviour
             return string.Format(Localization.Get("timeformat_ms"), minutes, seconds);
         }
 
-        var hours = Mathf.FloorToInt(((float)(timeCeil / 3600)));
-        var minutes1 = Mathf.FloorToInt(((float)((timeCeil - hours * 3600) / 60)));
+        var hours = Mathf.FloorToInt(timeCeil / 3600);
+        var minutesPastHour = Mathf.FloorToInt((timeCeil - hours * 3600) / 60);
 
-        if (minutes1 == 0)
+        if (minutesPastHour == 0)
         {
             return string.Format(Localization.Get("timeformat_h"), hours);
         }
 
-        return string.Format(Localization.Get("timeformat_hm"), hours, minutes1);
+        return string.Format(Localization.Get("timeformat_hm"), hours, minutesPastHour);
     }
 
     /// <summary>
@@ -1512,15 +1512,15 @@ public class GUIManager : MonoBehaviour
         {
             SetBuildingSelectionMenu(GUIBarrackWindow.instance.Show, true);
         }
-        else if (currentBuilding.data.ID == 52) // lab
+        else if (currentBuilding.data.ID == (int)ID.BuildingLab) // lab
         {
             SetBuildingSelectionMenu(GUILabWindow.instance.Show, true);
         }
-        else if (currentBuilding.data.ID == 55) // port
+        else if (currentBuilding.data.ID == (int)ID.BuildingPortal) // port
         {
             SetBuildingSelectionMenu(ShowMapMenu, true);
         }
-        else if (currentBuilding.data.ID == 51) // castle
+        else if (currentBuilding.data.ID == (int)ID.Building_T1_Castle) // castle
         {
             SetBuildingSelectionMenu(ShowCastleMenu, true);
         }
@@ -1528,7 +1528,7 @@ public class GUIManager : MonoBehaviour
         {
             SetBuildingSelectionMenu(ShowMageTowerMenu, true);
         }
-        else if (currentBuilding.data.ID == 44)
+        else if (currentBuilding.data.ID == (int)ID.BuildingHeroCamp)
         {
             SetBuildingSelectionMenu(ShowHeroInfo, true);
         }
@@ -1571,7 +1571,7 @@ public class GUIManager : MonoBehaviour
 
         // Only id 118 supports rows. A single selection with a same-id neighbour offers row
         // selection, and a group of two or more offers rotation.
-        if (currentBuilding.data.ID == 118)
+        if (currentBuilding.data.ID == (int)ID.CityWall)
         {
             // ROW
             if (currentBuildings.Count < 2)
@@ -1590,16 +1590,16 @@ public class GUIManager : MonoBehaviour
         SetInteractionIcon(infoButton, canUpgrade ? upgradeSprite : infoSprite);
         // Info is hidden for ids 55 and 51 and for level 0.
         NGUITools.SetActive(buildingInfoButton.gameObject,
-            currentBuilding.pData != null && currentBuilding.data.ID != 55 && currentBuilding.data.ID != 51 && currentBuilding.pData.level != 0);
+            currentBuilding.pData != null && currentBuilding.data.ID != (int)ID.BuildingPortal && currentBuilding.data.ID != (int)ID.Building_T1_Castle && currentBuilding.pData.level != 0);
         NGUITools.SetActive(buildingCancelButton.gameObject, upgradeInProgress);
         // The interact button needs a handler, and either id 55 or a level above 0.
         NGUITools.SetActive(buildingInteractButton.gameObject,
-            onBuildingInteract != null && (currentBuilding.data.ID == 55 || (currentBuilding.pData != null && currentBuilding.pData.level != 0)));
+            onBuildingInteract != null && (currentBuilding.data.ID == (int)ID.BuildingPortal || (currentBuilding.pData != null && currentBuilding.pData.level != 0)));
         // Defense needs the defense tutorial entry to be present and complete.
         NGUITools.SetActive(portalDefenseButton.gameObject,
-            (currentBuilding.data.ID == 55) && PPlayer.tutorialComplete.ContainsKey(TutorialLines.defTutor) && PPlayer.tutorialComplete[TutorialLines.defTutor]);
+            (currentBuilding.data.ID == (int)ID.BuildingPortal) && PPlayer.tutorialComplete.ContainsKey(TutorialLines.defTutor) && PPlayer.tutorialComplete[TutorialLines.defTutor]);
         NGUITools.SetActive(portalPVPButton.gameObject, currentBuilding.data.ID == 127);
-        NGUITools.SetActive(ratingButton.gameObject, currentBuilding.data.ID == 51);
+        NGUITools.SetActive(ratingButton.gameObject, currentBuilding.data.ID == (int)ID.Building_T1_Castle);
 
         if ((currentBuilding as Mine))
         {
@@ -1728,7 +1728,7 @@ public class GUIManager : MonoBehaviour
 
         gc.onClick = AutoDeselect;
         var ray = gc.GetComponent<Camera>().ScreenPointToRay(Input.mousePosition);
-        var hits = Physics.RaycastAll(ray, 500, (int)(LayersManager.clickableMask | LayersManager.groundMask));
+        var hits = Physics.RaycastAll(ray, 500, LayersManager.clickableMask | LayersManager.groundMask);
 
         // Island (ground) hits win. The drag target is the current building's island, and every
         // member's position is recorded so it can be restored.
@@ -2273,7 +2273,7 @@ public class GUIManager : MonoBehaviour
     private int RowDigSearch(Vector3 offset, int id, GridGraph gridGraph, List<PBuilding> outputList = null)
     {
         var finalBounds = GetIslandBounds(currentBuilding.transform.parent);
-        var num = 0;
+        var count = 0;
 
         while (true)
         {
@@ -2286,18 +2286,18 @@ public class GUIManager : MonoBehaviour
                     outputList.Add(g[0].unit.pData as PBuilding);
                 }
 
-                num++;
+                count++;
             }
             else
             {
-                return num;
+                return count;
             }
         }
     }
 		
     public void PortalButton()
     {
-        var pb = PItem.GetAll<PBuilding>().Find(b => b.id == 55);
+        var pb = PItem.GetAll<PBuilding>().Find(b => b.id == (int)ID.BuildingPortal);
         var cb = pb.unit as CityBuilding;
         Static.instance.MainCamera.Show(cb.centerPosition - Vector3.up * 4f * GameCamera.zoom);
         SelectBuilding(cb, true);
@@ -2408,11 +2408,11 @@ public class GUIManager : MonoBehaviour
         var currentEIndex = Player.unlockedEpisode;
         // Shows every episode up to the unlocked one plus one more, capped at the total. Example:
         // unlockedEpisode 2 with 10 episodes gives 4 maps.
-        var num = Mathf.Min(Static.instance.story.episodes.Count, currentEIndex + 2);
+        var mapCount = Mathf.Min(Static.instance.story.episodes.Count, currentEIndex + 2);
 
         // Maps are rebuilt only when the count changes. Child i is always episode i, which the
         // loop below relies on.
-        if (mapNode.childCount != num)
+        if (mapNode.childCount != mapCount)
         {
             // DestroyImmediate is required here. A deferred Destroy would not lower childCount
             // inside the loop.
@@ -2423,7 +2423,7 @@ public class GUIManager : MonoBehaviour
 
             var cellW = mapNode.GetComponent<UIGrid>().cellWidth;
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < mapCount; i++)
             {
                 if (!PPlayer.episodeProgress.ContainsKey(i))
                 {
@@ -2439,7 +2439,7 @@ public class GUIManager : MonoBehaviour
             }
         }
 
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < mapCount; i++)
         {
             if (!PPlayer.episodeProgress.ContainsKey(i))
             {
@@ -2547,14 +2547,14 @@ public class GUIManager : MonoBehaviour
         foreach (var pair in PPlayer.resources)
         {
             // Bar index is the enum value minus one. Types past the bar array are skipped.
-            var type = (int)pair.Key - 1;
+            var barIndex = (int)pair.Key - 1;
 
-            if (type >= cityResourceBars.Length)
+            if (barIndex >= cityResourceBars.Length)
             {
                 continue;
             }
 			else{
-            	cityResourceBars[type].InstantSet(pair.Value);  
+            	cityResourceBars[barIndex].InstantSet(pair.Value);  
 			}
         }
     }
@@ -2563,16 +2563,16 @@ public class GUIManager : MonoBehaviour
     {
         foreach (var pair in PPlayer.resources)
         {
-            var type = (int)pair.Key - 1;
+            var barIndex = (int)pair.Key - 1;
 
-            if (type >= cityResourceBars.Length)
+            if (barIndex >= cityResourceBars.Length)
             {
                 continue;
             }
 			else{
-            	cityResourceBars[type].NewValue(pair.Value);
+            	cityResourceBars[barIndex].NewValue(pair.Value);
 				// resourceLimits must have a key for every type that has a bar.
-				cityResourceBars[type].SetLimit(Production.resourceLimits[pair.Key]);
+				cityResourceBars[barIndex].SetLimit(Production.resourceLimits[pair.Key]);
 			}
         }
     }
@@ -2849,10 +2849,10 @@ public class GUIManager : MonoBehaviour
 
         var gg = AstarPath.active.astarData.gridGraph;
         ApplyTownUnitsToGrid();
-        var lTop = RowDigSearch(new Vector3(1, 0, 0), 118, gg);
-        var lBottom = RowDigSearch(new Vector3(-1, 0, 0), 118, gg);
-        var lLeft = RowDigSearch(new Vector3(0, 0, 1), 118, gg);
-        var lRight = RowDigSearch(new Vector3(0, 0, -1), 118, gg);
+        var lTop = RowDigSearch(new Vector3(1, 0, 0), (int)ID.CityWall, gg);
+        var lBottom = RowDigSearch(new Vector3(-1, 0, 0), (int)ID.CityWall, gg);
+        var lLeft = RowDigSearch(new Vector3(0, 0, 1), (int)ID.CityWall, gg);
+        var lRight = RowDigSearch(new Vector3(0, 0, -1), (int)ID.CityWall, gg);
 
         // Counts same-id runs in each of the four directions and places the new piece just past
         // the end opposite the longest run. Example: 3 at +x and 1 at −x places it 2 cells toward
@@ -3251,9 +3251,8 @@ public class GUIManager : MonoBehaviour
                 // Rewards beyond the icon count are not shown, but i still counts them.
                 if (i < pvpRewardIcons.Length)
                 {
-                    var res = (ResourceType)pair.Key;
                     NGUITools.SetActive(pvpRewardIcons[i].cachedTransform.parent.gameObject, true);
-                    pvpRewardIcons[i].sprite2D = resourceSprite[(int)res - 1];
+                    pvpRewardIcons[i].sprite2D = resourceSprite[(int)pair.Key - 1];
                     pvpRewardLabels[i].text = pair.Value.ToString();
                 }
 
@@ -3858,36 +3857,36 @@ public class GUIManager : MonoBehaviour
         manaLabel.Localize();
         manaLabel.text = string.Format(manaLabel.text, am);
         (Static.instance.uManager as BattleUManager).onManaChanged = UpdateMana;
-        var i1 = 0;
+        var iconIndex = 0;
 
         if (Production.mageTower != null)
         {
             // Slots unlocked at the current tower level. The level is clamped into the table, so
             // level 1 reads numSlots[0] and levels past the end read the last entry.
-            var md = (Production.mageTower.data as MageTowerData).numSlots[Mathf.Clamp(Production.mageTower.level - 1, 0, (Production.mageTower.data as MageTowerData).numSlots.Count - 1)];
+            var unlockedSlots = (Production.mageTower.data as MageTowerData).numSlots[Mathf.Clamp(Production.mageTower.level - 1, 0, (Production.mageTower.data as MageTowerData).numSlots.Count - 1)];
 
             for (int i = 0; i < amountSpells; i++)
             {
                 // Index at or above the unlocked count is locked. An unlocked slot whose spell id
                 // is 0 is empty.
-                var isLockedSpell = md <= i;
+                var isLockedSpell = unlockedSlots <= i;
                 var isNoAvailableSpell = !isLockedSpell && !(Production.mageTower.availableSpells[i] > 0);
                 if (!isLockedSpell && !isNoAvailableSpell)
                 {
                     var csd = Item.GetAll<CitySpellData>().Find(s => s.ID == Production.mageTower.availableSpells[i]);
                     // Cost grows with each cast in that slot. Example: manaReq 10, delta 5, cast
                     // twice already gives 20.
-                    var spawnCount = csd.spell.manaReq + (Static.instance.uManager as BattleUManager).spellSpawnCount[i] * csd.spell.delta;
+                    var manaCost = csd.spell.manaReq + (Static.instance.uManager as BattleUManager).spellSpawnCount[i] * csd.spell.delta;
                     var castType = csd.ID == 24 ? SpawnType.Bridge : SpawnType.Magic;								// Darkfog processing
-                    (spellIcons[i1] as CombatIcon).SetCombatButton(Production.mageTower.availableSpells[i], csd.activIcon, castType, spawnCount);
-                    (spellIcons[i1] as CombatIcon).SetLabelColor(am >= spawnCount ? Color.white : Color.red);
+                    (spellIcons[iconIndex] as CombatIcon).SetCombatButton(Production.mageTower.availableSpells[i], csd.activIcon, castType, manaCost);
+                    (spellIcons[iconIndex] as CombatIcon).SetLabelColor(am >= manaCost ? Color.white : Color.red);
                 }
                 else
                 {
-                    (spellIcons[i1] as CombatIcon).SetCombatButton(isNoAvailableSpell, isLockedSpell);
+                    (spellIcons[iconIndex] as CombatIcon).SetCombatButton(isNoAvailableSpell, isLockedSpell);
                 }
 
-                i1++;
+                iconIndex++;
             }
         }
 
@@ -3921,10 +3920,10 @@ public class GUIManager : MonoBehaviour
         }
 
         HideExploreMenu();
-        StartCoroutine(f1());
+        StartCoroutine(RepositionSpellIconsRoutine());
     }
 
-    private IEnumerator f1()
+    private IEnumerator RepositionSpellIconsRoutine()
     {
         // The grid is repositioned after end of frame and again one frame later, once the new
         // icons have settled.
@@ -3943,7 +3942,7 @@ public class GUIManager : MonoBehaviour
 
         manaLabel.Localize();
         manaLabel.text = string.Format(manaLabel.text, amount);
-        var i1 = 0;
+        var iconIndex = 0;
         var amountSpells = Player.spellSlots;
 
         if (amountSpells % 2 == 1)
@@ -3951,26 +3950,26 @@ public class GUIManager : MonoBehaviour
             amountSpells++;
         }
 
-        var md = (Production.mageTower.data as MageTowerData).numSlots[Mathf.Clamp(Production.mageTower.level - 1, 0, (Production.mageTower.data as MageTowerData).numSlots.Count - 1)];
+        var unlockedSlots = (Production.mageTower.data as MageTowerData).numSlots[Mathf.Clamp(Production.mageTower.level - 1, 0, (Production.mageTower.data as MageTowerData).numSlots.Count - 1)];
 
         for (int i = 0; i < amountSpells; i++)
         {
-            var isLockedSpell = md <= i;
+            var isLockedSpell = unlockedSlots <= i;
             var isNoAvailableSpell = !isLockedSpell && !(Production.mageTower.availableSpells[i] > 0);
             if (!isLockedSpell && !isNoAvailableSpell)
             {
                 var csd = Item.GetAll<CitySpellData>().Find(s => s.ID == Production.mageTower.availableSpells[i]);
-                var spawnCount = csd.spell.manaReq + (Static.instance.uManager as BattleUManager).spellSpawnCount[i] * csd.spell.delta;
+                var manaCost = csd.spell.manaReq + (Static.instance.uManager as BattleUManager).spellSpawnCount[i] * csd.spell.delta;
                 var castType = csd.ID == 24 ? SpawnType.Bridge : SpawnType.Magic;							 
-                (spellIcons[i1] as CombatIcon).SetCombatButton(Production.mageTower.availableSpells[i], csd.activIcon, castType, spawnCount);
-                (spellIcons[i1] as CombatIcon).SetLabelColor(amount >= spawnCount ? Color.white : Color.red);
+                (spellIcons[iconIndex] as CombatIcon).SetCombatButton(Production.mageTower.availableSpells[i], csd.activIcon, castType, manaCost);
+                (spellIcons[iconIndex] as CombatIcon).SetLabelColor(amount >= manaCost ? Color.white : Color.red);
             }
             else
             {
-                (spellIcons[i1] as CombatIcon).SetCombatButton(isNoAvailableSpell, isLockedSpell);
+                (spellIcons[iconIndex] as CombatIcon).SetCombatButton(isNoAvailableSpell, isLockedSpell);
             }
 
-            i1++;
+            iconIndex++;
         }
     }
 
@@ -3988,7 +3987,7 @@ public class GUIManager : MonoBehaviour
         for (int i = 0; i < combatResourceBars.Length; i++)
         {
             // Bar i shows ResourceType i+1, read from the loot dictionary.
-            var ta = (int)uManager.resourcesLoot[(ResourceType)(i + 1)];
+            var ta = uManager.resourcesLoot[(ResourceType)(i + 1)];
             // Bars show only when expanded and non-zero.
             combatResourceBars[i].gameObject.SetActive(ta != 0 && resourceToggle);
 
@@ -4162,7 +4161,7 @@ public class GUIManager : MonoBehaviour
 
         while (true)
         {
-            var timeLeft = Mathf.Max((float)BattleSManager.combatTimeLeft, 0);
+            var timeLeft = Mathf.Max(BattleSManager.combatTimeLeft, 0);
 
             // From 15 seconds left the timer is emphasised.
             if (timeLeft <= 15)
@@ -4232,10 +4231,10 @@ public class GUIManager : MonoBehaviour
             var item = AddCombatTask();
             item.Set(sManager.doToWin[i].name, true, null, "{0}/{1}");
 
-            for (int i1 = 0; i1 < sManager.doToWin[i].conditions.Count; i1++)
+            for (int j = 0; j < sManager.doToWin[i].conditions.Count; j++)
             {
                 item = AddCombatTask();
-                item.Set(sManager.doToWin[i].conditions[i1].name, false, sManager.doToWin[i].conditions[i1].progress, "{0}/{1}");
+                item.Set(sManager.doToWin[i].conditions[j].name, false, sManager.doToWin[i].conditions[j].progress, "{0}/{1}");
             }
         }
 
@@ -4260,11 +4259,11 @@ public class GUIManager : MonoBehaviour
             var item = combatTasksItem[i + pShiftL] as CombatTaskGUIItem;
             item.UpdateProgress(null, sManager.doToWin[i].status == 1, sManager.doToWin[i].status == 2);
 
-            for (int i1 = 0; i1 < sManager.doToWin[i].conditions.Count; i1++)
+            for (int j = 0; j < sManager.doToWin[i].conditions.Count; j++)
             {
                 pShiftL++;
                 item = combatTasksItem[i + pShiftL] as CombatTaskGUIItem;
-                item.UpdateProgress(sManager.doToWin[i].conditions[i1].progress, sManager.doToWin[i].conditions[i1].status == 1, sManager.doToWin[i].conditions[i1].status == 2);
+                item.UpdateProgress(sManager.doToWin[i].conditions[j].progress, sManager.doToWin[i].conditions[j].status == 1, sManager.doToWin[i].conditions[j].status == 2);
             }
         }
     }
@@ -4819,7 +4818,7 @@ public class GUIManager : MonoBehaviour
         Static.instance.MainCamera.clickableObject = null;
 
         // ID.None unlocks the GUI and clears the highlight, and the tap hooks with it.
-        if (id == 0)
+        if (id == ID.None)
         {
             CityBuilding.buildingList.ForEach(x => x.tutorialProgress = null);
             instance.ToggleGUI(true, null);
