@@ -126,11 +126,11 @@ public class Player : MonoBehaviour {
 		get {
 			int result = 0;
 			if(Production.mageTower != null) {
-				List<MageTowerData> mageTowerses = Item.GetAll<MageTowerData>();
+				List<MageTowerData> mageTowerData = Item.GetAll<MageTowerData>();
 				// Slot thresholds come from the first MageTowerData only; each threshold reached
 				// by the tower level adds one slot.
-				for (int i=0;i<mageTowerses[0].numSlots.Count;i++) {
-					if (Production.mageTower.level >= mageTowerses[0].numSlots[i]) result++;
+				for (int i=0;i<mageTowerData[0].numSlots.Count;i++) {
+					if (Production.mageTower.level >= mageTowerData[0].numSlots[i]) result++;
 				}
 			}
 			return result;
@@ -360,21 +360,21 @@ public class Player : MonoBehaviour {
 	public static EnumDictionary countPVPBonus() {
 		int rewGold = 0;
 		int rewGem = 0;
-		int prevID = 0;
+		int bonusGems = 0;
 		for(int i = 0; i < PPlayer.pvpEnemies.Length; i++) {
 			if(PPlayer.pvpEnemies[i] == null || PPlayer.pvpEnemies[i].elo >= 0)
 				continue;//actual ground
 			// The gem amount grows with territory count and one per three-slot band: slots 0,1,2
 			// give 1,2,3; slot 9 alone gives 4.
-			prevID = 1 + Mathf.Max(prevID, i/3);
+			bonusGems = 1 + Mathf.Max(bonusGems, i/3);
 			if (i >= 20) rewGem += 1;
 			else rewGold += (int)(3*(1f + Mathf.Sqrt(i)*i));
 		}
 		EnumDictionary res = new EnumDictionary();
 		if(rewGold > 0)
 			res[ResourceType.Gold] = rewGold*4;
-		if(prevID > 0)
-			res[ResourceType.Gem] = prevID;
+		if(bonusGems > 0)
+			res[ResourceType.Gem] = bonusGems;
 		return res;
 	}
 	
