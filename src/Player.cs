@@ -231,8 +231,7 @@ public class Player : MonoBehaviour {
 		if(playerElo < 0) playerElo = PPlayer.resources[ResourceType.RatingPvP];
 		// Logistic Elo with a 500-point scale: a 500-point rating gap gives 1/(1+10), about 0.09
 		// win chance; equal ratings give 0.5.
-		float prob = 1f / (1f + Mathf.Exp(Mathf.Log(10f)*(enemyElo - playerElo)*0.002f));
-		return prob;
+		return 1f / (1f + Mathf.Exp(Mathf.Log(10f)*(enemyElo - playerElo)*0.002f));
 	}
 	
 	public static int getEnemyElo(float prob, int playerElo = -1) {
@@ -402,7 +401,7 @@ public class Player : MonoBehaviour {
 			
 			//cash bonus and particles
 			foreach(var entryBonus in pvpBonus) {
-				ResourceType resT = (ResourceType)entryBonus.Key;
+				ResourceType resT = entryBonus.Key;
 				Production.AddToPlayer(resT,entryBonus.Value);
 				if(hasHall){
 					// Particles only for resource types with enum value up to 5; the number popup

@@ -216,7 +216,6 @@ public class Static : MonoBehaviour
     	AndroidJavaObject currentActivity     = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
     	AndroidJavaObject contentResolver = currentActivity.Call<AndroidJavaObject>("getContentResolver");
     	AndroidJavaClass secure = new AndroidJavaClass("android.provider.Settings$Secure");
-    	string android_id = secure.CallStatic<string>("getString", contentResolver, "android_id");
-    	return android_id;
+    	return secure.CallStatic<string>("getString", contentResolver, "android_id");
 	}
 }

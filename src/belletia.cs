@@ -269,8 +269,7 @@ public class Unit : MonoBehaviour
             if (this != null && gameObject != null)
                 if (Static.instance == null || !(Static.instance.sManager is BattleSManager))
                 {
-                    GameObject followVisual = data.visual[idx];
-                    Utils.copyObjects(this.gameObject, followVisual);
+                    Utils.copyObjects(this.gameObject, data.visual[idx]);
                     Start();
                 }
             if (pData != null)
