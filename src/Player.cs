@@ -406,7 +406,7 @@ public class Player : MonoBehaviour {
 				if(hasHall){
 					// Particles only for resource types with enum value up to 5; the number popup
 					// is shown for all.
-					if ((int)resT <= 5)
+					if (resT <= ResourceType.Gem)
 						GUIManager.instance.SpawnResourceParticles(whereSpawn, entryBonus.Value, resT, false);
 					FloatingGUI.instance.ShowNumber(entryBonus.Value,GUIManager.resourceColors[resT],whereSpawn);
 				}

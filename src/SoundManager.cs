@@ -52,13 +52,13 @@ public class SoundManager : MonoBehaviour {
 	static public void SetSFX(bool enabled)
 	{
 		sfx = enabled;
-		AudioController.SetCategoryVolume("SFX", (enabled ? 1 : 0));
+		AudioController.SetCategoryVolume(Hash.sfxCategory, (enabled ? 1 : 0));
 	}
 	
 	static public void SetMusic(bool enabled)
 	{
 		music = enabled;
-		AudioController.SetCategoryVolume("Music", (enabled ? 1 : 0));
+		AudioController.SetCategoryVolume(Hash.musicCategory, (enabled ? 1 : 0));
 
 		// Enabling music always starts the explore clip, even during a battle; CheckMusic picks
 		// the battle clip.
