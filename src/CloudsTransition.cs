@@ -48,9 +48,9 @@ public class CloudsTransition : MonoBehaviour {
 	/// With fromMinMax the zoom snaps to an extreme, then after 0.6 s it gets its target. Otherwise
 	/// the target is set after one frame.
 	/// </summary>
-	public static IEnumerator zoomIn(bool flag = false, bool fromMinMax = false){
+	public static IEnumerator zoomIn(bool zoomInFlag = false, bool fromMinMax = false){
 		if(fromMinMax){
-			if(flag){
+			if(zoomInFlag){
 				GameCamera.SetZoom(18);
 			}else{
 				GameCamera.SetZoom(1);
@@ -60,7 +60,7 @@ public class CloudsTransition : MonoBehaviour {
 			yield return 0;
 		}
 		
-		if(flag){
+		if(zoomInFlag){
 			GameCamera.zoom = 0.5f;
 		}else{
 			GameCamera.zoom = 9;
