@@ -110,7 +110,7 @@ public class BattleTests : Scene
 		Assert.Equal(12, army.Count(a => a.pData == barrack.units[0] && a.level == 1) + units.victims.GetValueOrDefault(30));
 		Assert.Equal(4, army.Count(a => a.pData == barrack.units[1] && a.level == 2) + units.victims.GetValueOrDefault(31));
 		Attacker hero = army.Single(a => a.pData is PHero);
-		Assert.Equal(4, hero.mod[0]);
+		Assert.Equal(4, hero.mod[DamageDealer.MOD_DMG]);
 		Assert.True(((CombatIconBarrack)Field<GUIItemList>(GUIManager.instance, "combatIcons")[0]).done);
 		Engine.Run(3f);
 		// The melee units go ashore; archers may shoot from the boat.
@@ -143,7 +143,7 @@ public class BattleTests : Scene
 		Transform projectiles = PoolManager.Pools["Projectiles"].transform, combat = PoolManager.Pools["Combat"].transform;
 		Assert.Contains(projectiles.Cast<Transform>(), t => t.name == "Arrow");
 		Assert.Contains(projectiles.Cast<Transform>(), t => t.name == "Magic Bolt");
-		Assert.Contains(units.GetEnemies(UnitTeam.Defenders), a => a.HP < a.data.maxHP[a.idx] + a.mod[0]);
+		Assert.Contains(units.GetEnemies(UnitTeam.Defenders), a => a.HP < a.data.maxHP[a.idx] + a.mod[DamageDealer.MOD_HP]);
 		Engine.Run(40f);
 		Assert.Empty(units.GetEnemies(UnitTeam.Attackers));
 		Assert.Contains(combat.Cast<Transform>(), t => t.name == "Ruins 3");
