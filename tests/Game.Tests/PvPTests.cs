@@ -138,8 +138,9 @@ public class PvPTests : ServerScene
 		Assert.Equal("NewCity", Application.loadedLevelName);
 
 		Production.SetResource(ResourceType.Gold, 400);
+		// The PvP toggle still reads open from before the raid, so the map is waited for by its island.
 		OpenHall();
-		Until(() => GUIManager.inPVPMenu);
+		Until(() => Look().Contains("button PvP Island 1"));
 		PvPUManager units = Attack(1);
 		// The highlight of the blocked ground takes only the cells that border open ground.
 		bool[,] highlight = Field<bool[,]>(HighlightArea.instance, "highlight"), done = Field<bool[,]>(HighlightArea.instance, "done");
