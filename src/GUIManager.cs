@@ -1512,15 +1512,15 @@ public class GUIManager : MonoBehaviour
         {
             SetBuildingSelectionMenu(GUIBarrackWindow.instance.Show, true);
         }
-        else if (currentBuilding.data.ID == (int)ID.BuildingLab) // lab
+        else if (currentBuilding.data.ID == (int)ID.BuildingLab)
         {
             SetBuildingSelectionMenu(GUILabWindow.instance.Show, true);
         }
-        else if (currentBuilding.data.ID == (int)ID.BuildingPortal) // port
+        else if (currentBuilding.data.ID == (int)ID.BuildingPortal)
         {
             SetBuildingSelectionMenu(ShowMapMenu, true);
         }
-        else if (currentBuilding.data.ID == (int)ID.Building_T1_Castle) // castle
+        else if (currentBuilding.data.ID == (int)ID.Building_T1_Castle)
         {
             SetBuildingSelectionMenu(ShowCastleMenu, true);
         }

@@ -1215,7 +1215,7 @@ public class Production : MonoBehaviour {
 	public static void UpdateLabProgress()
 	{
 		// If is working on an upgrade:
-		if(labs.queuedUpgrade.Key != ID.None) // is not equal to Key.none
+		if(labs.queuedUpgrade.Key != ID.None)
 		{
 			FloatingGUI.instance.RefreshProductionProgress(labs);
 			FloatingGUI.instance.HideBuildingNotification(labs);
@@ -1331,7 +1331,7 @@ public class Production : MonoBehaviour {
 	public static void UpdateMageTowerProgress()
 	{
 		// If is working on an upgrade:
-		if(mageTower.queuedUpgrade.Key != ID.None) // Is not equal to Key.none
+		if(mageTower.queuedUpgrade.Key != ID.None)
 		{
 			FloatingGUI.instance.RefreshProductionProgress(mageTower);
 			FloatingGUI.instance.HideBuildingNotification(mageTower);
