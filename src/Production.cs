@@ -297,7 +297,7 @@ public class Production : MonoBehaviour {
 		// Shortage check:
 		if(time > 0)
 		{
-			PopupGUI.instance.ShowTimeShortage(GetTimeGemPrice(time), PayDonated, PayDeclined, withResourcePurchase);
+			PopupGUI.instance.ShowTimeShortage(cachedGemPrice = GetTimeGemPrice(time), PayDonated, PayDeclined, withResourcePurchase);
 		}
 	}
 	
@@ -328,8 +328,8 @@ public class Production : MonoBehaviour {
 		// Shortage time!
 		if(shortage != null)
 		{
-			// The resource and time prices are recomputed here because each call overwrites
-			// cachedGemPrice; the total is stored last so that the sum is charged.
+			// GetResourceGemPrice overwrites cachedGemPrice; the total is stored last so that the
+			// sum is charged.
 			cachedGemPrice 	= GetResourceGemPrice(shortage) + GetTimeGemPrice(time);
 			PopupGUI.instance.ShowResourceAndTimeShortage(cachedGemPrice, cachedShortage, PayDonated, PayDeclined);
 		} else
@@ -438,9 +438,9 @@ public class Production : MonoBehaviour {
 	
 	public static int GetTimeGemPrice(float time)
 	{
-		// Also overwrites cachedGemPrice, which PayDonated charges; the last price computed before
-		// the popup is the one that is billed.
-		return cachedGemPrice = Mathf.CeilToInt(GamePricing.speedUpPrice(time));
+		// Only a price; the windows' labels show it on every tick, so it leaves cachedGemPrice,
+		// which a shown popup charges, as it is.
+		return Mathf.CeilToInt(GamePricing.speedUpPrice(time));
 	}
 	
 	

@@ -91,6 +91,17 @@ public class ArmyTests : Scene
 		Press("PopupGUI.Cancel");
 		Assert.NotNull(Field<CityMeleeData>(window, "pendingUnit"));
 		Engine.Run(1f);
+		// Hired for gems, the units cost what the popup shows, while the panel's labels tick.
+		Press(Icon(window.aUnitIcons, 31), "portraitSprite");
+		Engine.Run(1f);
+		Press("PopupGUI.UnitRangePlus");
+		Press("PopupGUI.UnitRangePlus");
+		Engine.Run(1f);
+		gems = PPlayer.resources[ResourceType.Gem];
+		price = int.Parse(Regex.Match(Look(), "UnitRangeConfirm .*\\{re\\}(\\d+)\"").Groups[1].Value);
+		Press("PopupGUI.UnitRangeConfirm");
+		Assert.Equal(gems - price, PPlayer.resources[ResourceType.Gem]);
+		Engine.Run(1f);
 
 		Press(Icon(window.aUnitIcons, 30), "dismissButton");
 		Engine.Run(1f);
