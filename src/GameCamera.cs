@@ -216,8 +216,8 @@ public class GameCamera : MonoBehaviour {
 		for (int i = 0; i < siblingsOffsets.Length; i++) {
 			siblingsOffsets [i] = draggedObject.position - GUIManager.instance.currentBuildings [i].transform.parent.position;
 		}
-		int px = (int)((draggedObject.position + dragOffset).x / gridSize);
-		int py = (int)((draggedObject.position + dragOffset).z / gridSize);
+		int px = Mathf.RoundToInt((dragPoint + dragOffset).x / gridSize);
+		int py = Mathf.RoundToInt((dragPoint + dragOffset).z / gridSize);
 
 		dragging = true;
 		var spriteRenderers = new List<SpriteRenderer[]>();
@@ -236,8 +236,8 @@ public class GameCamera : MonoBehaviour {
 				if (onDragPixelProgress != null) {
 					onDragPixelProgress();
 				} else {
-					int nx = (int)((hit.point + dragOffset).x / gridSize);
-					int ny = (int)((hit.point + dragOffset).z / gridSize);
+					int nx = Mathf.RoundToInt((hit.point + dragOffset).x / gridSize);
+					int ny = Mathf.RoundToInt((hit.point + dragOffset).z / gridSize);
 					// Snapping and the validity check only run when the cell changes, so
 					// onDragCellProgress is called once per cell.
 					if (nx != px || ny != py) {

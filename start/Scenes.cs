@@ -76,7 +76,8 @@ public static partial class Host
 
 	/// <summary>
 	/// The ground around the islands, where buildings are dragged and the grid lies; or water, off
-	/// the grid.
+	/// the grid. The edge's top is level with the islands', so that a drag reads the point that its
+	/// press took on the island; water lies lower, so that a tap on an island takes the island.
 	/// </summary>
 	static void Sea(int size, string layer = "edge")
 	{
@@ -84,7 +85,7 @@ public static partial class Host
 		sea.layer = LayerMask.NameToLayer(layer);
 		var box = sea.AddComponent<BoxCollider>();
 		box.size = new Vector3(size, 0.2f, size);
-		box.center = new Vector3(0f, -0.3f, 0f);
+		box.center = new Vector3(0f, layer == "edge" ? -0.1f : -0.3f, 0f);
 	}
 
 	static void BuildCity()

@@ -215,14 +215,7 @@ public class CityTests : Scene
 		Vector3 press = camera.WorldToScreenPoint(island.collider.bounds.center);
 		RaycastHit grab;
 		Physics.Raycast(camera.ScreenPointToRay(press), out grab, 500, LayersManager.groundMask);
-		// The cell is where the grabbed point moves by the island's move; half a cell in keeps it
-		// off the cell's edge, as the camera floors the point to whole cells.
-		Vector3 target = grab.point + cell - island.position + new Vector3(cell.x < 0 ? -0.5f : 0.5f, -0.2f, cell.z < 0 ? -0.5f : 0.5f);
-		Input.SetMouse(press, true);
-		Engine.Step();
-		Input.SetMouse(camera.WorldToScreenPoint(target), true);
-		Engine.Run(0.3f);
-		Input.SetMouse(camera.WorldToScreenPoint(target), false);
+		Host.Drag(press, camera.WorldToScreenPoint(grab.point + cell - island.position));
 		Engine.Run(0.3f);
 	}
 
@@ -234,6 +227,11 @@ public class CityTests : Scene
 		Tap(store);
 		Drag(store, new Vector3(-2f, 0f, -2f));
 		Assert.Equal(new Vector3(-2f, 0f, -2f), store.transform.parent.position);
+		// A tap on the selected building leaves it where it is; a drag of one cell moves it one.
+		Tap(store);
+		Assert.Equal(new Vector3(-2f, 0f, -2f), store.transform.parent.position);
+		Drag(store, new Vector3(-3f, 0f, -2f));
+		Assert.Equal(new Vector3(-3f, 0f, -2f), store.transform.parent.position);
 
 		Tap(mine);
 		Drag(mine, new Vector3(-12f, 0f, -12f));
@@ -241,7 +239,7 @@ public class CityTests : Scene
 
 		DataLoader.SaveProfile();
 		Restart();
-		Assert.Equal(new Vector3(-2f, 0f, -2f), PItem.GetAll<PStore>()[0].pos);
+		Assert.Equal(new Vector3(-3f, 0f, -2f), PItem.GetAll<PStore>()[0].pos);
 	}
 
 	[Fact]
