@@ -53,13 +53,15 @@ public class CityUManager : UnitManager {
     }
 
     /// <summary>
-    /// A new player's town stays empty until the combat tutorial is over: its menu closes, and the
-    /// episode map opens as the way on to the first island, once the scroll menu has started closed.
+    /// A new player's town stays empty until the combat tutorial is over: its menu closes, and once
+    /// the hero is picked the episode map opens as the way on to the first island, once the scroll
+    /// menu has started closed; before the pick, the name's confirm opens it.
     /// </summary>
     void Start() {
         if (!Player.combatTutorialComplete) {
             GUIManager.instance.HideCityMenu();
-            GUIManager.instance.ShowMapMenu();
+            if (PPlayer.tutorialComplete[TutorialLines.gender])
+                GUIManager.instance.ShowMapMenu();
         }
     }
 

@@ -2308,7 +2308,8 @@ public class GUIManager : MonoBehaviour
     public void ShowMapMenu()
     {
         HideSelectMenu();
-        scrollMenu.Show(false, true, false, true, null, null, HideMapMenu);
+        // Till the combat tutorial is won the map is a new player's only way on: it has no close.
+        scrollMenu.Show(false, Player.combatTutorialComplete, false, true, null, null, HideMapMenu);
         mapMenuToggle.value = true;
         // Removed before adding to avoid double ticks. The map is redrawn every tick to update
         // countdowns.

@@ -472,6 +472,8 @@ public class PopupGUI : MonoBehaviour
 		}
 
 		PPlayer.name = value;
+		// The name taken, the tutorial goes on over the episode map, to the first island.
+		GUIManager.instance.ShowMapMenu();
 
 		return true;
 	}

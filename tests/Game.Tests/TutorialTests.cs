@@ -28,7 +28,8 @@ public class TutorialTests : Scene
 	public void ANewPlayerPicksAHeroAndANameAndLearnsToFightOnTheFirstIslandBeforeTheTownAppears()
 	{
 		StartGame("DefaultProfile");
-		// The hero pick, then the name, whose default is refused.
+		// The hero pick, then the name, whose default is refused; the map waits for them.
+		Assert.False(Host.Press("Island 0 0"));
 		Press("GUIManager.PickRightHero");
 		Press("GUIManager.Confirm");
 		Engine.Run(1f);
@@ -40,9 +41,11 @@ public class TutorialTests : Scene
 		Assert.Equal(85, PItem.GetAll<PHeroCamp>()[0].hero.id);
 		Assert.Empty(CityBuilding.buildingList);
 
-		// The empty town's menu is closed: its map is open, and leads to the first island, whose
-		// camp holds the tutorial's battle.
+		// The empty town's menu is closed: its map is open, with no close, and leads to the first
+		// island, whose camp holds the tutorial's battle.
+		Engine.Run(1f);
 		Assert.False(Host.Press("GUIManager.ShowShopMenu"));
+		Assert.False(Host.Press("ScrollMenu.CloseButton"));
 		Press("Island 0 0");
 		Engine.Run(4f);
 		Assert.Equal("ExploreTutorial", Application.loadedLevelName);
